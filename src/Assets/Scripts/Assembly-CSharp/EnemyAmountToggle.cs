@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnemyAmountToggle : MonoBehaviour
+{
+    public EnemyAmountMode EnemyAmountOption;
+}

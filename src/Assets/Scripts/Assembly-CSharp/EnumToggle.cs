@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnumToggle : MonoBehaviour
+{
+    public ToggleValue MyValue;
+}

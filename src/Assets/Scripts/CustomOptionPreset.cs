@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CustomOptionPreset : MonoBehaviour
+{
+    public CustomizableOptions options;
+}

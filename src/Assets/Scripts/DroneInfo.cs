@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DroneInfo : EquipmentInfo {
+	public Mesh mesh;
+	public WeaponData droneWeapon;
+}

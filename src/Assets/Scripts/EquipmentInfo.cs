@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EquipmentInfo : MonoBehaviour {
+	public string description;
+	public string classDescription;
+	public Sprite uiGraphic;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using InControl;
+
+public class GameStateManager : Singleton<GameStateManager> {
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent(typeof(CircleCollider2D))]
+public class PlayerCollectibleManager : MonoBehaviour {
+}

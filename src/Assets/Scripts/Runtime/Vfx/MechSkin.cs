@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MechSkin : MonoBehaviour
+{
+	public Texture skin;
+
+	public string description;
+}

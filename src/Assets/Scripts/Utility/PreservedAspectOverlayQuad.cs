@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PreservedAspectOverlayQuad : MonoBehaviour
+{
+    void Awake()
+    {
+        Utility.ScaleMeshToFillView(transform, 1f);
+    }
+}

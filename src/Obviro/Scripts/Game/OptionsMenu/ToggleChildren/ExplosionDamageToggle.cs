@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ExplosionDamageToggle : MonoBehaviour
+{
+
+    #region Fields
+
+    public ExplosionDamageMode ExplosionDamageOption;
+
+    #endregion
+
+}

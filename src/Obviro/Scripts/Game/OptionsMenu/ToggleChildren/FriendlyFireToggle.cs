@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class FriendyFireToggle : MonoBehaviour
+{
+	#region Fields
+
+	public FriendlyFireMode FriendlyFireOption;
+
+	#endregion
+}

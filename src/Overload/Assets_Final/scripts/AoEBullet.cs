@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(BulletMovementManager))]
+public class AoEBullet : Projectile {
+
+}

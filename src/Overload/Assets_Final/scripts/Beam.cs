@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[RequireComponent(typeof(LineRenderer))]
+[RequireComponent(typeof(PoolObject))]
+public class Beam : Projectile {
+
+
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Bullet))]
+public class BulletHoming : MonoBehaviour {
+
+}

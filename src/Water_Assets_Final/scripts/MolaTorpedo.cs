@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Bullet))]
+public class MolaTorpedo : MonoBehaviour {
+}
