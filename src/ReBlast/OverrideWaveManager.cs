@@ -45,7 +45,7 @@ public class OverrideWaveManager : MonoBehaviour
     {
         if (Singleton<WaveManager>.Instance != null)
         {
-            if (lockWaveManager || GameManager.CurrentGameMode == GameManager.GameMode.Hardcore)
+            if (lockWaveManager || GameManager.CurrentGameMode == GameMode.Hardcore)
             {
                 Singleton<WaveManager>.Instance.Lock();
             }
@@ -63,7 +63,7 @@ public class OverrideWaveManager : MonoBehaviour
     {
         if (Singleton<WaveManager>.Instance != null)
         {
-            if (lockWaveManager || GameManager.CurrentGameMode == GameManager.GameMode.Hardcore)
+            if (lockWaveManager || GameManager.CurrentGameMode == GameMode.Hardcore)
             {
                 Singleton<WaveManager>.Instance.Unlock(1f);
             }
@@ -74,7 +74,7 @@ public class OverrideWaveManager : MonoBehaviour
     {
         if (Singleton<WaveManager>.Instance != null)
         {
-            if (lockWaveManager || GameManager.CurrentGameMode == GameManager.GameMode.Hardcore)
+            if (lockWaveManager || GameManager.CurrentGameMode == GameMode.Hardcore)
             {
                 Singleton<WaveManager>.Instance.Unlock(1f);
             

@@ -3,7 +3,7 @@ using UnityEngine;
 [RequireComponent(typeof(MeshFilter))]
 [RequireComponent(typeof(Renderer))]
 public class DamageNumber : MonoBehaviour {
-	public enum Type { Default, Healing, ShieldDamage }
+	public enum Type { Default, Healing, ShieldDamage, Normal = Default, Shield = ShieldDamage }
 	private Transform myTrans;
 	private Renderer myRend;
 	private MeshFilter myMeshFilter;

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 public class DirectionalVFX : MonoBehaviour {
+	public const int RecoveryVFX = (int)VisualManager.DirectionalVFXType.OverlayGlow;
 	public ParticleBurst[] particleBursts;
 	private Transform myTrans;
 	[SerializeField]

@@ -113,7 +113,7 @@ public class RedTigerAnimationManager : PlayerAnimationManager
 
         if (!Utility.IsNullOrEmpty(hits) && healthManager.CurrentHealth < healthManager.MaxHealth && isMeleeCrit)
         {
-            healthManager.Heal(healAmount, true);
+            HealthManager.Heal(healthManager, healAmount, true);
         }
 
         //Move the player to the target position
@@ -162,7 +162,7 @@ public class RedTigerAnimationManager : PlayerAnimationManager
         {
             meleeDamageWithCrit *= 3;
         }
-        r.DealDamage(new Damage(meleeDamageWithCrit, GetComponentInParent<PlayerManager>().MyPlayer.PlayerType, DamageType.Melee, isMeleeCrit, effectPoint));
+        HealthManager.DealDamage(r, new Damage(meleeDamageWithCrit, GetComponentInParent<PlayerManager>().MyPlayer.PlayerType, DamageType.Melee, isMeleeCrit, effectPoint));
         VisualManager.DoDirectionalVFX(effectPoint, (effectPoint - myBodyPos).normalized);
         return true;
     }

@@ -171,7 +171,7 @@ public class SilverWolfAnimationManager : PlayerAnimationManager
             damagedEnemies.Add(r);
             // Update the damage and deal it to the thing
             meleeDamageInfo.SetPosition(r2.point);
-            r.DealDamage(meleeDamageInfo);
+            HealthManager.DealDamage(r, meleeDamageInfo);
             VisualManager.DoDirectionalVFX(r2.point, Utility.DirectionVector(myTrans.position, r2.point));
         }
 

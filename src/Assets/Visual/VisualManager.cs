@@ -49,6 +49,11 @@ public class VisualManager : Singleton<VisualManager>
 		ZWriteGlow,
 		OrganicSpurt
 	}
+
+	public static class ID
+	{
+		public const int TriStreak = 13;
+	}
 	#endregion			
 
 	public Color globalUIColor;

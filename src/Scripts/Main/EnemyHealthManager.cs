@@ -255,7 +255,7 @@ public class EnemyHealthManager : HealthManager
                 return realDamage;
             }
 
-            if (showDamageNumbers && Singleton<OptionsManager>.Instance.GlobalPreferences.DamageNumbers != GlobalPreferenceData.DamageNumberDisplay.Off)
+            if (showDamageNumbers && Singleton<OptionsManager>.Instance.GlobalPreferences.DamageNumbers != GlobalPrefs.DamageNumberType.Off)
             {
                 DamageNumberManager dmgManager = Singleton<PoolManager>.Instance.Spawn("Damage Number", damage.Position).GetComponent<DamageNumberManager>();
                 dmgManager.Setup(Mathf.RoundToInt(damageAmount), damage.Direction, damage.IsCrit, damage.Type == DamageType.Healing ? DamageNumber.Type.Healing : DamageNumber.Type.Default);

@@ -192,6 +192,7 @@ public class WeaponData {
 }
 [Serializable]
 public struct WeaponProperty {
+	public const Type None = Type.Empty;
 	public Type type;
 
 	public float value;

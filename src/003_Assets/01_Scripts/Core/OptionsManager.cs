@@ -216,7 +216,7 @@ public class OptionsManager : Singleton<OptionsManager> {
 
         // Load display options, if something fails, specify values and apply to display
         if (!LoadDisplayOptions()) {
-            currentDisplayOptionsIndex = (int)(DisplayOptions.Preset.Normal);
+            currentDisplayOptionsIndex = (int)(DisplayOptions.Preset.Medium);
             ChangeGraphicsQualityPreset(currentDisplayOptionsIndex);
         }
 

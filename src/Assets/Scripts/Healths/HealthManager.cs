@@ -419,7 +419,7 @@ public abstract class HealthManager : MonoBehaviour
 	}
 
 	protected void VisualizeDamage(Vector3 position, float damage, Vector3 direction, bool crit = false, DamageNumber.Type damageNumberType = DamageNumber.Type.Normal) {
-		if (Singleton<OptionsManager>.Instance.GlobalPreferences.DamageNumbers == DamageNumbers.Off) {
+		if (Singleton<OptionsManager>.Instance.GlobalPreferences.DamageNumbers == GlobalPrefs.DamageNumberType.Off) {
 			return;
 		}
 		

@@ -102,6 +102,6 @@ public class PlayerStatBox : MonoBehaviour
 
     private bool HighlightCardStatRow(CardUpgrade card, MechStat stat)
     {
-        return card != null && ((card.Category == CardUpgrade.UpgradeCategory.UpgradeStats && card.IncreasedStat == stat) || card.Category == CardUpgrade.UpgradeCategory.PassiveBehaviour);
+        return card != null && ((card.Category == CardUpgrade.UpgradeCategory.MechStatBoost && card.IncreasedStat == stat) || card.Category == CardUpgrade.UpgradeCategory.PassiveBehaviour);
     }
 }

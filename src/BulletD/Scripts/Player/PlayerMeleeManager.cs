@@ -494,7 +494,7 @@ using System;
             if (playSound)
                 Utility.PlaySoundAt(soundBank != string.Empty ? soundBank : meleeSoundBankName, myTrans.position);
 
-            PooledObject p = Singleton<PoolManager>.Instance.Spawn("Melee Arc", arcPositions[index].position);
+            GameObject p = Singleton<PoolManager>.Instance.Spawn("Melee Arc", arcPositions[index].position);
             MeleeArc m = p.GetComponent<MeleeArc>();
             m.Setup(duration * playerManager.MyPlayer.WeaponCooldownMultiplier, arcPositions[index], colour, setParent);
         }

@@ -56,14 +56,14 @@ public class Mech
 
     public MechClass MechClass {
         get { return mechClass; }
-        set { GameObject gO = Resources.Load<GameObject>(StoreManager.MechInfoPath + value.ToString()); mechClass = value; _mechInfo = gO.GetComponent<MechInfo>();
+        set { GameObject gO = Resources.Load<GameObject>(ItemManager.MechInfoPath + value.ToString()); mechClass = value; _mechInfo = gO.GetComponent<MechInfo>();
             if (specialAbility == null) { specialAbility = gO.GetComponent<MechSpecialAbility>(); }
         }
     }
 
     public MechInfo mechInfo
     {
-        get { if (_mechInfo == null) { GameObject gO = Resources.Load<GameObject>(StoreManager.MechInfoPath + mechClass.ToString()); _mechInfo = gO.GetComponent<MechInfo>(); if (specialAbility == null) { specialAbility = gO.GetComponent<MechSpecialAbility>(); } } return _mechInfo; }
+        get { if (_mechInfo == null) { GameObject gO = Resources.Load<GameObject>(ItemManager.MechInfoPath + mechClass.ToString()); _mechInfo = gO.GetComponent<MechInfo>(); if (specialAbility == null) { specialAbility = gO.GetComponent<MechSpecialAbility>(); } } return _mechInfo; }
         set { _mechInfo = value; }
     }
     #endregion

@@ -3,8 +3,8 @@ using UnityEngine;
 public class OptionsListRow : ListRow {
     public enum OptionMenu { CustomizableOptions, DisplayOptions, AudioOptions }
     public OptionMenu MyMenu = OptionMenu.CustomizableOptions;
-    public CustomizableOptions.Option MyCustomOption = CustomizableOptions.Option.Mode;
-    public DisplayOptions.Option MyDisplayOption = DisplayOptions.Option.Resolution;
+    public CustomizableOptions.Option MyCustomOption = CustomizableOptions.Option.PowerupMode;
+    public DisplayOptions.Option MyDisplayOption = DisplayOptions.Option.LastUsedResolution;
     public AudioOptions.Option MyAudioOption = AudioOptions.Option.MasterVolume;
 
 	protected override void Awake() {

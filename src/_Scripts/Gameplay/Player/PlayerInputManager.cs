@@ -228,7 +228,7 @@ public class PlayerInputManager : MonoBehaviour
                 {
                     Singleton<ScoreManager>.Instance.AddScore((int)playerManager.MyPlayer.PlayerType - 1, 20, RoundStats.ScoreOrigin.ReviveTap);
                     VisualManager.DoLineVFX(transform, closestPlayer, 0.5f, playerManager.MyPlayer.SelectedMech.mechInfo.primaryColour, playerManager.MyPlayer.SelectedMech.mechInfo.secondaryColour, lineVfxScale);
-                    VisualManager.DoDirectionalVFX(closestPlayer.position, transform.position - closestPlayer.position, lineVfxScale * 1.5f, recipientHealthManager.playerManager.MyPlayer.SelectedMech.mechInfo.primaryColour);
+                    VisualManager.DoDirectionalVFX(closestPlayer.position, transform.position - closestPlayer.position, lineVfxScale * 1.5f, recipientHealthManager.playerManager.MyPlayer.SelectedMech.mechInfo.primaryColour, 0);
                 }
             }
         }

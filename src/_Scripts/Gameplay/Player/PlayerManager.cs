@@ -156,7 +156,7 @@ public class PlayerManager : MonoBehaviour
     private void SetupPowerupCollector()
     {
         ActivePowerups.Clear();
-        powerupCollector.radius = originalCollectorRadius + (originalCollectorRadius * MyPlayer.SelectedMech.Stats[(int)StatType.Powerup].UpgradeCount) + (originalCollectorRadius * (MyPlayer.SelectedMech.Stats[(int)StatType.Powerup].SpecialOwned ? 2.5f : 0));
+        powerupCollector.radius = originalCollectorRadius + (originalCollectorRadius * MyPlayer.SelectedMech.Stats[(int)MechStat.Powerup].UpgradeCount) + (originalCollectorRadius * (MyPlayer.SelectedMech.Stats[(int)MechStat.Powerup].SpecialOwned ? 2.5f : 0));
     }
 
     private void SetupSpecials()

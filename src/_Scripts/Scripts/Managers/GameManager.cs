@@ -84,12 +84,12 @@ public class GameManager : Singleton<GameManager> {
 
     public static bool WeaponsAvailable {
         get {
-            return CurrentGameMode != GameMode.Campaign || Singleton<CampaignManager>.Instance.CurrentStage.MeleeAvailable;
+            return CurrentGameMode != GameMode.Campaign || Singleton<CampaignManager>.Instance.CurrentStage.WeaponsAvailable;
         }
     }
 
     public static bool MeleeAvailable {
-        get { return CurrentGameMode != GameMode.Campaign || Singleton<CampaignManager>.Instance.CurrentStage.WeaponsAvailable; }
+        get { return CurrentGameMode != GameMode.Campaign || Singleton<CampaignManager>.Instance.CurrentStage.MeleeAvailable; }
     }
 
     public static bool SupersAvailable {

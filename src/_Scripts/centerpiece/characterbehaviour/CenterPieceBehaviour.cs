@@ -15,11 +15,11 @@ public class CenterPieceBehaviour : EnemyBehaviour {
         public float extraDelay;
         public PhaseRequirement enrage;
 
-        public CenterpiecePhase(PhaseRoutine routine, float duration, float startDelay, PhaseRequirement enrage = PhaseRequirement.EnragedOrCalm) {
+        public CenterpiecePhase(PhaseRoutine routine, float duration, float startDelay = 0, PhaseRequirement requirement = PhaseRequirement.EnragedOrCalm) {
             this.routine = routine;
             this.duration = duration;
             this.startDelay = startDelay;
-            this.enrage = enrage;
+            this.enrage = requirement;
         }
     }
 

@@ -89,6 +89,8 @@ public class CustomizableOptions
     [Tooltip("Melee damage multiplier.")]
     public float MeleeDamageMultiplier = 1.0f;
 
+    public enum DefaultPreset { Easy = 1 }
+
     public enum Option
     {
         PowerupMode,

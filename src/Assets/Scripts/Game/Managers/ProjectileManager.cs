@@ -1680,9 +1680,9 @@ public class ProjectileManager : Singleton<ProjectileManager>
         meshFilter.mesh.colors = colours;
     }
 
-    public static void SetCircleCappedCurveBeamMesh(ref MeshFilter meshFilter, Color primaryColor, Color secondaryColor, float length, float amplitude, float frequency, float time, AnimationCurve curve, float width = 1, int segmentCount = 16, bool flip = true)
+    public static void SetCircleCappedCurveBeamMesh(ref MeshFilter meshFilter, Color primaryColor, Color secondaryColor, float length, float amplitude, float frequency, float time, AnimationCurve curve, float width = 1, int layers = 16, bool doBillboarding = true)
     {
-        segmentCount = Mathf.Max(segmentCount, 0);
+        int segmentCount = Mathf.Max(layers, 0); bool flip = doBillboarding;
 
         Vector3[] vertices = new Vector3[(segmentCount + 1) * 5 + 16 + 12];
         int trisPerSegment = 6 * 4;

@@ -44,7 +44,7 @@ public class EnumToggleRow : OptionsListRow
 	{
 		base.OnEnable();
 
-		if (MyMenu == OptionMenu.Custom)
+		if (MyMenu == OptionMenu.CustomizableOptions)
 		{
 			OnPresetChanged(null, OptionsManager.Instance.CurrentCustomOptions);
 		}
@@ -58,7 +58,7 @@ public class EnumToggleRow : OptionsListRow
 	protected override void OnPresetChanged(OptionsManager optionsManager, CustomizableOptions newOptions)
 	{
 		// Don't bother updating this if we aren't the custom option screen.
-		if (MyMenu != OptionMenu.Custom)
+		if (MyMenu != OptionMenu.CustomizableOptions)
 		{
 			return;
 		}

@@ -170,7 +170,7 @@ public class FinalBossBehaviour : BossPhaseBehaviour
         healthManager.IsUnkillable = false;
         Damage suicideDamage = new Damage(healthManager.AdjustedMaxHealth * 2, PlayerType.Player1, DamageType.General, false, myTrans.position);
         suicideDamage.ShowDamageNumber = false;
-        healthManager.DealDamage(suicideDamage);
+        HealthManager.DealDamage(healthManager, suicideDamage);
     }
 
     protected override void HandleOnDying(EnemyHealthManager sender, PlayerType killer)

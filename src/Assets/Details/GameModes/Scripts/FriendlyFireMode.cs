@@ -1,0 +1,7 @@
+public enum FriendlyFireMode
+{
+    None,
+    Enemies,
+    Players,
+    Both
+}

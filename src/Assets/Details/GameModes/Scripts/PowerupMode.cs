@@ -1,0 +1,6 @@
+public enum PowerupMode
+{
+    Stack,
+    ReplaceCurrent,
+    DisableAttraction
+}

@@ -1,0 +1,7 @@
+public enum ReviveMode
+{
+    TemporaryDeath,
+    StageEnd,
+    Players,
+    NoRevive
+}

@@ -1,0 +1,10 @@
+public enum WeaponRestrictionMode
+{
+    AllAvailable,
+    PrimaryAndSecondary,
+    PrimaryAndMelee,
+    SecondaryAndMelee,
+    PrimaryOnly,
+    SecondaryOnly,
+    MeleeOnly
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class BostonMenuAtmoManager : Singleton<BostonMenuAtmoManager> {
+	public Color AmbientColorInLoadout;
+}

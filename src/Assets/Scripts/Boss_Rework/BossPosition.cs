@@ -1,0 +1,7 @@
+public enum BossPosition
+{
+	FrontUpper,
+	RearUpper,
+	FrontLower,
+	RearLower
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BossTurret : MonoBehaviour
+{
+	public void Setup()
+	{
+		foreach (BossWeaponMount mount in GetComponentsInChildren<BossWeaponMount>())
+		{
+			mount.Initialize();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BossTurretPoint : MonoBehaviour
+{
+	public bool isFilled;
+
+	void OnDisable()
+	{
+		isFilled = false;
+	}
+}

@@ -1,0 +1,12 @@
+public enum BulletVisualType {
+    None,
+    Teardrop,
+    Chaingun,
+    Pellet,
+    Flare,
+    Grenade,
+    Missile,
+    Rocket,
+    Torpedo,
+    Needle
+}

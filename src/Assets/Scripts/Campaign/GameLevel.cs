@@ -1,0 +1,7 @@
+public enum GameLevel {
+	AsteroidField,
+	WaterWorld,
+	RobotFactory,
+	UnstableSun,
+	Hyperspace
+}

@@ -1,0 +1,7 @@
+public enum CollectibleType
+{
+    Booster,
+    SuperWeaponCharge,
+    HealthCharge,
+    FullHealth
+}

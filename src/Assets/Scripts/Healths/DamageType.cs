@@ -1,0 +1,9 @@
+public enum DamageType
+{
+	General,
+	Healing,
+	Melee,
+	Impact,
+	AoE,
+	SpecialAbility
+}

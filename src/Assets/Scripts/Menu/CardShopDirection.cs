@@ -1,0 +1,7 @@
+public enum CardShopDirection {
+	None,
+	Up,
+	Down,
+	Left,
+	Right
+}

@@ -1,0 +1,6 @@
+public enum MechAccessoryMountPoint
+{
+	Head,
+	Back,
+	Wrists
+}

@@ -1,0 +1,5 @@
+public enum TrailType {
+    None,
+    Smoke,
+    Sparkle
+}

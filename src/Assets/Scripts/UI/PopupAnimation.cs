@@ -1,0 +1,5 @@
+public enum PopupAnimation
+{
+    None,
+    PopupGrowAndFadeOut
+}

@@ -1,0 +1,10 @@
+public partial class ScrapperBehaviour
+{
+	public enum AllWeaponSystems
+	{
+		Main,
+		Backward,
+		Swing,
+		Magnet
+	}
+}

@@ -1,0 +1,10 @@
+public partial class SkeldBehaviour
+{
+	public enum AllWeaponSystems
+	{
+		Main,
+		Spin,
+		PlasmaMissile,
+		FanCannon
+	}
+}

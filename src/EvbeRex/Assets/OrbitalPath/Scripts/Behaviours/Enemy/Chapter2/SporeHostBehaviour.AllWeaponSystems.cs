@@ -1,0 +1,8 @@
+public partial class SporeHostBehaviour
+{
+	public enum AllWeaponSystems
+	{
+		Main,
+		SpinRocket
+	}
+}

@@ -1,0 +1,8 @@
+public partial class TurretAsteroidBehaviour
+{
+	public enum AllWeaponSystems
+	{
+		Cannon,
+		Missiles
+	}
+}

@@ -1,0 +1,8 @@
+public enum MechClass
+{
+    SilverWolf,
+    BlueFalcon,
+    RedTiger,
+    BlackBear,
+    None
+}

@@ -1,0 +1,6 @@
+public enum AxisDirection
+{
+    Both,
+    Positive,
+    Negative
+}

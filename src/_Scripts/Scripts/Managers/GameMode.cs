@@ -1,0 +1,8 @@
+public enum GameMode {
+    None = 0,
+    Gauntlet = 0,
+    Campaign,
+    Challenge,
+    Hardcore,
+    Online
+}

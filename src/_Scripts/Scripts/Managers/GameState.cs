@@ -1,0 +1,21 @@
+public enum GameState {
+    Title,
+    InMenu,
+    MainMenu = InMenu,
+    Menus = InMenu,
+    EditingPresetName,
+    LoadingScene,
+    PreGame,
+    InGame,
+    Ingame = InGame,
+    Paused,
+    InGameOptions,
+    BetweenStages,
+    CardShop,
+    CampaignLevelCleared,
+    CampaignEnd,
+    GameOverEffect,
+    GameOver,
+    Credits,
+    Off
+}

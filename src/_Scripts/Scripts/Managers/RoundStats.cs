@@ -1,0 +1,6 @@
+public class RoundStats {
+    public enum ScoreOrigin {
+        Death,
+        ReviveTap
+    }
+}

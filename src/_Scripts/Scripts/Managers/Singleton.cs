@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour {
+    private static T _instance;
+
+    public static T Instance {
+        get {
+            if (_instance == null) {
+                _instance = FindObjectOfType<T>();
+            }
+            return _instance;
+        }
+    }
+
+    public static T instance {
+        get { return Instance; }
+    }
+}

@@ -1,0 +1,155 @@
+// Stand-in for UnityEngine.Application, Resources, PlayerPrefs, Debug, Input, KeyCode, Cursor (Unity engine, not available here).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, LinuxPlayer }
+
+	public sealed class Application
+	{
+		static string s_DataPath;
+
+		public static string dataPath
+		{
+			get
+			{
+				if (s_DataPath == null)
+				{
+					s_DataPath = Environment.GetEnvironmentVariable("PROGRAM_DATA");
+					if (string.IsNullOrEmpty(s_DataPath)) s_DataPath = Path.Combine(Directory.GetCurrentDirectory(), "Program_Data");
+					s_DataPath = Path.GetFullPath(s_DataPath);
+					Directory.CreateDirectory(s_DataPath);
+				}
+				return s_DataPath;
+			}
+		}
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static int loadedLevel { get { return Engine.loadedLevel; } }
+		public static void LoadLevel(int index) { LoadLevelAsync(index); }
+		public static AsyncOperation LoadLevelAsync(int index)
+		{
+			Engine.pendingLevel = index;
+			Engine.pendingLoad = new AsyncOperation();
+			return Engine.pendingLoad;
+		}
+		public static void Quit() { Engine.QuitRequested = true; }
+	}
+
+	public sealed class Resources
+	{
+		static readonly List<KeyValuePair<string, Object>> s_Assets = new List<KeyValuePair<string, Object>>();
+
+		public static void Register(string path, Object asset) { s_Assets.Add(new KeyValuePair<string, Object>(path.Trim('/'), asset)); }
+
+		static object As(Object asset, Type type)
+		{
+			if (type.IsInstanceOfType(asset)) return asset;
+			GameObject go = asset as GameObject;
+			return go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+		}
+		static List<object> Find(string path, Type type, bool folder)
+		{
+			path = path.Trim('/');
+			List<object> found = new List<object>();
+			foreach (KeyValuePair<string, Object> a in s_Assets)
+			{
+				bool match = string.Equals(a.Key, path, StringComparison.OrdinalIgnoreCase)
+					|| folder && (path.Length == 0 || a.Key.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase));
+				object o = match ? As(a.Value, type) : null;
+				if (o != null) found.Add(o);
+			}
+			return found;
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			List<object> found = Find(path, typeof(T), false);
+			return found.Count > 0 ? (T)found[found.Count - 1] : null;
+		}
+		public static Object[] LoadAll(string path) { return Find(path, typeof(Object), true).ConvertAll(o => (Object)o).ToArray(); }
+		public static T[] LoadAll<T>(string path) where T : Object { return Find(path, typeof(T), true).ConvertAll(o => (T)o).ToArray(); }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
+	}
+
+	public sealed class PlayerPrefs
+	{
+		static Dictionary<string, int> s_Ints;
+		static string FilePath { get { return Path.Combine(Application.dataPath, "playerprefs.txt"); } }
+
+		static Dictionary<string, int> Ints
+		{
+			get
+			{
+				if (s_Ints != null) return s_Ints;
+				s_Ints = new Dictionary<string, int>();
+				if (File.Exists(FilePath))
+					foreach (string line in File.ReadAllLines(FilePath))
+					{
+						int tab = line.LastIndexOf('\t');
+						int value;
+						if (tab > 0 && int.TryParse(line.Substring(tab + 1), out value)) s_Ints[line.Substring(0, tab)] = value;
+					}
+				return s_Ints;
+			}
+		}
+
+		public static int GetInt(string key) { int value; return Ints.TryGetValue(key, out value) ? value : 0; }
+		public static void SetInt(string key, int value)
+		{
+			Ints[key] = value;
+			List<string> lines = new List<string>();
+			foreach (KeyValuePair<string, int> kv in s_Ints) lines.Add(kv.Key + "\t" + kv.Value);
+			File.WriteAllLines(FilePath, lines);
+		}
+	}
+
+	public sealed class Debug
+	{
+		static void Write(object message)
+		{
+			Console.Out.WriteLine(message == null ? "Null" : message.ToString());
+			Console.Out.Flush();
+		}
+		public static void Log(object message) { Write(message); }
+		public static void LogWarning(object message) { Write(message); }
+		public static void LogError(object message) { Write(message); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+	}
+
+	public sealed class Cursor
+	{
+		public static bool visible { get; set; }
+	}
+
+	public sealed class Input
+	{
+		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+		static HashSet<KeyCode> s_Now = new HashSet<KeyCode>(), s_Before = new HashSet<KeyCode>();
+
+		public static void SetKey(KeyCode key, bool down) { if (down) s_Held.Add(key); else s_Held.Remove(key); }
+		internal static void NextFrame()
+		{
+			s_Before = s_Now;
+			s_Now = new HashSet<KeyCode>(s_Held);
+		}
+
+		public static bool GetKey(KeyCode key) { return s_Now.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_Now.Contains(key) && !s_Before.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return !s_Now.Contains(key) && s_Before.Contains(key); }
+		public static bool anyKey { get { return s_Now.Count > 0; } }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+	}
+
+	public enum KeyCode
+	{
+		None, Backspace, Tab, Return, Escape, Space,
+		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow, DownArrow, RightArrow, LeftArrow,
+		RightShift, LeftShift, LeftControl,
+		Mouse0, Mouse1, Mouse2
+	}
+}

@@ -1,0 +1,177 @@
+// Stand-in for UnityEngine.UI graphics and layout (Unity engine, not available here): Graphic, Image, RawImage, Text, Shadow, layout groups keep their values and draw nothing.
+using System.Collections;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        private Color graphicColor = Color.white;
+        private Color rendererColor = Color.white;
+        private Coroutine fade;
+
+        public Color color
+        {
+            get { return graphicColor; }
+            set { graphicColor = value; }
+        }
+
+        public RectTransform rectTransform
+        {
+            get { return transform as RectTransform; }
+        }
+
+        // Fades the tint the renderer multiplies color by (color itself is unchanged).
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+        {
+            if (!useAlpha)
+                targetColor.a = rendererColor.a;
+            if (fade != null)
+                StopCoroutine(fade);
+            fade = null;
+            if (duration <= 0f || !IsActive())
+                rendererColor = targetColor;
+            else
+                fade = StartCoroutine(Fade(rendererColor, targetColor, duration, ignoreTimeScale));
+        }
+
+        private IEnumerator Fade(Color from, Color to, float duration, bool ignoreTimeScale)
+        {
+            for (float t = 0f; t < duration; t += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime)
+            {
+                rendererColor = Color.Lerp(from, to, t / duration);
+                yield return null;
+            }
+            rendererColor = to;
+            fade = null;
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+    }
+
+    public class Image : MaskableGraphic
+    {
+        private Sprite imageSprite;
+        private float imageFillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get { return imageSprite; }
+            set { imageSprite = value; }
+        }
+
+        public float fillAmount
+        {
+            get { return imageFillAmount; }
+            set { imageFillAmount = Mathf.Clamp01(value); }
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        private Texture rawTexture;
+
+        public Texture texture
+        {
+            get { return rawTexture; }
+            set { rawTexture = value; }
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        private string textString = "";
+        private Font textFont;
+        private int textFontSize = 14;
+        private bool bestFit;
+
+        public string text
+        {
+            get { return textString; }
+            set { textString = value ?? ""; }
+        }
+
+        public Font font
+        {
+            get { return textFont; }
+            set { textFont = value; }
+        }
+
+        public int fontSize
+        {
+            get { return textFontSize; }
+            set { textFontSize = value; }
+        }
+
+        public bool resizeTextForBestFit
+        {
+            get { return bestFit; }
+            set { bestFit = value; }
+        }
+    }
+
+    public abstract class BaseMeshEffect : UIBehaviour
+    {
+    }
+
+    public class Shadow : BaseMeshEffect
+    {
+        private Color shadowColor = new Color(0f, 0f, 0f, 0.5f);
+        private Vector2 shadowDistance = new Vector2(1f, -1f);
+
+        public Color effectColor
+        {
+            get { return shadowColor; }
+            set { shadowColor = value; }
+        }
+
+        public Vector2 effectDistance
+        {
+            get { return shadowDistance; }
+            set { shadowDistance = value; }
+        }
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        private RectOffset groupPadding = new RectOffset();
+
+        public RectOffset padding
+        {
+            get { return groupPadding; }
+            set { groupPadding = value; }
+        }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        private float groupSpacing;
+
+        public float spacing
+        {
+            get { return groupSpacing; }
+            set { groupSpacing = value; }
+        }
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        private float elementMinHeight = -1f;
+
+        public float minHeight
+        {
+            get { return elementMinHeight; }
+            set { elementMinHeight = value; }
+        }
+    }
+}
