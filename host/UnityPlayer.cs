@@ -15,6 +15,7 @@ public static class UnityPlayer
 
 	public static void Start()
 	{
+		Engine.Reset();
 		Scenes.Register();
 		Engine.LoadScene(1);
 	}

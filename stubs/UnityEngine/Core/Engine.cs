@@ -60,6 +60,24 @@ namespace UnityEngine
 						if (c.m_Awoken && !c.m_Destroyed) Send(c, "OnLevelWasLoaded", index);
 		}
 
+		// Host-facing (tests): ends every object and forgets the run's state, as a new start of the player.
+		public static void Reset()
+		{
+			foreach (GameObject go in objects.ToArray())
+				if (go.IsLive && go.m_Transform.m_Parent == null) DestroyNow(go);
+			objects.RemoveAll(o => o.m_Destroyed);
+			coroutines.Clear();
+			invokes.Clear();
+			pendingDestroy.Clear();
+			pendingLevel = -1;
+			pendingLoad = null;
+			QuitRequested = false;
+			Time.scale = 1f;
+			Input.Clear();
+			Application.s_DataPath = null;
+			PlayerPrefs.s_Ints = null;
+		}
+
 		public static void Quit()
 		{
 			foreach (GameObject go in objects.ToArray())

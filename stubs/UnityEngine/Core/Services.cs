@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	public sealed class Application
 	{
-		static string s_DataPath;
+		internal static string s_DataPath;
 
 		public static string dataPath
 		{
@@ -75,7 +75,7 @@ namespace UnityEngine
 
 	public sealed class PlayerPrefs
 	{
-		static Dictionary<string, int> s_Ints;
+		internal static Dictionary<string, int> s_Ints;
 		static string FilePath { get { return Path.Combine(Application.dataPath, "playerprefs.txt"); } }
 
 		static Dictionary<string, int> Ints
@@ -130,6 +130,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> s_Now = new HashSet<KeyCode>(), s_Before = new HashSet<KeyCode>();
 
 		public static void SetKey(KeyCode key, bool down) { if (down) s_Held.Add(key); else s_Held.Remove(key); }
+		internal static void Clear() { s_Held.Clear(); s_Now.Clear(); s_Before.Clear(); }
 		internal static void NextFrame()
 		{
 			s_Before = s_Now;
