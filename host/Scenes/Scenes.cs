@@ -10,7 +10,7 @@ public static partial class Scenes
 		LoadoutAssets();
 		EnemyAssets();
 		CampaignAssets();
-		Engine.RegisterScene((int)Scene.Bootstrapper, Bootstrapper);
+		Engine.RegisterScene((int)Scene.Bootstrapper, () => { Bootstrapper(); BootGauntlet(GameObject.Find("Managers")); });
 		Engine.RegisterScene((int)Scene.Menu, Menu);
 		Engine.RegisterScene((int)Scene.InGame, InGame);
 		Engine.RegisterScene((int)Scene.Credits, Credits);
@@ -28,6 +28,7 @@ public static partial class Scenes
 	static partial void BootPlay(GameObject managers);
 	static partial void BootCampaign(GameObject managers);
 	static partial void BootChallenges(GameObject managers);
+	static partial void BootGauntlet(GameObject managers);
 
 	// The Menu scene's views, by part: each gets its view's object.
 	static partial void MenuOptions(GameObject view);
@@ -39,8 +40,9 @@ public static partial class Scenes
 	static partial void BuildInGame();
 	static partial void BuildCredits();
 	static partial void BuildChallenge();
+	static partial void GauntletInGame();
 
-	static void InGame() { BuildInGame(); }
+	static void InGame() { BuildInGame(); GauntletInGame(); }
 	static void Credits() { BuildCredits(); }
 	static void Challenge() { BuildChallenge(); }
 }

@@ -1,8 +1,0 @@
-public partial class SporeHostBehaviour
-{
-	public enum AllWeaponSystems
-	{
-		Main,
-		SpinRocket
-	}
-}

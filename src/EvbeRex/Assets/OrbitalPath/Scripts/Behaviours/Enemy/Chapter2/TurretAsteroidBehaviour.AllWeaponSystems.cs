@@ -1,8 +1,0 @@
-public partial class TurretAsteroidBehaviour
-{
-	public enum AllWeaponSystems
-	{
-		Cannon,
-		Missiles
-	}
-}
