@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using InControl;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class UnityPlayer
@@ -99,6 +100,13 @@ public static class UnityPlayer
 			Console.WriteLine("click: no active, interactable Button named " + name);
 			return false;
 		}
+		EventSystem events = EventSystem.current;
+		if (events == null || !events.enabled)
+		{
+			Console.WriteLine("click: the EventSystem takes no clicks now");
+			return false;
+		}
+		events.SetSelectedGameObject(button.gameObject);
 		button.Press();
 		Wait(FrameTime);
 		return true;

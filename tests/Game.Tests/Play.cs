@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using InControl;
 
 // Runs the program as host/ does, in a data folder of the test's own, with typed commands.
 public static class Play
@@ -9,6 +10,12 @@ public static class Play
 	{
 		dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("PROGRAM_DATA", dataFolder);
+		UnityEngine.Engine.Reset();
+		// A new process would start the game's static state anew: run its initializers again.
+		foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+			if (!type.IsGenericTypeDefinition && type.TypeInitializer != null)
+				type.TypeInitializer.Invoke(null, null);
+		InputManager.MasterDevice = null;
 		UnityPlayer.Start();
 		return dataFolder;
 	}

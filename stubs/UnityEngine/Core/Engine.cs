@@ -76,6 +76,7 @@ namespace UnityEngine
 			Input.Clear();
 			Application.s_DataPath = null;
 			PlayerPrefs.s_Ints = null;
+			Resources.s_Assets.Clear();
 		}
 
 		public static void Quit()
