@@ -125,6 +125,10 @@ public static class UnityPlayer
 	{
 		if (!t.gameObject.activeInHierarchy)
 			return;
+		// A faded-out group (its fade animation is not drawn here): neither interactable nor blocking.
+		CanvasGroup group = t.GetComponent<CanvasGroup>();
+		if (group != null && !group.interactable && !group.blocksRaycasts)
+			return;
 		Text label = t.GetComponent<Text>();
 		if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 			text.AppendLine(path + ": " + label.text.Replace("\n", " / "));

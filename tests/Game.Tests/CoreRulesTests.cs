@@ -9,6 +9,12 @@ namespace Game.Tests
 	// Rules of the core classes: score bookkeeping, pool reuse, camera bounds.
 	public class CoreRulesTests
 	{
+		// Each test starts on an empty world, as a new scene would.
+		public CoreRulesTests()
+		{
+			Engine.Reset();
+		}
+
 		static void Run(int frames)
 		{
 			for (int i = 0; i < frames; i++)

@@ -5,6 +5,12 @@ namespace Game.Tests
 {
 	public class EnemyMovementRulesTests
 	{
+		// Each test starts on an empty world, as a new scene would.
+		public EnemyMovementRulesTests()
+		{
+			Engine.Reset();
+		}
+
 		static AnimationCurve Linear()
 		{
 			return new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));

@@ -8,6 +8,12 @@ namespace Game.Tests
 	// Rules of the player/weapon/damage classes: damage and its multipliers, weapon cooldowns and firing states, card purchases.
 	public class PlayerWeaponsRulesTests
 	{
+		// Each test starts on an empty world, as a new scene would.
+		public PlayerWeaponsRulesTests()
+		{
+			Engine.Reset();
+		}
+
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
 		static Weapon MakeWeapon(params WeaponProperty[] specialProperties)

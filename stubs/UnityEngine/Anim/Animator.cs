@@ -48,8 +48,9 @@ namespace UnityEngine
 		public List<AnimatorTransition> transitions = new List<AnimatorTransition>();
 		public List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
 		public Dictionary<string, AnimationCurve> curves = new Dictionary<string, AnimationCurve>();
+		public Dictionary<string, object> eventParameters = new Dictionary<string, object>();
 
-		// events: (normalized time, message sent to the animator's object); curves: parameter driven by the state's time in seconds.
+		// events: (normalized time, message sent to the animator's object); eventParameters: the argument a message takes (AnimationEvent parameter); curves: parameter driven by the state's time in seconds.
 		public AnimatorState(string name, string tag = "", float length = 1f, bool loop = false)
 		{
 			this.name = name;
@@ -235,7 +236,12 @@ namespace UnityEngine
 					if (at > to) break;
 					if (at > from)
 						foreach (Component comp in m_GameObject.m_Components.ToArray())
-							if (comp is MonoBehaviour && !comp.m_Destroyed) Engine.Send(comp, e.Value);
+							if (comp is MonoBehaviour && !comp.m_Destroyed)
+							{
+								object arg;
+								if (s.eventParameters.TryGetValue(e.Value, out arg)) Engine.Send(comp, e.Value, arg);
+								else Engine.Send(comp, e.Value);
+							}
 					if (!s.loop) break;
 				}
 		}

@@ -129,7 +129,8 @@ namespace UnityEngine.UI
         public void Press()
         {
             if (IsActive() && IsInteractable())
-                clicked.Invoke();
+                try { clicked.Invoke(); }
+                catch (System.Exception e) { Engine.LogException(e); }
         }
     }
 
