@@ -55,7 +55,7 @@ public static partial class Scenes
 		GameObject highScores = Build.Obj("HighScoreManager", managers);
 		GameObject display1 = Build.Obj("HighScoreDisplay", highScores);
 		display1.SetActive(false);
-		HighScoreTable(display1, display1);
+		HighScoreTable(display1, highScores);
 		Build.Add<HighScoreManager>(highScores, "Comments", new[] { "Unbeatable!", "Magnificent!", "Superb!", "Excellent!", "Great!", "Very good!", "Good!", "Nice!", "Not bad!", "Made it!" });
 
 		Build.Add<ScoreManager>(Build.Obj("ScoreManager", managers));

@@ -47,7 +47,7 @@ public static partial class Scenes
 		PoolManager pools = managers.GetComponentInChildren<PoolManager>();
 		List<PoolManager.Pool> list = (List<PoolManager.Pool>)typeof(PoolManager).GetField("pools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(pools);
 		list.AddRange(playPools);
-		Build.Set(managers.GetComponentInChildren<ItemManager>(), "weapons", loadoutWeapons);
+		Build.Set(managers.GetComponentInChildren<ItemManager>(), "weapons", loadoutWeapons, "waypointPrefab", WaypointPrefab);
 		Build.Set(managers.GetComponentInChildren<GameManager>(), "debugModeEnabled", false);
 		ActiveObjectManager active = managers.GetComponentInChildren<ActiveObjectManager>();
 		if (typeof(ActiveObjectManager).GetField("objectCategories", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(active) == null)
@@ -96,7 +96,7 @@ public static partial class Scenes
 		Build.Add<ProjectileManager>(projectiles, "projectilePrefab", projectilePrefab, "bulletGlowMeshes", new[] { Quad(4), Quad(4) },
 			"muzzleFlashMeshes", new[] { Quad(22), Quad(22) }, "waveMesh", Quad(8));
 
-		Build.Add<WaveManager>(Build.Obj("WaveManager"));
+		Build.Add<WaveManager>(Build.Obj("WaveManager"), "cardShopNpcWave", Resources.Load<EnemyWave>("Waves/Card Shop NPC"));
 
 		// The screen edge: what leaves this box is despawned.
 		GameObject despawner = Build.Obj("Despawner");
@@ -475,6 +475,7 @@ public static partial class Scenes
 		GameObject charge = Engine.Prefab("Weapon Charge VFX");
 		Art("Charge", charge);
 		Build.Add<PoolObject>(charge);
+		Build.Add<WeaponChargeVFX>(charge, "mainCurve", Build.Curve(0, 0, 1, 1), "sparkCurve", Build.Curve(0, 1, 1, 0));
 		vfxPrefabs["weaponChargeVFXPrefab"] = charge;
 	}
 

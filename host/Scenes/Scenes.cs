@@ -42,7 +42,7 @@ public static partial class Scenes
 	static partial void BuildChallenge();
 	static partial void GauntletInGame();
 
-	static void InGame() { BuildInGame(); GauntletInGame(); }
+	static void InGame() { BuildInGame(); GauntletInGame(); EnemiesInGame(); }
 	static void Credits() { BuildCredits(); }
 	static void Challenge() { BuildChallenge(); }
 }

@@ -19,7 +19,7 @@ public class ChallengeManager : Singleton<ChallengeManager> {
     }
 
     void HandleGameStateChanged (GameState newState, GameState oldState) {
-        if (newState == GameState.InGame && GameManager.CurrentGameMode == GameMode.Challenge) {
+        if (newState == GameState.InGame && oldState == GameState.PreGame && GameManager.CurrentGameMode == GameMode.Challenge) {
             Debug.Log("Challenge object instantiated");
             Instantiate(Challenges[selectedChallengeIndex].gameObject);
         }
@@ -35,6 +35,7 @@ public class ChallengeManager : Singleton<ChallengeManager> {
         if (!SelectedChallenge.IsAvailable)
             return;
 
+        GameManager.Instance.SetCurrentGameMode(GameMode.Challenge);
         GameManager.Instance.LimitPlayersTo(SelectedChallenge.MaxPlayers);
         GameManager.Instance.Info.CurrentLevel = SelectedChallenge.Level;
         if (SelectedChallenge.AllowLoadout) {

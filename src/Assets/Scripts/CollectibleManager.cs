@@ -79,6 +79,9 @@ public class CollectibleManager : Singleton<CollectibleManager>
 
         powerupChanceHelper += hitAmount;
         superChanceHelper += hitAmount;
+
+        if (hm is EnemyHealthManager && damage.IsPlayerDamage && OptionsManager.EnemiesDropPowerUps)
+            TryToSpawnBooster(damage.Position, baseChargeDropChance);
     }
 
     void HandleNextStage(Stage stage)

@@ -77,6 +77,7 @@ namespace UnityEngine
 			Application.s_DataPath = null;
 			PlayerPrefs.s_Ints = null;
 			Resources.s_Assets.Clear();
+			Random.rng = new System.Random(0);
 		}
 
 		public static void Quit()

@@ -39,8 +39,9 @@ namespace UnityEngine
 		}
 		public static T FindObjectOfType<T>() where T : Object
 		{
+			// Unity names no order; the newest is found first, so a scene's own object wins over an older persistent one.
 			T[] all = FindObjectsOfType<T>();
-			return all.Length > 0 ? all[0] : null;
+			return all.Length > 0 ? all[all.Length - 1] : null;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{

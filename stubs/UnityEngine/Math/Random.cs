@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public sealed class Random
 	{
-		static readonly System.Random rng = new System.Random(0);
+		internal static System.Random rng = new System.Random(0);
 
 		public static float value { get { return (float)rng.NextDouble(); } }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity engine, not available here): the selection, OnSelect/OnDeselect, and Return submitting the selected Button.
+// Stand-in for UnityEngine.EventSystems (Unity engine, not available here): the selection, OnSelect/OnDeselect, the arrow keys moving it to the next Selectable that way, and Return submitting the selected Button.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -83,7 +83,12 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            if (selecting || selected == this.selected)
+            if (selecting)
+            {
+                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
+                return;
+            }
+            if (selected == this.selected)
                 return;
             selecting = true;
             try
@@ -124,7 +129,16 @@ namespace UnityEngine.EventSystems
 
         private void Update()
         {
-            if (current != this || selected == null || !Input.GetKeyDown(KeyCode.Return))
+            if (current != this || selected == null)
+                return;
+            Selectable from = selected.GetComponent<Selectable>(), to = null;
+            if (from != null && Input.GetKeyDown(KeyCode.UpArrow)) to = from.FindSelectableOnUp();
+            else if (from != null && Input.GetKeyDown(KeyCode.DownArrow)) to = from.FindSelectableOnDown();
+            else if (from != null && Input.GetKeyDown(KeyCode.LeftArrow)) to = from.FindSelectableOnLeft();
+            else if (from != null && Input.GetKeyDown(KeyCode.RightArrow)) to = from.FindSelectableOnRight();
+            if (to != null)
+                SetSelectedGameObject(to.gameObject);
+            if (!Input.GetKeyDown(KeyCode.Return))
                 return;
             Button button = selected.GetComponent<Button>();
             if (button != null)

@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.UI graphics and layout (Unity engine, not available here): Graphic, Image, RawImage, Text, Shadow, layout groups keep their values and draw nothing.
+// Stand-in for UnityEngine.UI graphics and layout (Unity engine, not available here): Graphic, Image, RawImage, Text, Shadow, layout groups keep their values (a horizontal one also places its children in a row) and draw nothing.
 using System.Collections;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         private Color graphicColor = Color.white;
@@ -158,10 +159,38 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        // The layout pass: the active children side by side, left to right, each its width apart plus spacing.
+        private void LateUpdate()
+        {
+            float x = 0f;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                Transform child = transform.GetChild(i);
+                if (!child.gameObject.activeSelf)
+                    continue;
+                float width = child is RectTransform ? ((RectTransform)child).sizeDelta.x : 0f;
+                child.localPosition = new Vector3(x + width / 2f, child.localPosition.y, child.localPosition.z);
+                x += width + spacing;
+            }
+        }
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        // The layout pass: the active children one under another from the top, each as tall as its LayoutElement's min height or its own height.
+        private void LateUpdate()
+        {
+            float y = -padding.top;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                RectTransform child = transform.GetChild(i) as RectTransform;
+                if (child == null || !child.gameObject.activeSelf)
+                    continue;
+                LayoutElement element = child.GetComponent<LayoutElement>();
+                child.anchoredPosition = new Vector2(child.anchoredPosition.x, y);
+                y -= (element != null && element.minHeight >= 0f ? element.minHeight : child.sizeDelta.y) + spacing;
+            }
+        }
     }
 
     public class LayoutElement : UIBehaviour

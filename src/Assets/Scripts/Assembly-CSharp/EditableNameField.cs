@@ -197,7 +197,7 @@ public class EditableNameField : MonoBehaviour
             return;
 
         currentIndex = textToEdit.text.Length - 1;
-        currentLetter = textToEdit.text[currentIndex];
+        if (currentIndex >= 0) currentLetter = textToEdit.text[currentIndex];
 
         if (!this.QueryKeysAndUpdateNameField())
         {

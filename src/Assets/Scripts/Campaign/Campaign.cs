@@ -38,9 +38,6 @@ public class Stage {
 	public void Start() {
         Singleton<CampaignManager>.Instance.CurrentCampaign.CurrentPartIndex = 0;
 
-		if (Singleton<GameManager>.Instance.CurrentGameState == GameState.PreGame)
-			return;
-
 		if (dialogue == null || dialogue.Length == 0)
 			Singleton<GameManager>.Instance.DelayedPlayerControl();
 
@@ -214,7 +211,7 @@ public class Campaign {
 		}
 	}
 
-	public static event Action<Campaign> CampaignLevelRestarted;
+	public static event Action<Campaign> CampaignLevelRestarted = delegate { };
 
 	public void Initialize(int levelIndex = 0) {
 		Debug.Log("A campaign was initialized");

@@ -17,6 +17,7 @@ public class ChallengeMenu : MenuView {
 				Singleton<ChallengeManager>.Instance.Challenges[i].ChallengeSettings, i);
 			newElement.GetComponent<ChallengeGridElement>().GridElementSelected += OnGridElementSelected;
 		}
+		FirstActive = GridContainer.GetChild(0).gameObject;
 	}
 
 	private void OnGridElementSelected(ChallengeGridElement sender){

@@ -675,7 +675,7 @@ public class GameManager : Singleton<GameManager> {
             else
                 firstLoad = false;
             Singleton<GameManager>.Instance.CurrentGameState = GameState.InMenu;
-        } else if (scene == Scene.InGame) {
+        } else if (scene == Scene.InGame || scene == Scene.Challenge) {
             Singleton<AudioManager>.Instance.ResetLowPass();
             Singleton<GameManager>.Instance.StartGame(WaitBeforeControl);
         }
@@ -690,6 +690,8 @@ public class GameManager : Singleton<GameManager> {
             Singleton<CampaignManager>.Instance.CurrentStage.Start();
         } else if (CurrentGameMode != GameMode.Challenge) {
             Singleton<DialogueManager>.Instance.CreateDialogue(Singleton<GauntletManager>.Instance.GauntletLevel.Briefing, answer => Singleton<GameManager>.Instance.EnablePlayerControl(answer), true);
+        } else {
+            DelayedPlayerControl();
         }
         ChooseAtmosphere();
         StartCoroutine(SpawnPlayers(0.5f));

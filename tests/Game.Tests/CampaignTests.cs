@@ -1,0 +1,259 @@
+using System.IO;
+using System.Linq;
+using InControl;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The campaign: save slots, briefing and level start, card picks between stages, the cleared level's debrief, mission
+	// complete screen and card shop, the failed level, the campaign's end; and the progression and save rules under them.
+	public class CampaignTests
+	{
+		const string Saves = "Menu/Campaign/SaveGames/", Briefing = "Menu/Briefing/", Selection = "Managers/CardUpgradeManager/CardSelection/",
+			Shop = "Managers/CardUpgradeManager/CardShop/", Complete = "Managers/CampaignManager/CampaignLevelCompleted/", Failed = "Managers/CampaignManager/CampaignLevelFailed/";
+
+		static CampaignManager Campaigns { get { return CampaignManager.Instance; } }
+
+		// From the title to the Campaign view.
+		static string ToCampaignView(string folder = null)
+		{
+			Play.Start(folder);
+			Play.Type("wait 2", "press Return", "wait 2");
+			if (Application.loadedLevel != (int)Scene.Menu)
+				Play.Type("press Return", "wait 2");
+			return Play.Type("click Campaign", "wait 1");
+		}
+
+		// A new campaign, its briefing, the loadout (each pad joins, takes the next mech and readies too) and the deploy: the level's first stage in PreGame.
+		static string NewCampaignDeployed(params int[] pads)
+		{
+			ToCampaignView();
+			Play.Type("press Return", "wait 1", "press Return", "wait 1");
+			foreach (int pad in pads)
+				Play.Type("pad " + pad + " press Action1", "wait 0.5", "pad " + pad + " press DPadRight", "pad " + pad + " press Action1", "wait 1.5", "pad " + pad + " press Action1", "pad " + pad + " press Action1", "wait 0.5");
+			return Play.Type("press Return", "wait 1.5", "press Return", "press Return", "wait 8");
+		}
+
+		// The stage dialogue dismissed line by line: control is given.
+		static string Dismiss(int lines)
+		{
+			for (int i = 0; i < lines; i++)
+				Play.Type("press Return", "wait 1");
+			return Play.Type("wait 0.5");
+		}
+
+		// The first level played to its end: stage one, its card pick, stage two and the debrief: the mission complete screen.
+		static string FirstLevelCleared()
+		{
+			NewCampaignDeployed();
+			Dismiss(2);
+			Play.Type("wait 16", "press Return", "wait 3", "press Return", "wait 4");
+			return Play.Type("press Return", "wait 8");
+		}
+
+		// Every player's mech takes a blow no shield holds.
+		static void AllDown()
+		{
+			foreach (Player player in GameManager.Instance.Players.Where(p => p != null))
+				HealthManager.DealDamage(player.InGamePlayer.healthManager, new Damage(100000f, PlayerType.Enemy));
+		}
+
+		[Fact]
+		public void NewCampaignIsSavedWhenItsLevelStartsThenListedLoadedAndDeleted()
+		{
+			string screen = ToCampaignView();
+			string folder = Application.dataPath;
+			Assert.Contains(Saves + "New Campaign/Text: NEW CAMPAIGN", screen);
+			Assert.DoesNotContain("SaveGameLabel", screen);
+			Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1.5", "press Return", "press Return", "wait 8");
+			Assert.False(File.Exists(Path.Combine(GameManager.SaveLocation, "campaigns.sav")));
+			Dismiss(2);
+			Assert.True(File.Exists(Path.Combine(GameManager.SaveLocation, "campaigns.sav")));
+
+			screen = ToCampaignView(folder);
+			Assert.Contains(Saves + "SaveGameLabel(Clone)/Text: Operation First Light - Asteroid Field / ", screen);
+			Assert.Contains(" / 1 player", screen);
+			screen = Play.Type("press DownArrow", "press Return", "wait 1");
+			Assert.Equal(NewMenuManager.Menu.Briefing, NewMenuManager.Instance.CurrentMenuView);
+			Assert.Contains(Briefing + "Title: FIRST LIGHT", screen);
+			Assert.Same(Campaigns.SavedCampaigns[0], Campaigns.CurrentCampaign);
+
+			ToCampaignView(folder);
+			Play.Type("press DownArrow", "press E", "wait 0.5");
+			Assert.True(MessageBox.IsVisible);
+			Assert.Equal("CONFIRM DELETE", MessageBox.Instance.Title.text);
+			screen = Play.Type("click Confirm", "wait 1");
+			Assert.DoesNotContain("SaveGameLabel", screen);
+			Assert.Empty(Campaigns.SavedCampaigns);
+			Assert.DoesNotContain("SaveGameLabel", ToCampaignView(folder));
+		}
+
+		[Fact]
+		public void BriefingLoadoutAndDeployStartTheLevelWithDialogueThenControlThenWaves()
+		{
+			ToCampaignView();
+			string screen = Play.Type("press Return", "wait 1");
+			Assert.Contains(Briefing + "Title: FIRST LIGHT", screen);
+			Assert.Contains(Briefing + "Location: Kepler belt", screen);
+			screen = Play.Type("press Return", "wait 1");
+			Assert.Equal(NewMenuManager.Menu.Loadout, NewMenuManager.Instance.CurrentMenuView);
+			screen = Play.Type("press Return", "wait 1.5", "press Return", "press Return", "wait 8");
+			Assert.Equal((int)Scene.InGame, Application.loadedLevel);
+			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
+			Assert.Contains("DialogueBox/Line: Pilots, this is Command. Clear the belt and report back.", screen);
+			screen = Play.Type("press Return", "wait 1");
+			Assert.Contains("DialogueBox/Line: Asteroids ahead. Weapons free.", screen);
+			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
+			screen = Play.Type("press Return", "wait 1");
+			Assert.Equal(GameState.InGame, GameManager.Instance.CurrentGameState);
+			Assert.Contains("Popup(Clone)/Text: Stage 1", screen);
+			Assert.NotNull(GameManager.Instance.Players[0].InGamePlayer);
+			Play.Type("wait 1.5");
+			Assert.True(WaveManager.Instance.EnemiesOnScreen > 0);
+		}
+
+		[Fact]
+		public void ClearedStageLetsEachPlayerPickACardWithHisOwnDevice()
+		{
+			NewCampaignDeployed(1);
+			Dismiss(2);
+			string screen = Play.Type("wait 15");
+			Assert.Equal(GameState.BetweenStages, GameManager.Instance.CurrentGameState);
+			Assert.Contains(Selection + "Player 1/Name: Silver Wolf", screen);
+			Assert.Contains(Selection + "Player 2/Score: Stage score", screen);
+			Assert.Contains(Selection + "Player 3/Name: Offline", screen);
+			Player[] players = GameManager.Instance.Players;
+			int[] before = players.Take(2).Select(p => p.SelectedMech.Stats.Sum(s => s.UpgradeCount)).ToArray();
+			Play.Type("press RightArrow", "press Return", "wait 1");
+			Assert.Equal(before[0] + 1, players[0].SelectedMech.Stats.Sum(s => s.UpgradeCount));
+			Assert.Equal(GameState.BetweenStages, GameManager.Instance.CurrentGameState);
+			Play.Type("pad 1 press Action1", "wait 2");
+			Assert.Equal(before[1] + 1, players[1].SelectedMech.Stats.Sum(s => s.UpgradeCount));
+			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
+			Assert.Equal(1, Campaigns.CurrentCampaign.CurrentStageIndex);
+			screen = Dismiss(1);
+			Assert.Equal(GameState.InGame, GameManager.Instance.CurrentGameState);
+			Assert.Contains("Popup(Clone)/Text: Stage 2", screen);
+			Assert.False(GameManager.SupersAvailable);
+		}
+
+		[Fact]
+		public void ClearedLevelDebriefsShowsTheRewardShopsSavesAndBriefsTheNext()
+		{
+			string screen = FirstLevelCleared();
+			Assert.Equal(GameState.CampaignLevelCleared, GameManager.Instance.CurrentGameState);
+			Assert.Contains(Complete + "Mission: MISSION", screen);
+			Assert.Contains(Complete + "Complete: COMPLETE", screen);
+			Assert.Contains(Complete + "Panel 1/MechName: SILVER WOLF", screen);
+			Assert.Contains(Complete + "Panel 1/MissionReward: 12000 Cr", screen);
+			Assert.Contains(Complete + "Panel 1/NickName: \"", screen);
+			screen = Play.Type("wait 6");
+			Assert.Equal(GameState.CardShop, GameManager.Instance.CurrentGameState);
+			Assert.Contains("DialogueBox/Line: Welcome to my shop, pilots.", screen);
+			screen = Play.Type("press Return", "wait 2", "press UpArrow", "wait 0.5");
+			Assert.Contains(Shop + "Stats 1/Balance: 0 Cr", screen);
+			Assert.Contains(Shop + "Reset/Name: Reset shop /  / 0", screen);
+			Assert.Contains(Shop + "Card 1/Name: ", screen);
+			CardShopSelector[] slots = Object.FindObjectsOfType<CardShopSelector>().Where(c => !c.IsStartingSlot && !c.IsResetSlot).ToArray();
+			bool free = slots.First(c => c.name == "Card 1").Card.AdjustedCost(GameManager.Instance.Players[0]) == 0;
+			screen = Play.Type("press Return", "wait 0.5");
+			Assert.Equal(free, screen.Contains(Shop + "Card 1/Sold: SOLD"));
+			CardUpgrade[] offered = slots.Select(c => c.Card).ToArray();
+			Play.Type("press RightArrow", "press RightArrow", "press RightArrow", "press Return", "wait 0.5");
+			Assert.NotEqual(offered, slots.Select(c => c.Card).ToArray());
+			screen = Play.Type("press Escape", "wait 4");
+			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
+			Assert.Contains(Briefing + "Title: DEEP CURRENT", screen);
+			ToCampaignView(Application.dataPath);
+			Assert.Contains("Operation Deep Current - Water World", Play.Type("screen"));
+		}
+
+		[Fact]
+		public void FailedLevelOffersRestartOrExitAndRestartFromPauseAsksFirst()
+		{
+			NewCampaignDeployed();
+			Dismiss(2);
+			Play.Type("wait 2", "press Escape", "wait 0.5", "click Restart", "wait 0.5");
+			Assert.True(MessageBox.IsVisible);
+			Assert.Equal("RESTART LEVEL?", MessageBox.Instance.Title.text);
+			Play.Type("click Confirm", "wait 3");
+			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
+			Assert.Equal(0, Campaigns.CurrentCampaign.CurrentStageIndex);
+			Dismiss(2);
+			AllDown();
+			string screen = Play.Type("wait 4");
+			Assert.Equal(GameState.GameOver, GameManager.Instance.CurrentGameState);
+			Assert.Contains(Failed + "Title: MISSION FAILED", screen);
+			screen = Play.Type("click Restart Level", "wait 3");
+			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
+			Assert.DoesNotContain(Failed, screen);
+			Dismiss(2);
+			AllDown();
+			Play.Type("wait 4", "click Exit Campaign", "wait 3");
+			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
+			Assert.Equal(NewMenuManager.Menu.Main, NewMenuManager.Instance.CurrentMenuView);
+		}
+
+		[Fact]
+		public void LastLevelClearedEndsTheCampaignAndRunsTheCredits()
+		{
+			FirstLevelCleared();
+			Play.Type("wait 6", "press Return", "wait 2", "press Escape", "wait 4");
+			for (int level = 1; level < Campaigns.CampaignLevelData.Count; level++)
+			{
+				Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 8");
+				Dismiss(3);
+				Play.Type("wait 6", "press Return", "wait 3");
+				if (level < Campaigns.CampaignLevelData.Count - 1)
+					Play.Type("wait 11", "press Return", "wait 2", "press Escape", "wait 4");
+			}
+			Assert.True(Campaigns.CurrentCampaign.IsFinished);
+			string screen = Play.Type("wait 0.5");
+			Assert.Equal((int)Scene.Credits, Application.loadedLevel);
+			Assert.Equal(GameState.Credits, GameManager.Instance.CurrentGameState);
+			Assert.Contains("Canvas/Credits/Body: CREDITS", screen);
+		}
+
+		[Fact]
+		public void CampaignGoesPartByPartThenStageByStageAndEndsLevelsOnlyInCampaignMode()
+		{
+			ToCampaignView();
+			GameManager.CurrentGameMode = GameMode.None;
+			Campaign campaign = new Campaign();
+			campaign.Initialize();
+			Assert.True(campaign.IsInBeginning && campaign.IsInFirstStage && !campaign.IsInLastPart);
+			campaign.Advance();
+			Assert.Equal(1, campaign.CurrentPartIndex);
+			Assert.True(campaign.IsInLastPart && !campaign.IsInLastStage);
+			campaign.Advance();
+			Assert.Equal(1, campaign.CurrentStageIndex);
+			Assert.Equal(0, campaign.CurrentPartIndex);
+			Assert.True(campaign.IsInLastStage);
+			campaign.Advance();
+			Assert.Equal(1, campaign.CurrentStageIndex);
+			Assert.Same(Campaigns.CampaignLevelData[0], campaign.CurrentLevel);
+			Assert.False(campaign.IsInLastLevel);
+		}
+
+		[Fact]
+		public void LoadedCampaignRestartsItsLevelAtTheFirstStageAndRestartAsksNothingOfTheSave()
+		{
+			ToCampaignView();
+			Campaign campaign = new Campaign();
+			campaign.Initialize(Campaigns.CampaignLevelData.Count - 1);
+			Assert.True(campaign.IsInLastLevel && !campaign.IsInBeginning);
+			Assert.Equal(GameLevel.Hyperspace, campaign.CurrentLevel.GameLevel);
+			campaign.Initialize();
+			campaign.Advance();
+			campaign.Advance();
+			campaign.SetAfterLoading();
+			Assert.Equal(0, campaign.CurrentStageIndex);
+			Assert.Equal(0, campaign.CurrentPartIndex);
+			campaign.Advance();
+			campaign.RestartCurrentLevel();
+			Assert.Equal(0, campaign.CurrentPartIndex);
+			Assert.Same(Campaigns.CampaignLevelData[0], campaign.CurrentLevel);
+		}
+	}
+}

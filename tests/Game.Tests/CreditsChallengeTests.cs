@@ -1,0 +1,70 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The credits from the menu, and a challenge from the challenge grid.
+	public class CreditsChallengeTests
+	{
+		// A fresh run in the menu; handlers of the last run's destroyed objects are dropped, as a new process would have none.
+		static void ToMenu()
+		{
+			Play.Start();
+			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !type.ContainsGenericParameters ? field.GetValue(null) as Delegate : null;
+					if (handlers != null)
+						foreach (Delegate handler in handlers.GetInvocationList())
+							if (handler.Target is UnityEngine.Object && (UnityEngine.Object)handler.Target == null)
+								field.SetValue(null, Delegate.Remove((Delegate)field.GetValue(null), handler));
+				}
+			MessageBox.IsVisible = false;
+			MessageBox.AllowInput = GameManager.AllowInput = true;
+			GameManager.CurrentGameMode = GameMode.None;
+			Play.Type("wait 2", "press Return", "wait 2");
+		}
+
+		[Fact]
+		public void CreditsScrollFasterWhileAction1IsHeldAndAction2ReturnsToTheMenu()
+		{
+			ToMenu();
+			string screen = Play.Type("click Credits", "wait 2");
+			Assert.Contains("scene 4 (Credits), state Credits", screen);
+			Assert.Contains("Canvas/Credits/Body: CREDITS", screen);
+			RectTransform credits = UnityEngine.Object.FindObjectOfType<CreditsManager>().creditsContainer;
+			float y = credits.anchoredPosition.y;
+			Play.Type("wait 1");
+			Assert.InRange(credits.anchoredPosition.y - y, 49f, 51f);
+			y = credits.anchoredPosition.y;
+			Play.Type("hold Space", "wait 1", "release Space");
+			Assert.InRange(credits.anchoredPosition.y - y, 147f, 153f);
+			Assert.Contains("scene 2 (Menu), state InMenu", Play.Type("press Escape", "wait 2"));
+			Assert.Equal(GameMode.None, GameManager.CurrentGameMode);
+		}
+
+		[Fact]
+		public void LockedChallengeDoesNothingAndAnAvailableOnePlaysWithItsRuleset()
+		{
+			ToMenu();
+			string screen = Play.Type("click Challenges", "wait 1");
+			Assert.Contains("Menu/ChallengeMenu/Grid/ChallengeGridElement(Clone)/Text: Lone Wolf", screen);
+			Assert.Contains("Menu/ChallengeMenu/Grid/ChallengeGridElement(Clone)/Text: Steel Brawl", screen);
+			Assert.Contains("Menu/ChallengeMenu/Grid/ChallengeGridElement(Clone)/Text: locked", screen);
+
+			Assert.Contains("scene 2 (Menu), state InMenu", Play.Type("press RightArrow", "press RightArrow", "press Return", "wait 2"));
+			Assert.Equal(GameMode.None, GameManager.CurrentGameMode);
+
+			screen = Play.Type("press LeftArrow", "press LeftArrow", "press Return", "wait 4");
+			Assert.Contains("scene 5 (Challenge), state InGame", screen);
+			Assert.Equal(GameMode.Challenge, GameManager.CurrentGameMode);
+			Assert.Equal(1, GameManager.Instance.Info.MaxPlayerAmount);
+			Assert.Equal(GameLevel.AsteroidField, GameManager.Instance.Info.CurrentLevel);
+			Assert.NotNull(GameObject.Find("Challenge Lone Wolf(Clone)"));
+			Assert.Equal(0.5f, OptionsManager.Instance.CurrentCustomOptions.ArmorMultiplier);
+			Assert.Equal(250f, GameManager.Instance.Players[0].InGamePlayer.healthManager.CurrentHealth);
+		}
+	}
+}
