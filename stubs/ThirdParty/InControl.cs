@@ -165,6 +165,18 @@ namespace InControl
 			Devices.Add(keyboard);
 			ActiveDevice = keyboard;
 			Engine.FrameStarted += Update;
+			Engine.Resetting += Reset;
+		}
+
+		// A new run of the player: only the keyboard, no master, no listeners.
+		static void Reset()
+		{
+			Devices.RemoveAll(d => d != keyboard);
+			pads.Clear();
+			ActiveDevice = keyboard;
+			masterDevice = null;
+			OnDeviceAttached = OnDeviceDetached = null;
+			OnMasterDeviceChanged = null;
 		}
 
 		static UnityInputDeviceProfile FindProfile(string name)

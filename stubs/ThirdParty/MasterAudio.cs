@@ -36,6 +36,8 @@ namespace DarkTonic.MasterAudio
 		public static float MasterVolumeLevel = 1f;
 		public static MasterAudio SafeInstance { get { return instance; } }
 
+		static MasterAudio() { Engine.Resetting += () => { groups.Clear(); MasterVolumeLevel = 1f; }; }
+
 		void Awake() { instance = this; }
 
 		// Host-facing: registers a sound group and its variations.

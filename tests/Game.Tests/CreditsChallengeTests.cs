@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,22 +7,10 @@ namespace Game.Tests
 	// The credits from the menu, and a challenge from the challenge grid.
 	public class CreditsChallengeTests
 	{
-		// A fresh run in the menu; handlers of the last run's destroyed objects are dropped, as a new process would have none.
+		// A fresh run in the menu.
 		static void ToMenu()
 		{
 			Play.Start();
-			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !type.ContainsGenericParameters ? field.GetValue(null) as Delegate : null;
-					if (handlers != null)
-						foreach (Delegate handler in handlers.GetInvocationList())
-							if (handler.Target is UnityEngine.Object && (UnityEngine.Object)handler.Target == null)
-								field.SetValue(null, Delegate.Remove((Delegate)field.GetValue(null), handler));
-				}
-			MessageBox.IsVisible = false;
-			MessageBox.AllowInput = GameManager.AllowInput = true;
-			GameManager.CurrentGameMode = GameMode.None;
 			Play.Type("wait 2", "press Return", "wait 2");
 		}
 

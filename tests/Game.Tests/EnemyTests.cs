@@ -13,23 +13,10 @@ namespace Game.Tests
 		static void InGame(bool waveRoutine = false)
 		{
 			Play.Start();
-			foreach (System.Type type in typeof(GameManager).Assembly.GetTypes())
-				foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-				{
-					System.Delegate handlers = typeof(System.Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !type.ContainsGenericParameters ? field.GetValue(null) as System.Delegate : null;
-					if (handlers != null)
-						foreach (System.Delegate handler in handlers.GetInvocationList())
-							if (handler.Target is Object && (Object)handler.Target == null)
-								field.SetValue(null, System.Delegate.Remove((System.Delegate)field.GetValue(null), handler));
-				}
-			MessageBox.IsVisible = false;
-			MessageBox.AllowInput = GameManager.AllowInput = true;
 			Play.Type("wait 2", "press Return", "wait 2");
 			GameManager.CurrentGameMode = GameMode.Gauntlet;
 			GameManager.Instance.StartGameButton(true);
 			Play.Type("wait 4", "press Return", "wait 1");
-			if (MovementPathManager.Instance == null)
-				new GameObject("MovementPathManager").AddComponent<MovementPathManager>();
 			if (!waveRoutine)
 				WaveManager.Instance.StopSpawning();
 			foreach (PlayerHealthManager player in Object.FindObjectsOfType<PlayerHealthManager>())

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using InControl;
 
 // Runs the program as host/ does, in a data folder of the test's own, with typed commands.
 public static class Play
@@ -17,7 +16,6 @@ public static class Play
 		Environment.SetEnvironmentVariable("PROGRAM_DATA", dataFolder);
 		UnityEngine.Engine.Reset();
 		NewProcessStatics();
-		InputManager.MasterDevice = null;
 		UnityPlayer.Start();
 		return dataFolder;
 	}

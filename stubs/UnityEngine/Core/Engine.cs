@@ -31,6 +31,7 @@ namespace UnityEngine
 		internal class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
 
 		public static event Action FrameStarted;
+		internal static event Action Resetting;
 		public static bool QuitRequested { get; set; }
 
 		public static GameObject[] RootObjects { get { return objects.Where(o => o.IsLive && o.m_Transform.m_Parent == null).ToArray(); } }
@@ -78,6 +79,9 @@ namespace UnityEngine
 			PlayerPrefs.s_Ints = null;
 			Resources.s_Assets.Clear();
 			Random.rng = new System.Random(0);
+			Time.t = Time.ut = Time.ft = fixedAccumulator = 0;
+			Time.frames = 0;
+			if (Resetting != null) Resetting();
 		}
 
 		public static void Quit()
