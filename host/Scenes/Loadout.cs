@@ -78,8 +78,8 @@ public static partial class Scenes
 	{
 		GameObject box = playerBox.gameObject;
 
-		// The mech on its stand, the camera that orbits it and the points it looks at.
-		GameObject model = Build.Obj("PlayerModel", box);
+		// The mech on its stand (in the world, beside the menu's canvas), the camera that orbits it and the points it looks at.
+		GameObject model = Build.Obj("PlayerModel" + box.name.Substring("PlayerBox".Length), GameObject.Find("PlayerStands"));
 		GameObject mech = Build.Obj("Mech", model);
 		Build.Add<SkinnedMeshRenderer>(mech);
 		Animator mechAnimator = Build.Add<Animator>(mech, "runtimeAnimatorController", MechSelectionController());

@@ -66,7 +66,8 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToArray())
 				if (go.IsLive && go.m_Transform.m_Parent == null) DestroyNow(go);
-			objects.RemoveAll(o => o.m_Destroyed);
+			objects.Clear();
+			active.Clear();
 			coroutines.Clear();
 			invokes.Clear();
 			pendingDestroy.Clear();
