@@ -1,4 +1,4 @@
-// Options (issue 7): OptionsManager's default gameplay presets and in-game options (scene 1), and the Menu scene's
+// Options: OptionsManager's default gameplay presets and in-game options (scene 1), and the Menu scene's
 // Options view: tabs for the gameplay presets, display, audio and global preferences, each a list of rows.
 using System;
 using System.Collections.Generic;
