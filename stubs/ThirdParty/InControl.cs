@@ -79,7 +79,6 @@ namespace InControl
 		public string Name { get; private set; }
 		public string Meta { get; private set; }
 		public bool Active = true;
-		public float Vibration { get; private set; }
 		public readonly InputControl AnyButton = new InputControl();
 		public readonly TwoAxisInputControl Direction = new TwoAxisInputControl();
 		public readonly TwoAxisInputControl RightStick = new TwoAxisInputControl();
@@ -111,7 +110,7 @@ namespace InControl
 
 		public void SetControl(InputControlType control, bool down) { controls[control].raw = down; }
 
-		public void Vibrate(float intensity) { Vibration = intensity; }
+		public void Vibrate(float intensity) { }
 
 		bool Raw(InputControlType type) { return controls[type].raw; }
 
@@ -123,10 +122,6 @@ namespace InControl
 				foreach (InputControlMapping mapping in mappings) controls[mapping.Target].raw = false;
 				foreach (InputControlMapping mapping in mappings)
 					if (mapping.Source != null && mapping.Source.IsDown()) controls[mapping.Target].raw = true;
-				controls[InputControlType.DPadLeft].raw = Raw(InputControlType.LeftStickLeft);
-				controls[InputControlType.DPadRight].raw = Raw(InputControlType.LeftStickRight);
-				controls[InputControlType.DPadUp].raw = Raw(InputControlType.LeftStickUp);
-				controls[InputControlType.DPadDown].raw = Raw(InputControlType.LeftStickDown);
 			}
 			bool any = false, pressed = false;
 			foreach (InputControlType type in buttons) any |= Raw(type);
@@ -207,7 +202,7 @@ namespace InControl
 			}
 		}
 
-		public static DeviceClass MasterDeviceClass { get { return masterDevice != null && masterDevice == keyboard ? DeviceClass.Keyboard : DeviceClass.Controller; } }
+		public static DeviceClass MasterDeviceClass { get { return masterDevice == keyboard ? DeviceClass.Keyboard : DeviceClass.Controller; } }
 
 		// Host-facing: gamepad n, attached on first call.
 		public static InputDevice AttachPad(int n)

@@ -1,4 +1,4 @@
-// Stand-in for DarkTonic.MasterAudio (sound manager library, not available here): sound groups are a registry of names, volumes and variations; nothing is played, so there is nothing for the Stop calls to stop. Playlists keep their name, volume and mute state.
+// Stand-in for DarkTonic.MasterAudio (sound manager library, not available here): no sound groups are set up, so none exists and nothing is played, and there is nothing for the Stop calls to stop. Playlists keep their name, volume and mute state.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,7 +13,6 @@ namespace DarkTonic.MasterAudio
 
 	public class AudioGroupInfo
 	{
-		public float Volume;
 		public List<SoundGroupVariation> Sources = new List<SoundGroupVariation>();
 	}
 
@@ -30,45 +29,23 @@ namespace DarkTonic.MasterAudio
 			public string playlistName;
 		}
 
-		static readonly Dictionary<string, AudioGroupInfo> groups = new Dictionary<string, AudioGroupInfo>();
 		static MasterAudio instance;
 
 		public static float MasterVolumeLevel = 1f;
 		public static MasterAudio SafeInstance { get { return instance; } }
 
-		static MasterAudio() { Engine.Resetting += () => { groups.Clear(); MasterVolumeLevel = 1f; }; }
+		static MasterAudio() { Engine.Resetting += () => MasterVolumeLevel = 1f; }
 
 		void Awake() { instance = this; }
 
-		// Host-facing: registers a sound group and its variations.
-		public static void AddSoundGroup(string name, float volume, params AudioSource[] variations)
-		{
-			AudioGroupInfo group = new AudioGroupInfo { Volume = volume };
-			foreach (AudioSource source in variations) group.Sources.Add(new SoundGroupVariation { Source = source });
-			groups[name] = group;
-		}
+		public static bool SoundGroupExists(string sType) { return false; }
+		public static AudioGroupInfo GetGroupInfo(string sType) { return null; }
 
-		public static bool SoundGroupExists(string sType) { return groups.ContainsKey(sType); }
-
-		public static AudioGroupInfo GetGroupInfo(string sType)
-		{
-			AudioGroupInfo group;
-			groups.TryGetValue(sType, out group);
-			return group;
-		}
-
-		static PlaySoundResult Play(string sType)
-		{
-			AudioGroupInfo group = GetGroupInfo(sType);
-			if (group == null || group.Sources.Count == 0) return null;
-			return new PlaySoundResult { ActingVariation = group.Sources[UnityEngine.Random.Range(0, group.Sources.Count)] };
-		}
-
-		public static void PlaySoundAndForget(string sType) { Play(sType); }
-		public static void PlaySound3DAtVector3AndForget(string sType, Vector3 sourcePosition, float volumePercentage = 1f, float pitch = 1f) { Play(sType); }
-		public static void PlaySound3DAtTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float pitch = 1f) { Play(sType); }
-		public static void PlaySound3DFollowTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float pitch = 1f) { Play(sType); }
-		public static PlaySoundResult PlaySound3DFollowTransform(string sType, Transform sourceTrans) { return Play(sType); }
+		public static void PlaySoundAndForget(string sType) { }
+		public static void PlaySound3DAtVector3AndForget(string sType, Vector3 sourcePosition, float volumePercentage = 1f, float pitch = 1f) { }
+		public static void PlaySound3DAtTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float pitch = 1f) { }
+		public static void PlaySound3DFollowTransformAndForget(string sType, Transform sourceTrans, float volumePercentage = 1f, float pitch = 1f) { }
+		public static PlaySoundResult PlaySound3DFollowTransform(string sType, Transform sourceTrans) { return null; }
 
 		public static void StopSoundGroupOfTransform(Transform sourceTrans, string sType) { }
 		public static void StopMixer() { }
@@ -83,7 +60,6 @@ namespace DarkTonic.MasterAudio
 		AudioSource audioSource;
 		float fadeTarget, fadeSpeed;
 		bool fading;
-		Action fadeDone;
 
 		public string PlaylistName { get { return CurrentPlaylist == null ? null : CurrentPlaylist.playlistName; } }
 
@@ -113,7 +89,6 @@ namespace DarkTonic.MasterAudio
 
 		public void FadeToVolume(float targetVolume, float fadeTime, Action callback = null)
 		{
-			fadeDone = callback;
 			fadeTarget = targetVolume;
 			fadeSpeed = fadeTime > 0f ? Mathf.Abs(targetVolume - PlaylistVolume) / fadeTime : 0f;
 			fading = true;
@@ -128,9 +103,7 @@ namespace DarkTonic.MasterAudio
 			float step = fadeSpeed * deltaTime;
 			if (fadeSpeed == 0f || Mathf.Abs(fadeTarget - PlaylistVolume) <= step) PlaylistVolume = fadeTarget;
 			else PlaylistVolume += PlaylistVolume < fadeTarget ? step : -step;
-			if (PlaylistVolume != fadeTarget) return;
-			fading = false;
-			if (fadeDone != null) fadeDone();
+			fading = PlaylistVolume != fadeTarget;
 		}
 	}
 }

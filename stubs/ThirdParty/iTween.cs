@@ -26,15 +26,7 @@ public class iTween : MonoBehaviour
 			old.stopped = true;
 			Destroy(old);
 		}
-		Vector3[] nodes;
-		if (args["path"] is Transform[])
-		{
-			Transform[] transforms = (Transform[])args["path"];
-			nodes = new Vector3[transforms.Length];
-			for (int i = 0; i < nodes.Length; i++) nodes[i] = transforms[i].position;
-		}
-		else if (args["path"] is Vector3[]) nodes = (Vector3[])args["path"];
-		else nodes = new Vector3[] { (Vector3)args["position"] };
+		Vector3[] nodes = args.Contains("path") ? (Vector3[])args["path"] : new Vector3[] { (Vector3)args["position"] };
 
 		iTween tween = target.AddComponent<iTween>();
 		tween.points = new Vector3[nodes.Length + 1];

@@ -26,7 +26,6 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		List<AnimationState> m_States = new List<AnimationState>();
-		[NonSerialized] AnimationState m_Playing;
 
 		public AnimationClip clip { get; set; }
 
@@ -52,7 +51,6 @@ namespace UnityEngine
 			AnimationState s = this[animation];
 			if (s == null) return false;
 			s.normalizedTime = 0f;
-			m_Playing = s;
 			return true;
 		}
 

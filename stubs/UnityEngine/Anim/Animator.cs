@@ -96,11 +96,6 @@ namespace UnityEngine
 		[NonSerialized] Dictionary<AnimatorState, StateMachineBehaviour[]> m_Behaviours = new Dictionary<AnimatorState, StateMachineBehaviour[]>();
 		[NonSerialized] AnimatorState m_State, m_Next;
 		[NonSerialized] float m_Time, m_NextTime, m_TransitionTime, m_TransitionDuration;
-		[NonSerialized] Vector3[] m_IKPositions = new Vector3[4];
-		[NonSerialized] Quaternion[] m_IKRotations = new Quaternion[4];
-		[NonSerialized] float[] m_IKPositionWeights = new float[4], m_IKRotationWeights = new float[4];
-		[NonSerialized] Vector3 m_LookAtPosition;
-		[NonSerialized] float m_LookAtWeight;
 
 		float Param(string name)
 		{
@@ -120,12 +115,13 @@ namespace UnityEngine
 			m_Triggers.Add(name);
 		}
 
-		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { m_IKPositions[(int)goal] = goalPosition; }
-		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { m_IKRotations[(int)goal] = goalRotation; }
-		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { m_IKPositionWeights[(int)goal] = value; }
-		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { m_IKRotationWeights[(int)goal] = value; }
-		public void SetLookAtPosition(Vector3 lookAtPosition) { m_LookAtPosition = lookAtPosition; }
-		public void SetLookAtWeight(float weight) { m_LookAtWeight = weight; }
+		// IK and look-at would only pose the drawn model.
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
+		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
+		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
+		public void SetLookAtPosition(Vector3 lookAtPosition) { }
+		public void SetLookAtWeight(float weight) { }
 
 		static AnimatorStateInfo Info(AnimatorState s, float time)
 		{
@@ -235,13 +231,11 @@ namespace UnityEngine
 					float at = (k + e.Key) * s.length;
 					if (at > to) break;
 					if (at > from)
-						foreach (Component comp in m_GameObject.m_Components.ToArray())
-							if (comp is MonoBehaviour && !comp.m_Destroyed)
-							{
-								object arg;
-								if (s.eventParameters.TryGetValue(e.Value, out arg)) Engine.Send(comp, e.Value, arg);
-								else Engine.Send(comp, e.Value);
-							}
+					{
+						object arg;
+						if (s.eventParameters.TryGetValue(e.Value, out arg)) Engine.SendAll(m_GameObject, e.Value, arg);
+						else Engine.SendAll(m_GameObject, e.Value);
+					}
 					if (!s.loop) break;
 				}
 		}

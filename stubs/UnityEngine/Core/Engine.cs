@@ -286,6 +286,14 @@ namespace UnityEngine
 			return true;
 		}
 
+		// A message to every script on the object (animation events, physics callbacks).
+		internal static void SendAll(GameObject go, string name, params object[] args)
+		{
+			if (go.m_Destroyed) return;
+			foreach (Component c in go.m_Components.ToArray())
+				if (c is MonoBehaviour && !c.m_Destroyed) Send(c, name, args);
+		}
+
 		internal static object Call(Component c, string name, object[] args)
 		{
 			MethodInfo m = Find(c.GetType(), name, args == null ? 0 : args.Length);

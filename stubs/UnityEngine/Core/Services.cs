@@ -139,8 +139,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return s_Now.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Now.Contains(key) && !s_Before.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !s_Now.Contains(key) && s_Before.Contains(key); }
-		public static bool anyKey { get { return s_Now.Count > 0; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 	}
 

@@ -180,15 +180,8 @@ namespace UnityEngine
 			object arg = c.trigger ? (object)other : new Collision2D { m_Collider = other, m_Contacts = new ContactPoint2D[] { new ContactPoint2D { m_Point = c.point } } };
 			GameObject go = self.m_GameObject;
 			Rigidbody2D body = self.attachedRigidbody;
-			SendTo(go, name, arg);
-			if (body != null && body.m_GameObject != go) SendTo(body.m_GameObject, name, arg);
-		}
-
-		static void SendTo(GameObject go, string name, object arg)
-		{
-			if (go.m_Destroyed) return;
-			foreach (Component comp in go.m_Components.ToArray())
-				if (!comp.m_Destroyed && comp is MonoBehaviour) Engine.Send(comp, name, arg);
+			Engine.SendAll(go, name, arg);
+			if (body != null && body.m_GameObject != go) Engine.SendAll(body.m_GameObject, name, arg);
 		}
 	}
 }

@@ -8,12 +8,10 @@ namespace UnityEngine
 	{
 		static readonly List<Camera> s_Live = new List<Camera>();
 
-		public float fieldOfView { get; set; } = 60f;
+		const float FieldOfView = 60f, FarClipPlane = 1000f;
+
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		static float Aspect { get { return (float)Screen.width / Screen.height; } }
 
 		[NonSerialized] bool m_CustomProjection;
 		[NonSerialized] Matrix4x4 m_Projection;
@@ -33,8 +31,8 @@ namespace UnityEngine
 		// Half width and height of the view at distance z in front of the camera.
 		Vector2 HalfExtents(float z)
 		{
-			float h = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f) * z;
-			return new Vector2(h * aspect, h);
+			float h = (float)Math.Tan(FieldOfView * Mathf.Deg2Rad / 2f) * z;
+			return new Vector2(h * Aspect, h);
 		}
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)
@@ -62,25 +60,13 @@ namespace UnityEngine
 			get
 			{
 				if (m_CustomProjection) return m_Projection;
-				float n = nearClipPlane, f = farClipPlane;
+				float n = nearClipPlane, f = FarClipPlane, cot = 1f / (float)Math.Tan(FieldOfView * Mathf.Deg2Rad / 2f);
 				Matrix4x4 m = new Matrix4x4();
-				if (orthographic)
-				{
-					m.m00 = 1f / (orthographicSize * aspect);
-					m.m11 = 1f / orthographicSize;
-					m.m22 = -2f / (f - n);
-					m.m23 = -(f + n) / (f - n);
-					m.m33 = 1f;
-				}
-				else
-				{
-					float cot = 1f / (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
-					m.m00 = cot / aspect;
-					m.m11 = cot;
-					m.m22 = -(f + n) / (f - n);
-					m.m23 = -2f * f * n / (f - n);
-					m.m32 = -1f;
-				}
+				m.m00 = cot / Aspect;
+				m.m11 = cot;
+				m.m22 = -(f + n) / (f - n);
+				m.m23 = -2f * f * n / (f - n);
+				m.m32 = -1f;
 				return m;
 			}
 			set

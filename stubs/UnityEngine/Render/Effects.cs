@@ -58,21 +58,21 @@ namespace UnityEngine
 
 	public sealed class GL
 	{
-		internal static bool s_RevertBackfacing;
-		public static void SetRevertBackfacing(bool revertBackFaces) { s_RevertBackfacing = revertBackFaces; }
+		// Face culling only matters to drawing.
+		public static void SetRevertBackfacing(bool revertBackFaces) { }
 	}
 
 	public enum AnisotropicFiltering { Disable, Enable }
 
 	public sealed class QualitySettings : Object
 	{
-		internal static int s_Level;
 		public static AnisotropicFiltering anisotropicFiltering { get; set; }
 		public static int antiAliasing { get; set; }
 		public static int masterTextureLimit { get; set; }
 		public static int shadowCascades { get; set; }
 		public static int vSyncCount { get; set; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
+		// The level only changes how things are drawn.
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 
 	public sealed class RenderSettings : Object

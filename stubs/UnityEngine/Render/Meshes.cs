@@ -213,28 +213,11 @@ namespace UnityEngine
 
 	public sealed class LineRenderer : Renderer
 	{
-		Vector3[] m_Positions = new Vector3[0];
-		Color m_StartColor = Color.white, m_EndColor = Color.white;
-		float m_StartWidth = 1f, m_EndWidth = 1f;
-
 		public bool useWorldSpace { get; set; } = true;
 
-		public void SetPosition(int index, Vector3 position)
-		{
-			if (index >= m_Positions.Length) Array.Resize(ref m_Positions, index + 1);
-			m_Positions[index] = position;
-		}
-
-		public void SetColors(Color start, Color end)
-		{
-			m_StartColor = start;
-			m_EndColor = end;
-		}
-
-		public void SetWidth(float start, float end)
-		{
-			m_StartWidth = start;
-			m_EndWidth = end;
-		}
+		// Points, colours and widths would only be drawn.
+		public void SetPosition(int index, Vector3 position) { }
+		public void SetColors(Color start, Color end) { }
+		public void SetWidth(float start, float end) { }
 	}
 }

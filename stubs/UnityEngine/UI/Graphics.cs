@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.UI graphics and layout (Unity engine, not available here): Graphic, Image, RawImage, Text, Shadow, layout groups keep their values (a horizontal one also places its children in a row) and draw nothing.
-using System.Collections;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -8,8 +7,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         private Color graphicColor = Color.white;
-        private Color rendererColor = Color.white;
-        private Coroutine fade;
 
         public Color color
         {
@@ -22,29 +19,9 @@ namespace UnityEngine.UI
             get { return transform as RectTransform; }
         }
 
-        // Fades the tint the renderer multiplies color by (color itself is unchanged).
+        // Fades only the tint the renderer draws with (color itself is unchanged), so nothing is kept.
         public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
         {
-            if (!useAlpha)
-                targetColor.a = rendererColor.a;
-            if (fade != null)
-                StopCoroutine(fade);
-            fade = null;
-            if (duration <= 0f || !IsActive())
-                rendererColor = targetColor;
-            else
-                fade = StartCoroutine(Fade(rendererColor, targetColor, duration, ignoreTimeScale));
-        }
-
-        private IEnumerator Fade(Color from, Color to, float duration, bool ignoreTimeScale)
-        {
-            for (float t = 0f; t < duration; t += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime)
-            {
-                rendererColor = Color.Lerp(from, to, t / duration);
-                yield return null;
-            }
-            rendererColor = to;
-            fade = null;
         }
     }
 
