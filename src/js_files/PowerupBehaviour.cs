@@ -6,15 +6,12 @@ using UnityEngine;
 /// </summary>
 public class PowerupBehaviour : MonoBehaviour
 {
-    protected PlayerManager player;
-
     public virtual void CloneValues(PowerupBehaviour cloneFrom)
     {
     }
 
     public virtual void Setup(float duration, PlayerManager player)
     {
-        this.player = player;
         StartCoroutine(EndRoutine(duration));
     }
 

@@ -11,8 +11,7 @@ public class Debris : MonoBehaviour
 	private float scale;
 	private float damping;
 	private float gravityMultiplier;
-	private float duration;
-	private float startTime;
+	private Pulse life;
 	private bool colourize;
 	private Color primaryColour;
 	private Color secondaryColour;
@@ -34,8 +33,7 @@ public class Debris : MonoBehaviour
 		this.scale = scale;
 		this.damping = damping;
 		this.gravityMultiplier = gravityMultiplier;
-		this.duration = duration;
-		startTime = Time.time;
+		life = new Pulse(duration, false);
 		colourize = false;
 		myTrans.localScale = Vector3.one * scale;
 	}
@@ -51,12 +49,12 @@ public class Debris : MonoBehaviour
 
 	private void Update()
 	{
-		float t = duration > 0f ? (Time.time - startTime) / duration : 1f;
-		if (t >= 1f)
+		if (life.IsDone)
 		{
 			PoolManager.Instance.Despawn(gameObject);
 			return;
 		}
+		float t = life.TimeFactor;
 
 		velocity *= 1f - damping;
 		velocity += (Vector3)ProjectileManager.ProjectileGravity * gravityMultiplier * Time.deltaTime;

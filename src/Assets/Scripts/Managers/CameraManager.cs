@@ -30,21 +30,13 @@ public class CameraManager : Singleton<CameraManager>
         }
     }
 
-    private class Shake
-    {
-        public AnimationCurve curve;
-        public float amount;
-        public float duration;
-        public float startTime;
-    }
-
     public static float Rumble;
 
     public Camera BackgroundCamera;
 
     private Bounds cameraBounds;
     private Vector3 restPosition;
-    private List<Shake> shakes = new List<Shake>();
+    private List<Pulse> shakes = new List<Pulse>();
 
     public static Camera MainCamera
     {
@@ -97,7 +89,7 @@ public class CameraManager : Singleton<CameraManager>
     {
         if (Instance == null)
             return;
-        Instance.shakes.Add(new Shake { curve = curve, amount = amount, duration = duration, startTime = Time.time });
+        Instance.shakes.Add(new Pulse(duration, curve, amount, false));
     }
 
     private void Awake()
@@ -113,13 +105,10 @@ public class CameraManager : Singleton<CameraManager>
         float magnitude = Rumble;
         for (int i = shakes.Count - 1; i >= 0; i--)
         {
-            float t = (Time.time - shakes[i].startTime) / shakes[i].duration;
-            if (t >= 1f)
-            {
+            if (shakes[i].IsDone)
                 shakes.RemoveAt(i);
-                continue;
-            }
-            magnitude += shakes[i].amount * (shakes[i].curve != null ? shakes[i].curve.Evaluate(t) : 1f - t);
+            else
+                magnitude += shakes[i].Value;
         }
         transform.localPosition = restPosition + new Vector3(Mathf.Sin(Time.time * 53f), Mathf.Sin(Time.time * 41f), 0f) * magnitude * 0.1f;
     }

@@ -72,17 +72,14 @@ public class PoolManager : Singleton<PoolManager>
     public GameObject Spawn(GameObject prefab, Vector3 position)
     {
         List<PoolObject> list = GetAvailable(prefab);
-        list.RemoveAll(p => p == null);
-        PoolObject po;
-        if (list.Count > 0)
+        PoolObject po = null;
+        while (po == null && list.Count > 0)
         {
             po = list[list.Count - 1];
             list.RemoveAt(list.Count - 1);
         }
-        else
-        {
+        if (po == null)
             po = CreateObject(prefab);
-        }
 
         spawned.Add(po);
         GameObject obj = po.gameObject;
@@ -104,7 +101,8 @@ public class PoolManager : Singleton<PoolManager>
     public void Despawn(GameObject obj, bool returnToPool = true)
     {
         PoolObject po = obj.GetComponent<PoolObject>();
-        if (po != null && prefabOf.ContainsKey(po))
+        GameObject prefab;
+        if (po != null && prefabOf.TryGetValue(po, out prefab))
         {
             if (!spawned.Remove(po))
                 return;
@@ -117,7 +115,7 @@ public class PoolManager : Singleton<PoolManager>
             if (returnToPool)
                 obj.transform.parent = transform;
             obj.SetActive(false);
-            GetAvailable(prefabOf[po]).Add(po);
+            GetAvailable(prefab).Add(po);
         }
         else
         {

@@ -32,7 +32,7 @@ public class Swayer : MonoBehaviour
 
 	void Update()
 	{
-		float sway = Mathf.Sin((Time.time - startTime) / period * Mathf.PI * 2.0f) * angle;
+		float sway = Utility.TimeSine(period, -startTime) * angle;
 		transform.localRotation = restRotation * Quaternion.AngleAxis(sway, axis);
 	}
 }
