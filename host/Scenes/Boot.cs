@@ -20,8 +20,6 @@ public static partial class Scenes
 			"musicController", Build.Add<PlaylistController>(Build.Obj("Music", audio)),
 			"ambientController", Build.Add<PlaylistController>(Build.Obj("Ambience", audio)));
 
-		GameObject easy = Engine.Prefab("Easy");
-		Build.Add<CustomOptionPreset>(easy, "options", new CustomizableOptions("Easy", false, false, false));
 		DisplayOptions[] display = new DisplayOptions[6];
 		for (int i = 0; i < display.Length; i++)
 		{
@@ -29,7 +27,7 @@ public static partial class Scenes
 			display[i] = new DisplayOptions { Name = preset.ToString(), GraphicsPreset = preset, ShadowQuality = Mathf.Min(i, 2), AntiAliasing = (DisplayOptions.AntiAliasingLevel)(i < 2 ? 0 : 1 << Mathf.Min(i - 1, 3)), AnisotropicFiltering = i > 1, LightShafts = i > 1, Creasing = i > 0, Bloom = i > 0, TextureQuality = (DisplayOptions.TextureQualityLevel)Mathf.Max(0, 2 - i) };
 		}
 		OptionsManager options = Build.Add<OptionsManager>(Build.Obj("OptionsManager", managers), "AudioOptions", new AudioOptions(), "GlobalPreferences", new GlobalPrefs(),
-			"DefaultCustomOptions", new List<GameObject> { easy }, "DisplayOptionsList", new List<DisplayOptions>(display));
+			"DisplayOptionsList", new List<DisplayOptions>(display));
 
 		GameObject game = Build.Obj("GameManager", managers);
 		GameObject loading = Build.Obj("LoadingScreen", game);
@@ -65,15 +63,15 @@ public static partial class Scenes
 		HelpPrompts(Build.Obj("HelpPromptManager", managers));
 		GameObject fade = Build.Obj("FadeManager", managers);
 		Build.Add<FadeManager>(fade, "fgOverlay", Overlay(fade, "Foreground"), "bgOverlay", Overlay(fade, "Background"));
-		Build.Add<ItemManager>(Build.Obj("ItemManager", managers), "weapons", new WeaponDefinition[0], "mechIcons", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() }, "powerups", new Powerup[0]);
+		Build.Add<ItemManager>(Build.Obj("ItemManager", managers), "mechIcons", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
 		Build.Add<CampaignManager>(Build.Obj("CampaignManager", managers));
 		Build.Add<CardUpgradeManager>(Build.Obj("CardUpgradeManager", managers));
 		Build.Add<ChallengeManager>(Build.Obj("ChallengeManager", managers));
 		Build.Add<GauntletManager>(Build.Obj("GauntletManager", managers));
-		Build.Add<CollectibleManager>(Build.Obj("CollectibleManager", managers), "powerupMeshes", new Mesh[0], "powerupGlowMeshes", new Mesh[0]);
+		Build.Add<CollectibleManager>(Build.Obj("CollectibleManager", managers));
 		GameObject visual = Build.Obj("VisualManager", managers);
 		Build.Add<VisualManager>(visual);
-		Build.Add<Curves>(visual, "linearTransitionCurve", Build.Curve(0, 0, 1, 1));
+		Build.Add<Curves>(visual);
 		Build.Add<ActiveObjectManager>(Build.Obj("ActiveObjectManager", managers));
 		Build.Add<LocalizationManager>(Build.Obj("LocalizationManager", managers));
 		Build.Add<PopupManager>(Build.Obj("PopupManager", managers), "popupCanvas", Build.Obj("PopupCanvas", managers).AddComponent<RectTransform>(), "popupFont", new Font());

@@ -24,9 +24,7 @@ public static partial class Scenes
 
 	static partial void BootCampaign(GameObject managers)
 	{
-		PoolManager pools = managers.GetComponentInChildren<PoolManager>();
-		List<PoolManager.Pool> list = (List<PoolManager.Pool>)typeof(PoolManager).GetField("pools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(pools);
-		list.Add(new PoolManager.Pool { name = "SaveGameLabel", prefab = s_SaveGameLabel, amount = 4 });
+		Pools(managers).Add(new PoolManager.Pool { name = "SaveGameLabel", prefab = s_SaveGameLabel, amount = 4 });
 
 		GameManager game = managers.GetComponentInChildren<GameManager>();
 		CampaignManager campaign = managers.GetComponentInChildren<CampaignManager>();
@@ -38,11 +36,10 @@ public static partial class Scenes
 		Build.Set(campaign, "CampaignLevelData", CampaignLevels(), "campaignLevelFailedScreen", failed, "campaignLevelCompletedScreen", MissionComplete(campaign.gameObject));
 
 		// DialogueManager's default dialogues, in DefaultDialogues order (the card shop's NPC speaks CardStoreNPC).
-		DialogueManager dialogues = managers.GetComponentInChildren<DialogueManager>();
-		List<DialogueSequence> defaults = (List<DialogueSequence>)typeof(DialogueManager).GetField("defaultDialogues", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialogues);
-		if (defaults.Count == 0)
-			foreach (string line in new[] { "Mission successful.", "Continue the campaign?", "Welcome to my shop, pilots. Have a look at my cards.", "Mission failed.", "Survive as long as you can.", "Continue the gauntlet?" })
-				defaults.Add(new DialogueSequence { lines = CampaignLines(line) });
+		List<DialogueSequence> defaults = new List<DialogueSequence>();
+		foreach (string line in new[] { "Mission successful.", "Continue the campaign?", "Welcome to my shop, pilots. Have a look at my cards.", "Mission failed.", "Survive as long as you can.", "Continue the gauntlet?" })
+			defaults.Add(new DialogueSequence { lines = CampaignLines(line) });
+		Build.Set(managers.GetComponentInChildren<DialogueManager>(), "defaultDialogues", defaults);
 
 		CardUpgradeManager cards = managers.GetComponentInChildren<CardUpgradeManager>();
 		GameObject selection = Build.Obj("CardSelection", cards.gameObject);

@@ -25,7 +25,6 @@ public static partial class Scenes
 		EnemyPrefabs.Clear();
 		EnemyWaves.Clear();
 		s_Guns.Clear();
-		s_LevelWaves.Clear();
 		s_Box = new Mesh { vertices = new[] { new Vector3(-1, -1, -1), new Vector3(1, -1, -1), new Vector3(1, 1, -1), new Vector3(-1, 1, -1), new Vector3(-1, -1, 1), new Vector3(1, -1, 1), new Vector3(1, 1, 1), new Vector3(-1, 1, 1) } };
 		s_Box.triangles = new[] { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 3, 7, 6, 3, 6, 2, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5 };
 		WaypointPrefab = Engine.Prefab("Waypoint").AddComponent<Waypoint>();
@@ -41,12 +40,12 @@ public static partial class Scenes
 		Paths();
 		Fodder();
 		Bosses();
-		BossParts();
+		BossQuadrant[] quadrants = BossParts();
 		Waves();
 		List<GameObject> prefabs = new List<GameObject>(EnemyPrefabs.Values);
 		foreach (Object part in Resources.LoadAll("Bosses"))
 			prefabs.Add((GameObject)part);
-		foreach (BossQuadrant quadrant in EnemyPrefabs["Boss Manager"].GetComponent<BossManager>().GetType().GetField("bossShipQuadrants", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(EnemyPrefabs["Boss Manager"].GetComponent<BossManager>()) as BossQuadrant[])
+		foreach (BossQuadrant quadrant in quadrants)
 			prefabs.Add(quadrant.gameObject);
 		foreach (GameObject prefab in prefabs)
 		{
@@ -228,11 +227,9 @@ public static partial class Scenes
 	}
 
 	// A boss wave: the boss alone, from the given gauntlet stage on.
-	static EnemyWave BossWave(string boss, int minStage, float y = 0.5f)
+	static void BossWave(string boss, int minStage)
 	{
-		EnemyWave wave = Wave(boss, minStage, 2f, 0, boss, 0f, y, "");
-		wave.waveType = WaveType.Boss;
-		return wave;
+		Wave(boss, minStage, 2f, 0, boss, 0f, 0.5f, "").waveType = WaveType.Boss;
 	}
 
 	// A wave used only by a boss's own spawner (not in the gauntlet).
@@ -404,7 +401,7 @@ public static partial class Scenes
 		Build.Set(bigass.GetComponent<EnemyHealthManager>(), "deathExplosionType", EnemyHealthManager.ExplosionType.Asteroid);
 		Spawner(bigass, true, 6f, Minions("Asteroid Shower", "Asteroid Large", 0, 0.8f, "", "Asteroid Large", 1, 0.2f, ""));
 		GameObject junior = Foe<BigassAsteroidBehaviour>("Bigass Asteroid Junior", 20000, 4000, 6, 10, "", "asteroidPrefab", EnemyPrefabs["Asteroid Small"], "isJunior", true);
-		Spawner(junior, false, 5f, Minions("Turret Asteroids", "Turret Asteroid", 0, 0.3f, "", "Turret Asteroid", 1, 0.7f, "")).enabled = false;
+		Spawner(junior, false, 5f, Minions("Junior Turret Asteroids", "Turret Asteroid", 0, 0.3f, "", "Turret Asteroid", 1, 0.7f, "")).enabled = false;
 
 		GameObject school = Foe<FlatfishSchoolBehaviour>("Flatfish School", 12000, 3000, 10, 6, "Cannon");
 		Build.Add<GridFormation>(Child(school, "Formation", Vector3.zero), "rows", 2, "columns", 3, "FormationSpacing", new Vector2(6, 6), "FormationOffset", new Vector2(-10, 0));
@@ -522,7 +519,7 @@ public static partial class Scenes
 	// The procedural boss builder's parts (Resources "Bosses/..."), the BossManager that puts them together (EnemyPrefabs["Boss Manager"]:
 	// instantiate it to call BossManager.Instance.CreateBoss) and a hull to build on (EnemyPrefabs["Procedural Boss"]): its turrets fire
 	// weapon systems 0 (basic), 1 (special) and 2 (fixed).
-	static void BossParts()
+	static BossQuadrant[] BossParts()
 	{
 		GameObject manager = Engine.Prefab("Boss Manager");
 		BossQuadrant[] quadrants = new BossQuadrant[4];
@@ -569,6 +566,7 @@ public static partial class Scenes
 
 		GameObject hull = Foe<SimpleEnemyBehaviour>("Procedural Boss", 20000, 5000, 2, 8, "Cannon-,Missile-,Chaingun-", "weaponSystemsToUse", new[] { 0, 1, 2 }, "movementValues", Vector2.zero);
 		hull.AddComponent<BossHull>();
+		return quadrants;
 	}
 
 	// A blank part point: a mesh (a hardpoint's and a side point's renderer start hidden) and the point's component.
@@ -581,73 +579,65 @@ public static partial class Scenes
 		return go.AddComponent<T>();
 	}
 
-	// The gauntlet's waves in the order of difficulty (the stage each first comes in), boss waves every third stage,
-	// and each campaign level's stages (LevelWaves: fodder waves, the stage's boss wave last).
-	static readonly Dictionary<GameLevel, EnemyWave[][]> s_LevelWaves = new Dictionary<GameLevel, EnemyWave[][]>();
-
-	public static EnemyWave[][] LevelWaves(GameLevel level)
-	{
-		return s_LevelWaves[level];
-	}
-
+	// The gauntlet's waves in the order of difficulty (the stage each first comes in), boss waves every third stage.
 	static void Waves()
 	{
-		EnemyWave haltija = Wave("Haltija Trio", 1, 2f, 0, "Haltija", 0, 0.3f, "", "Haltija", 0.4f, 0.5f, "", "Haltija", 0.8f, 0.7f, "");
-		EnemyWave interceptors = Wave("Drone Interceptors", 1, 2f, 1, "Drone Interceptor", 0, 0.25f, "", "Drone Interceptor", 0.3f, 0.75f, "");
-		EnemyWave drones = Wave("Drones", 1, 2f, 0, "Drone", 0, 0.2f, "", "Drone", 0.5f, 0.5f, "", "Drone", 1, 0.8f, "");
-		EnemyWave fighters = Wave("Fighters", 1, 2f, 0, "Fighter", 0, 0.3f, "", "Fighter", 0.5f, 0.7f, "", "Fighter", 1.5f, 0, "Dive Top");
-		EnemyWave asteroids = Wave("Asteroids", 1, 2f, 1, "Asteroid Large", 0, 0.3f, "", "Asteroid Small", 0.5f, 0.8f, "", "Asteroid Large", 1, 0.6f, "");
-		EnemyWave iceBalls = Wave("Ice Balls", 1, 2f, 0, "Ice Ball", 0, 0.7f, "", "Ice Ball", 1, 0.3f, "");
-		EnemyWave remoras = Wave("Remoras", 1, 2f, 0, "Remora", 0, 0.4f, "", "Remora", 0.3f, 0.6f, "", "Remora", 0.6f, 0, "Zigzag");
-		EnemyWave oldMola = Wave("Old Mola", 1, 2f, 0, "Old Mola", 0, 0.5f, "");
-		EnemyWave kobolds = Wave("Kobolds", 1, 2f, 0, "Kobold", 0, 0.35f, "", "Kobold", 0.3f, 0.65f, "", "Kobold", 0.6f, 0.5f, "");
+		Wave("Haltija Trio", 1, 2f, 0, "Haltija", 0, 0.3f, "", "Haltija", 0.4f, 0.5f, "", "Haltija", 0.8f, 0.7f, "");
+		Wave("Drone Interceptors", 1, 2f, 1, "Drone Interceptor", 0, 0.25f, "", "Drone Interceptor", 0.3f, 0.75f, "");
+		Wave("Drones", 1, 2f, 0, "Drone", 0, 0.2f, "", "Drone", 0.5f, 0.5f, "", "Drone", 1, 0.8f, "");
+		Wave("Fighters", 1, 2f, 0, "Fighter", 0, 0.3f, "", "Fighter", 0.5f, 0.7f, "", "Fighter", 1.5f, 0, "Dive Top");
+		Wave("Asteroids", 1, 2f, 1, "Asteroid Large", 0, 0.3f, "", "Asteroid Small", 0.5f, 0.8f, "", "Asteroid Large", 1, 0.6f, "");
+		Wave("Ice Balls", 1, 2f, 0, "Ice Ball", 0, 0.7f, "", "Ice Ball", 1, 0.3f, "");
+		Wave("Remoras", 1, 2f, 0, "Remora", 0, 0.4f, "", "Remora", 0.3f, 0.6f, "", "Remora", 0.6f, 0, "Zigzag");
+		Wave("Old Mola", 1, 2f, 0, "Old Mola", 0, 0.5f, "");
+		Wave("Kobolds", 1, 2f, 0, "Kobold", 0, 0.35f, "", "Kobold", 0.3f, 0.65f, "", "Kobold", 0.6f, 0.5f, "");
 
-		EnemyWave bombers = Wave("Bombers", 2, 2f, 0, "Bomber", 0, 0.3f, "", "Bomber", 1, 0.7f, "");
-		EnemyWave molaBombers = Wave("Mola Bombers", 2, 2f, 0, "Mola Bomber", 0, 0.25f, "", "Mola Bomber", 0.5f, 0.35f, "");
-		EnemyWave anchors = Wave("Anchor Class", 2, 2f, 0, "Anchor Class", 0, 0.3f, "", "Anchor Class", 0.5f, 0.7f, "");
-		EnemyWave orthoceras = Wave("Orthoceras Escort", 2, 2f, 0, "Orthoceras", 0, 0.5f, "", "Kobold", 1, 0.2f, "", "Flatfish", 1.5f, 0.8f, "", "Galaxy Invader", 2, 0.5f, "");
-		EnemyWave interceptorLoop = Wave("Interceptor Loop", 2, 2f, 0, "Interceptor Drone", 0, 0, "Loop", "Interceptor Drone", 0.6f, 0, "Loop", "Interceptor Drone", 1.2f, 0, "Loop");
-		EnemyWave fortification = Wave("Mobile Fortification", 2, 2f, 0, "Mobile Fortification", 0, 0.5f, "");
-		EnemyWave rockets = Wave("Rockets", 2, 2f, 0, "Rocket", 0, 0.2f, "", "Rocket", 0.2f, 0.5f, "", "Rocket", 0.4f, 0.8f, "");
-		EnemyWave flatfish = Wave("Flatfish", 2, 2f, 0, "Flatfish", 0, 0.3f, "", "Flatfish", 0.4f, 0.6f, "", "Flatfish", 0.8f, 0, "Dive Bottom");
-		EnemyWave meteors = Wave("Ice Meteors", 2, 2f, 1, "Ice Meteor", 0, 0.8f, "", "Ice Meteor", 0.5f, 0.2f, "");
-		EnemyWave turrets = Wave("Turret Asteroids", 2, 2f, 0, "Turret Asteroid", 0, 0.3f, "", "Turret Asteroid", 1, 0.7f, "");
-		EnemyWave invaders = Wave("Galaxy Invader Scouts", 2, 2f, 0, "Galaxy Invader", 0, 0.4f, "", "Galaxy Invader", 0.5f, 0.6f, "");
-		EnemyWave scrap = Wave("Scrapyard", 2, 2f, 0, "Scrapyard Scrap", 0, 0.3f, "", "Scrapyard Scrap", 0.7f, 0.75f, "", "Drone", 1, 0.5f, "");
+		Wave("Bombers", 2, 2f, 0, "Bomber", 0, 0.3f, "", "Bomber", 1, 0.7f, "");
+		Wave("Mola Bombers", 2, 2f, 0, "Mola Bomber", 0, 0.25f, "", "Mola Bomber", 0.5f, 0.35f, "");
+		Wave("Anchor Class", 2, 2f, 0, "Anchor Class", 0, 0.3f, "", "Anchor Class", 0.5f, 0.7f, "");
+		Wave("Orthoceras Escort", 2, 2f, 0, "Orthoceras", 0, 0.5f, "", "Kobold", 1, 0.2f, "", "Flatfish", 1.5f, 0.8f, "", "Galaxy Invader", 2, 0.5f, "");
+		Wave("Interceptor Loop", 2, 2f, 0, "Interceptor Drone", 0, 0, "Loop", "Interceptor Drone", 0.6f, 0, "Loop", "Interceptor Drone", 1.2f, 0, "Loop");
+		Wave("Mobile Fortification", 2, 2f, 0, "Mobile Fortification", 0, 0.5f, "");
+		Wave("Rockets", 2, 2f, 0, "Rocket", 0, 0.2f, "", "Rocket", 0.2f, 0.5f, "", "Rocket", 0.4f, 0.8f, "");
+		Wave("Flatfish", 2, 2f, 0, "Flatfish", 0, 0.3f, "", "Flatfish", 0.4f, 0.6f, "", "Flatfish", 0.8f, 0, "Dive Bottom");
+		Wave("Ice Meteors", 2, 2f, 1, "Ice Meteor", 0, 0.8f, "", "Ice Meteor", 0.5f, 0.2f, "");
+		Wave("Turret Asteroids", 2, 2f, 0, "Turret Asteroid", 0, 0.3f, "", "Turret Asteroid", 1, 0.7f, "");
+		Wave("Galaxy Invader Scouts", 2, 2f, 0, "Galaxy Invader", 0, 0.4f, "", "Galaxy Invader", 0.5f, 0.6f, "");
+		Wave("Scrapyard", 2, 2f, 0, "Scrapyard Scrap", 0, 0.3f, "", "Scrapyard Scrap", 0.7f, 0.75f, "", "Drone", 1, 0.5f, "");
 
-		EnemyWave beamers = Wave("Beamers", 4, 2f, 0, "Beamer", 0, 0.8f, "", "Beamer", 0.5f, 0.2f, "");
-		EnemyWave discs = Wave("Discs", 4, 2f, 0, "Disc", 0, 0.75f, "", "Disc", 0.5f, 0.25f, "");
-		EnemyWave beamRockets = Wave("Beam Rockets", 4, 2f, 0, "Beam Rocket", 0, 0.8f, "", "Beam Rocket", 0.3f, 0.2f, "");
-		EnemyWave pulsers = Wave("Mechanical Pulsers", 4, 2f, 0, "Mechanical Pulser", 0, 0.3f, "", "Mechanical Pulser", 0.5f, 0.7f, "");
-		EnemyWave assault = Wave("Assault Bombers", 4, 2f, 0, "Assault Bomber", 0, 0.5f, "");
-		EnemyWave crabs = Wave("Crab Beetles", 4, 2f, 0, "Organic Crab Beetle", 0, 0.3f, "", "Organic Crab Beetle", 0.5f, 0.7f, "");
-		EnemyWave cysts = Wave("Cyst Clumps", 4, 2f, 0, "Organic Cyst Clump", 0, 0.4f, "", "Organic Cyst Clump", 0.6f, 0.6f, "");
-		EnemyWave spores = Wave("Spores", 4, 2f, 0, "Organic Spore", 0, 0.3f, "", "Organic Leech", 0.5f, 0.7f, "", "Organic Spore", 1, 0.5f, "");
+		Wave("Beamers", 4, 2f, 0, "Beamer", 0, 0.8f, "", "Beamer", 0.5f, 0.2f, "");
+		Wave("Discs", 4, 2f, 0, "Disc", 0, 0.75f, "", "Disc", 0.5f, 0.25f, "");
+		Wave("Beam Rockets", 4, 2f, 0, "Beam Rocket", 0, 0.8f, "", "Beam Rocket", 0.3f, 0.2f, "");
+		Wave("Mechanical Pulsers", 4, 2f, 0, "Mechanical Pulser", 0, 0.3f, "", "Mechanical Pulser", 0.5f, 0.7f, "");
+		Wave("Assault Bombers", 4, 2f, 0, "Assault Bomber", 0, 0.5f, "");
+		Wave("Crab Beetles", 4, 2f, 0, "Organic Crab Beetle", 0, 0.3f, "", "Organic Crab Beetle", 0.5f, 0.7f, "");
+		Wave("Cyst Clumps", 4, 2f, 0, "Organic Cyst Clump", 0, 0.4f, "", "Organic Cyst Clump", 0.6f, 0.6f, "");
+		Wave("Spores", 4, 2f, 0, "Organic Spore", 0, 0.3f, "", "Organic Leech", 0.5f, 0.7f, "", "Organic Spore", 1, 0.5f, "");
 
-		EnemyWave heph = Wave("Hephaestus", 5, 2f, 0, "Hephaestus", 0, 0.5f, "");
-		EnemyWave berserkers = Wave("Berserker Drones", 5, 2f, 0, "Berserker Drone", 0, 0.3f, "", "Berserker Drone", 0.4f, 0.7f, "", "Berserker Drone", 0.8f, 0.5f, "");
-		EnemyWave energyWall = Wave("Energy Wall", 5, 2f, 0, "Energy Wall", 0, 0.5f, "", "Drone", 1, 0.3f, "", "Drone", 1.3f, 0.7f, "");
-		EnemyWave beamWall = Wave("Beam Wall", 5, 2f, 0, "Beam Wall", 0, 0.5f, "");
-		EnemyWave phalanx = Wave("Phalanx", 5, 2f, 0, "Phalanx", 0, 0.3f, "", "Phalanx", 0.5f, 0.7f, "");
-		EnemyWave phalanxFormation = Wave("Phalanx Formation", 6, 2f, 0, "Phalanx Formation", 0, 0.5f, "");
-		EnemyWave proioxis = Wave("Proioxis", 5, 2f, 0, "Proioxis", 0, 0.6f, "");
-		EnemyWave sporeSpawner = Wave("Organic Wave Spawner", 5, 2f, 0, "Organic Wave Spawner", 0, 0.9f, "");
-		EnemyWave sporeHost = Wave("Spore Host", 5, 2f, 0, "Spore Host", 0, 0.5f, "");
+		Wave("Hephaestus", 5, 2f, 0, "Hephaestus", 0, 0.5f, "");
+		Wave("Berserker Drones", 5, 2f, 0, "Berserker Drone", 0, 0.3f, "", "Berserker Drone", 0.4f, 0.7f, "", "Berserker Drone", 0.8f, 0.5f, "");
+		Wave("Energy Wall", 5, 2f, 0, "Energy Wall", 0, 0.5f, "", "Drone", 1, 0.3f, "", "Drone", 1.3f, 0.7f, "");
+		Wave("Beam Wall", 5, 2f, 0, "Beam Wall", 0, 0.5f, "");
+		Wave("Phalanx", 5, 2f, 0, "Phalanx", 0, 0.3f, "", "Phalanx", 0.5f, 0.7f, "");
+		Wave("Phalanx Formation", 6, 2f, 0, "Phalanx Formation", 0, 0.5f, "");
+		Wave("Proioxis", 5, 2f, 0, "Proioxis", 0, 0.6f, "");
+		Wave("Organic Wave Spawner", 5, 2f, 0, "Organic Wave Spawner", 0, 0.9f, "");
+		Wave("Spore Host", 5, 2f, 0, "Spore Host", 0, 0.5f, "");
 
-		Level(GameLevel.AsteroidField, new[] { haltija, interceptors, asteroids, fighters, BossWave("Bigass Asteroid Junior", 6) },
-			new[] { iceBalls, meteors, turrets, bombers, scrap, BossWave("Scrapper", 6) }, new[] { asteroids, heph, turrets, fighters, BossWave("Bigass Asteroid", 3) });
-		Level(GameLevel.WaterWorld, new[] { oldMola, remoras, flatfish, anchors, BossWave("Flatfish School", 3) },
-			new[] { orthoceras, molaBombers, drones, anchors, BossWave("Mola", 3) }, new[] { flatfish, orthoceras, remoras, molaBombers, BossWave("Manta", 6) });
-		Level(GameLevel.RobotFactory, new[] { pulsers, fortification, rockets, beamers, BossWave("Terminus", 12) },
-			new[] { energyWall, beamWall, beamRockets, discs, BossWave("Battlecruiser", 9) }, new[] { phalanx, phalanxFormation, pulsers, beamWall, BossWave("Robot Factory Power Source", 15) });
-		Level(GameLevel.UnstableSun, new[] { spores, cysts, crabs, kobolds, BossWave("Skeld", 12) },
-			new[] { sporeSpawner, berserkers, crabs, proioxis, BossWave("Caridea", 9) }, new[] { sporeHost, proioxis, spores, cysts, BossWave("Hive Queen", 12) });
-		Level(GameLevel.Hyperspace, new[] { invaders, interceptorLoop, assault, discs, BossWave("Galaxy Invaders", 6) },
-			new[] { berserkers, rockets, fighters, assault, BossWave("Achilles", 15) }, new[] { interceptorLoop, beamRockets, heph, energyWall, BossWave("Final Boss", 18) });
-	}
-
-	static void Level(GameLevel level, params EnemyWave[][] stages)
-	{
-		s_LevelWaves[level] = stages;
+		BossWave("Bigass Asteroid Junior", 6);
+		BossWave("Scrapper", 6);
+		BossWave("Bigass Asteroid", 3);
+		BossWave("Flatfish School", 3);
+		BossWave("Mola", 3);
+		BossWave("Manta", 6);
+		BossWave("Terminus", 12);
+		BossWave("Battlecruiser", 9);
+		BossWave("Robot Factory Power Source", 15);
+		BossWave("Skeld", 12);
+		BossWave("Caridea", 9);
+		BossWave("Hive Queen", 12);
+		BossWave("Galaxy Invaders", 6);
+		BossWave("Achilles", 15);
+		BossWave("Final Boss", 18);
 	}
 }

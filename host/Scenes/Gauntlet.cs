@@ -71,10 +71,7 @@ public static partial class Scenes
 			Booster("Firepower", PowerupEffect.PowerupCategory.StatBonus, MechStat.Damage, WeaponProperty.Type.Empty, 5, Powerup.MeshType.Crate, Powerup.GlowType.Triangle, new Color(1f, 0.2f, 0.2f)),
 			Booster("Homing", PowerupEffect.PowerupCategory.WeaponProperty, MechStat.None, WeaponProperty.Type.Homing, 1, Powerup.MeshType.Sphere, Powerup.GlowType.Hex, new Color(0.3f, 0.8f, 1f)) });
 
-		PoolManager pools = managers.GetComponentInChildren<PoolManager>();
-		List<PoolManager.Pool> list = (List<PoolManager.Pool>)typeof(PoolManager).GetField("pools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(pools);
-		if (!list.Exists(p => p.name == "Popup"))
-			list.Add(new PoolManager.Pool { name = "Popup", prefab = PopupPrefab(), amount = 8 });
+		Pools(managers).Add(new PoolManager.Pool { name = "Popup", prefab = PopupPrefab(), amount = 8 });
 	}
 
 	// A stage banner or a powerup's name: text with an outline and a graphic, played by its animation.

@@ -44,14 +44,10 @@ public static partial class Scenes
 	// Scene 1: the pools, the weapon table, the visual manager's effects and prefabs, the shared curves and colours.
 	static partial void BootPlay(GameObject managers)
 	{
-		PoolManager pools = managers.GetComponentInChildren<PoolManager>();
-		List<PoolManager.Pool> list = (List<PoolManager.Pool>)typeof(PoolManager).GetField("pools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(pools);
-		list.AddRange(playPools);
+		Pools(managers).AddRange(playPools);
 		Build.Set(managers.GetComponentInChildren<ItemManager>(), "weapons", loadoutWeapons, "waypointPrefab", WaypointPrefab);
 		Build.Set(managers.GetComponentInChildren<GameManager>(), "debugModeEnabled", false);
-		ActiveObjectManager active = managers.GetComponentInChildren<ActiveObjectManager>();
-		if (typeof(ActiveObjectManager).GetField("objectCategories", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(active) == null)
-			Build.Set(active, "objectCategories", new[] { new ActiveObjectManager.ObjectCategory { categoryTagName = "Player" },
+		Build.Set(managers.GetComponentInChildren<ActiveObjectManager>(), "objectCategories", new[] { new ActiveObjectManager.ObjectCategory { categoryTagName = "Player" },
 				new ActiveObjectManager.ObjectCategory { categoryTagName = "Enemy" }, new ActiveObjectManager.ObjectCategory { categoryTagName = "Neutral" } });
 		VisualManager visuals = managers.GetComponentInChildren<VisualManager>();
 		VisualManagerOn(visuals);
@@ -59,9 +55,13 @@ public static partial class Scenes
 		Build.Add<Colours>(visuals.gameObject, "shieldColour", new Color(0.3f, 0.7f, 1f), "shieldCritColour", new Color(0.6f, 0.9f, 1f), "healingColour", new Color(0.3f, 1f, 0.4f),
 			"critColour", new Color(1f, 0.8f, 0.1f), "damageNumberColour", Color.white, "paleRed", new Color(1f, 0.5f, 0.5f));
 		Serialized(visuals.gameObject);
-		DialogueManager dialogues = managers.GetComponentInChildren<DialogueManager>();
-		if (typeof(DialogueManager).GetField("dialogueBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialogues) == null)
-			DialogueBoxOn(dialogues);
+		DialogueBoxOn(managers.GetComponentInChildren<DialogueManager>());
+	}
+
+	// PoolManager's pools list (scene 1), which the parts fill.
+	static List<PoolManager.Pool> Pools(GameObject managers)
+	{
+		return (List<PoolManager.Pool>)typeof(PoolManager).GetField("pools", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(managers.GetComponentInChildren<PoolManager>());
 	}
 
 	// The dialogue box (briefings): line, speaker, portrait and the dismiss prompt; one speaker, the mission's command.

@@ -40,9 +40,8 @@ public static partial class Scenes
 	static partial void BuildInGame();
 	static partial void BuildCredits();
 	static partial void BuildChallenge();
-	static partial void GauntletInGame();
 
-	static void InGame() { BuildInGame(); GauntletInGame(); EnemiesInGame(); }
+	static void InGame() { BuildInGame(); EnemiesInGame(); }
 	static void Credits() { BuildCredits(); }
 	static void Challenge() { BuildChallenge(); }
 }

@@ -21,12 +21,6 @@ namespace Game.Tests
 				Engine.Step();
 		}
 
-		static void Dispose(Component component)
-		{
-			UnityEngine.Object.Destroy(component.gameObject);
-			Engine.Step();
-		}
-
 		static PoolManager MakePools(string name, GameObject prefab, int amount)
 		{
 			PoolManager pools = new GameObject("Pools").AddComponent<PoolManager>();
@@ -55,7 +49,6 @@ namespace Game.Tests
 			Assert.Equal(0, scores.CurrentScore);
 			Assert.Equal(0, scores.GetIndividualScore(0));
 			Assert.Equal(0, scores.GetIndividualStageScore(0, 0));
-			Dispose(scores);
 		}
 
 		[Fact]
@@ -88,7 +81,6 @@ namespace Game.Tests
 			Assert.NotSame(shot, second);
 			Assert.NotSame(second, third);
 			Assert.Null(pools.Spawn("Nothing", Vector3.zero));
-			Dispose(pools);
 		}
 
 		[Fact]
@@ -104,7 +96,6 @@ namespace Game.Tests
 			Assert.True(missile.activeSelf);
 			Run(20);
 			Assert.False(missile.activeSelf);
-			Dispose(pools);
 		}
 
 		[Fact]
@@ -146,7 +137,6 @@ namespace Game.Tests
 			Assert.Equal(0f, cameraObject.transform.position.x);
 			Assert.Equal(0f, cameraObject.transform.position.y);
 			Assert.Same(bounds, CameraManager.CameraBounds);
-			Dispose(cameraManager);
 		}
 	}
 }

@@ -9,14 +9,9 @@ namespace Game.Tests
 	// The start: title, main menu, its views and back, exit, master controller, high-score view.
 	public class StartTests
 	{
-		static string Start()
-		{
-			return Play.Start();
-		}
-
 		static string ToMenu()
 		{
-			string folder = Start();
+			string folder = Play.Start();
 			Assert.Contains("ENTER to start", Play.Type("wait 2"));
 			Play.Type("press Return", "wait 2");
 			return folder;
@@ -25,7 +20,7 @@ namespace Game.Tests
 		[Fact]
 		public void TitleOpensTheMainMenu()
 		{
-			Start();
+			Play.Start();
 			Assert.Contains("Title/StartPrompt: Press", Play.Type("wait 2"));
 			string screen = Play.Type("press Return", "wait 2");
 			Assert.Contains("scene 2 (Menu), state InMenu", screen);
