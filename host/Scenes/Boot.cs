@@ -13,7 +13,6 @@ public static partial class Scenes
 	{
 		GameObject managers = Build.Obj("Managers");
 		managers.AddComponent<DontDestroyOnLoad>();
-		Build.Add<EventSystem>(Build.Obj("EventSystem", managers));
 
 		GameObject audio = Build.Obj("AudioManager", managers);
 		Build.Add<AudioManager>(audio, "audioMixer", new AudioMixer(),
@@ -53,12 +52,14 @@ public static partial class Scenes
 		GameObject highScores = Build.Obj("HighScoreManager", managers);
 		GameObject display1 = Build.Obj("HighScoreDisplay", highScores);
 		display1.SetActive(false);
-		HighScoreTable(display1, highScores);
+		HighScoreTable(display1);
 		Build.Add<HighScoreManager>(highScores, "Comments", new[] { "Unbeatable!", "Magnificent!", "Superb!", "Excellent!", "Great!", "Very good!", "Good!", "Nice!", "Not bad!", "Made it!" });
 
 		Build.Add<ScoreManager>(Build.Obj("ScoreManager", managers));
 		Build.Add<PoolManager>(Build.Obj("PoolManager", managers));
 		BuildMessageBox(Build.Obj("MessageBox", managers));
+		// After the box, whose Update takes the device press the master-device box waits for before a submit can press its Ok.
+		Build.Add<EventSystem>(Build.Obj("EventSystem", managers));
 		Build.Add<DialogueManager>(Build.Obj("DialogueManager", managers));
 		HelpPrompts(Build.Obj("HelpPromptManager", managers));
 		GameObject fade = Build.Obj("FadeManager", managers);
@@ -87,13 +88,19 @@ public static partial class Scenes
 		Build.Add<BootstrapperBehaviour>(title, "startPrompt", prompt);
 	}
 
-	// The high-score table: praise, score, settings, the new-high-score note and the rows (score, stage, four mech icons).
-	static void HighScoreTable(GameObject display, GameObject spawner)
+	// The high-score table: praise, score, settings and the new-high-score note.
+	static void HighScoreTable(GameObject display)
 	{
 		GameObject note = Build.Obj("HighScoreNotification", display);
 		Build.Label(note, "Text", "NEW HIGH SCORE!");
 		Build.Add<UpdateHighScoreUI>(display, "praise", Build.Label(display, "Praise"), "score", Build.Label(display, "Score"),
 			"highScoreNotification", note, "settings", Build.Label(display, "Settings"));
+	}
+
+	// The table's rows (score, stage, four mech icons) under "Entries" in parent (else in the spawner). One spawner a scene, where its
+	// table is shown (the Menu's High Scores view, the InGame scene's game over), so that Singleton<SpawnHighScoreTableUI> finds that one.
+	static void HighScoreRows(GameObject spawner, GameObject parent = null)
+	{
 		GameObject row = Engine.Prefab("HighScoreEntry");
 		row.AddComponent<RectTransform>();
 		Build.Label(row, "Score");
@@ -102,7 +109,7 @@ public static partial class Scenes
 		for (int i = 0; i < 4; i++)
 			Build.Add<Image>(Build.Obj("Mech " + (i + 1), mechs));
 		Build.Add<SpawnHighScoreTableUI>(spawner, "highScoreElementPrefab", row.GetComponent<RectTransform>(),
-			"highScoreEntryContainer", Build.Obj("Entries", display).AddComponent<RectTransform>());
+			"highScoreEntryContainer", Build.Obj("Entries", parent ?? spawner).AddComponent<RectTransform>());
 	}
 
 	static void BuildMessageBox(GameObject box)
@@ -114,7 +121,9 @@ public static partial class Scenes
 		group.blocksRaycasts = false;
 		Build.Set(mb, "Title", Build.Label(box, "Title"), "Content", Build.Label(box, "Content"),
 			"Confirm", Build.Button(box, "Confirm", mb, "Answer", true, "YES"), "Cancel", Build.Button(box, "Cancel", mb, "Answer", false, "NO"),
-			"Ok", Build.Button(box, "Ok", mb, "Answer", true, "OK"), "myCanvasGroup", group, "myAnimation", Build.Clips(box, 0.25f, "menu_FadeIn", "menu_FadeOut"));
+			"Ok", Build.Button(box, "Ok", mb, "Hide", null, "OK"), "myCanvasGroup", group, "myAnimation", Build.Clips(box, 0.25f, "menu_FadeIn", "menu_FadeOut"));
+		mb.Confirm.transform.localPosition = new Vector3(-100f, -450f, 0f);
+		mb.Cancel.transform.localPosition = new Vector3(100f, -450f, 0f);
 		mb.Confirm.gameObject.SetActive(false);
 		mb.Cancel.gameObject.SetActive(false);
 		mb.Ok.gameObject.SetActive(false);

@@ -44,7 +44,8 @@ public static partial class Scenes
 
 		GameObject table = views[(int)NewMenuManager.Menu.HighScores];
 		Build.Label(table, "Header", "HIGH SCORES");
-		HighScoreTable(table, Build.Obj("HighScoreTable", root));
+		HighScoreTable(table);
+		HighScoreRows(Build.Obj("HighScoreTable", root), table);
 
 		GameObject loadout = views[(int)NewMenuManager.Menu.Loadout];
 		PlayerBox[] boxes = new PlayerBox[4];
@@ -61,6 +62,11 @@ public static partial class Scenes
 		MenuGauntlet(views[(int)NewMenuManager.Menu.Gauntlet]);
 		MenuCampaign(views[(int)NewMenuManager.Menu.Campaign], views[(int)NewMenuManager.Menu.Briefing]);
 		MenuChallenges(main);
+
+		// The main menu's buttons in a column at the left, one under another.
+		Button[] column = main.GetComponentsInChildren<Button>();
+		for (int i = 0; i < column.Length; i++)
+			column[i].transform.localPosition = new Vector3(-600f, -60f * i, 0f);
 	}
 
 	static void View<T>(GameObject[] views, NewMenuManager.Menu menu, int order, GameObject back, bool useRoute) where T : MenuView

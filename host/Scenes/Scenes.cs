@@ -41,7 +41,7 @@ public static partial class Scenes
 	static partial void BuildCredits();
 	static partial void BuildChallenge();
 
-	static void InGame() { BuildInGame(); EnemiesInGame(); }
+	static void InGame() { BuildInGame(); EnemiesInGame(); HighScoreRows(Build.Obj("HighScoreTable")); }
 	static void Credits() { BuildCredits(); }
 	static void Challenge() { BuildChallenge(); }
 }

@@ -180,6 +180,9 @@ namespace Game.Tests
 			Assert.Contains("2nd   -   " + total, screen);
 			Play.Type("press LeftShift", "wait 3");
 			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
+			// Back in the menu with one player: the menu's view lists that table's rows.
+			HighScoreManager.Instance.HighScores.Add(new HighScoreManager.HighScoreEntry(again, 2, new string[4], "Temporary Custom", new[] { MechClass.RedTiger }));
+			Assert.Contains("Menu/HighScores/Entries/HighScoreEntry(Clone)/Score: 1st   -   " + again, Play.Type("press Escape", "wait 1", "click High Scores", "wait 1"));
 
 			Play.Start(folder);
 			Play.Type("wait 2");

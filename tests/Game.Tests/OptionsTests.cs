@@ -148,6 +148,8 @@ namespace Game.Tests
 			Assert.DoesNotContain(Options.CustomOptionsList, o => o.Label == "hero");
 			Assert.Equal(0, Options.CurrentPresetIndex);
 			Assert.False(Singleton<HighScoreManager>.Instance.AllHighScores.ContainsKey(key));
+			Type(SaveAs("ze"), new[] { "press Return", "wait 1" });
+			Assert.Contains(Options.CustomOptionsList, o => o.Label == "ze");
 			UnityPlayer.Quit();
 
 			Start(folder);

@@ -32,7 +32,7 @@ namespace Game.Tests
 		public void MainMenuButtonOpensItsViewAndBackReturns()
 		{
 			ToMenu();
-			Assert.Contains("Menu/HighScores/Header: HIGH SCORES", Play.Type("click High Scores", "wait 1"));
+			Assert.Contains("Menu/HighScores/Header: HIGH SCORES", Play.Type("press DownArrow", "press DownArrow", "press DownArrow", "press Return", "wait 1"));
 			Assert.Equal(NewMenuManager.Menu.HighScores, NewMenuManager.Instance.CurrentMenuView);
 			string screen = Play.Type("press Escape", "wait 1");
 			Assert.Equal(NewMenuManager.Menu.Main, NewMenuManager.Instance.CurrentMenuView);
@@ -48,7 +48,7 @@ namespace Game.Tests
 			Assert.False(MessageBox.IsVisible);
 			Assert.False(Engine.QuitRequested);
 			Assert.Equal(NewMenuManager.Menu.Main, NewMenuManager.Instance.CurrentMenuView);
-			Play.Type("press Escape", "wait 1", "click Confirm");
+			Play.Type("press Escape", "wait 1", "press LeftArrow", "press Return");
 			Assert.True(Engine.QuitRequested);
 			UnityPlayer.Quit();
 			foreach (string file in new[] { "custompresets.sav", "audiooprefs.sav", "displayprefs.prf", "preferences.prf", "highscores.sav" })
@@ -59,9 +59,12 @@ namespace Game.Tests
 		public void PadButtonAfterChangeControllerBecomesMaster()
 		{
 			ToMenu();
+			InputDevice keyboard = InputManager.MasterDevice;
+			Play.Type("click Change Controller", "wait 1", "click Ok", "wait 1");
+			Assert.Same(keyboard, InputManager.MasterDevice);
 			Play.Type("click Change Controller", "wait 1", "pad 1 press Action1", "wait 1");
 			Assert.Equal(InputManager.AttachPad(1), InputManager.MasterDevice);
-			Play.Type("click High Scores", "wait 1", "press Escape", "wait 1");
+			Play.Type("pad 1 press DPadUp", "pad 1 press Action1", "wait 1", "press Escape", "wait 1");
 			Assert.Equal(NewMenuManager.Menu.HighScores, NewMenuManager.Instance.CurrentMenuView);
 			Play.Type("pad 1 press Action2", "wait 1");
 			Assert.Equal(NewMenuManager.Menu.Main, NewMenuManager.Instance.CurrentMenuView);

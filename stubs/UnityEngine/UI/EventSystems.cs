@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.EventSystems (Unity engine, not available here): the selection, OnSelect/OnDeselect, the arrow keys moving it to the next Selectable that way, and Return submitting the selected Button.
+// Stand-in for UnityEngine.EventSystems (Unity engine, not available here): the selection, OnSelect/OnDeselect, the arrow keys (and the pads' DPad / left stick) moving it to the next Selectable that way, and Return (and the pads' Action1) submitting the selected Button.
 using System.Collections.Generic;
+using InControl;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -131,14 +132,25 @@ namespace UnityEngine.EventSystems
         {
             if (current != this || selected == null)
                 return;
+            bool up = Input.GetKeyDown(KeyCode.UpArrow), down = Input.GetKeyDown(KeyCode.DownArrow), left = Input.GetKeyDown(KeyCode.LeftArrow), right = Input.GetKeyDown(KeyCode.RightArrow), submit = Input.GetKeyDown(KeyCode.Return);
+            // Unity's default axes and Submit take the joysticks too: the pads' DPad / left stick and Action1 (device 0 is the keyboard, read by its keys above).
+            for (int i = 1; i < InputManager.Devices.Count; i++)
+            {
+                InputDevice pad = InputManager.Devices[i];
+                up |= pad.Direction.Up.WasPressed;
+                down |= pad.Direction.Down.WasPressed;
+                left |= pad.Direction.Left.WasPressed;
+                right |= pad.Direction.Right.WasPressed;
+                submit |= pad.Action1.WasPressed;
+            }
             Selectable from = selected.GetComponent<Selectable>(), to = null;
-            if (from != null && Input.GetKeyDown(KeyCode.UpArrow)) to = from.FindSelectableOnUp();
-            else if (from != null && Input.GetKeyDown(KeyCode.DownArrow)) to = from.FindSelectableOnDown();
-            else if (from != null && Input.GetKeyDown(KeyCode.LeftArrow)) to = from.FindSelectableOnLeft();
-            else if (from != null && Input.GetKeyDown(KeyCode.RightArrow)) to = from.FindSelectableOnRight();
+            if (from != null && up) to = from.FindSelectableOnUp();
+            else if (from != null && down) to = from.FindSelectableOnDown();
+            else if (from != null && left) to = from.FindSelectableOnLeft();
+            else if (from != null && right) to = from.FindSelectableOnRight();
             if (to != null)
                 SetSelectedGameObject(to.gameObject);
-            if (!Input.GetKeyDown(KeyCode.Return))
+            if (!submit)
                 return;
             Button button = selected.GetComponent<Button>();
             if (button != null)
