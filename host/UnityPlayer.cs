@@ -1,5 +1,5 @@
 // What the Unity player does for the game: registers the scenes and assets, loads scene 1,
-// runs frames, and carries out the typed commands (wait, press, hold, release, pad, click, screen, quit).
+// runs frames, and carries out the typed commands (wait, press, hold, release, pad, mouse, click, screen, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,6 +56,9 @@ public static class UnityPlayer
 				break;
 			case "pad":
 				Pad(int.Parse(words[1]), words[2], words[3]);
+				break;
+			case "mouse":
+				Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f);
 				break;
 			case "click":
 				Click(string.Join(" ", words.Skip(1)));
@@ -115,7 +118,7 @@ public static class UnityPlayer
 	public static string Screen()
 	{
 		StringBuilder text = new StringBuilder();
-		text.AppendLine("scene " + Application.loadedLevel + " (" + (Scene)Application.loadedLevel + "), state " + (GameManager.Instance == null ? "none" : GameManager.Instance.CurrentGameState.ToString()));
+		text.AppendLine("scene " + Application.loadedLevel + " (" + (Scene)Application.loadedLevel + "), state " + (GameManager.Instance == null ? "none" : GameManager.Instance.CurrentGameState.ToString()) + ", " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height + (UnityEngine.Screen.fullScreen ? " full screen" : " windowed"));
 		foreach (GameObject root in Engine.RootObjects)
 			AppendTexts(root.transform, root.name, text);
 		return text.ToString();

@@ -167,12 +167,13 @@ namespace Game.Tests
 			Assert.Contains("Rows/Preset/Value: Custom", screen);
 			Assert.Contains("Rows/Antialiasing/Value: 8x", screen);
 			Assert.Equal(8, QualitySettings.antiAliasing);
+			Assert.Contains("Rows/Resolution/Value: 1600 x 900", Play.Type(Enumerable.Repeat("press DownArrow", 10).Concat(new[] { "press LeftArrow", "press Return" }).ToArray()));
 			UnityPlayer.Quit();
 			Assert.True(File.Exists(Saved(folder, "displayprefs.prf")));
 
 			QualitySettings.antiAliasing = 0;
 			Start(folder);
-			Play.Type("wait 1");
+			Assert.Contains("1600x900 full screen", Play.Type("wait 1"));
 			Assert.Equal(DisplayOptions.Preset.Custom, Options.CurrentDisplayOptions.GraphicsPreset);
 			Assert.Equal(8, QualitySettings.antiAliasing);
 		}

@@ -167,7 +167,7 @@ namespace Game.Tests
 		}
 
 		// The special melee button runs that mech's special melee; the super button fires its super once the meter is full
-		// (keyboard aiming follows the mouse, which rests at the screen's bottom left corner).
+		// (keyboard aiming follows the mouse, which rests at the screen's bottom left corner; Silver Wolf's dash aims at the top left).
 		[Theory]
 		[InlineData(MechClass.SilverWolf)]
 		[InlineData(MechClass.BlueFalcon)]
@@ -182,9 +182,9 @@ namespace Game.Tests
 			EnemyHealthManager target;
 			if (mech == MechClass.SilverWolf)
 			{
-				target = Target(-20f, -11.25f);
-				Play.Type("press LeftControl", "wait 0.5");
-				Assert.True(player.transform.position.x < -20f && player.transform.position.y < -11f);
+				target = Target(-20f, 11.25f);
+				Play.Type("mouse 0 1080", "press LeftControl", "wait 0.5");
+				Assert.True(player.transform.position.x < -20f && player.transform.position.y > 11f);
 				Assert.InRange(Lost(target), 1000f, 2000f);
 			}
 			else if (mech == MechClass.BlueFalcon)

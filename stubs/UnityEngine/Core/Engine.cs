@@ -208,8 +208,11 @@ namespace UnityEngine
 		internal static void Refresh(GameObject go)
 		{
 			if (building || go.m_Destroyed) return;
-			foreach (Component c in go.m_Components.ToArray()) Ensure(c);
+			// OnEnable goes parent first, OnDisable child first.
+			bool live = go.activeInHierarchy;
+			if (live) foreach (Component c in go.m_Components.ToArray()) Ensure(c);
 			foreach (Transform child in go.m_Transform.m_Children.ToArray()) Refresh(child.m_GameObject);
+			if (!live) foreach (Component c in go.m_Components.ToArray()) Ensure(c);
 		}
 
 		static void Subtree(Transform t, List<GameObject> list)
@@ -230,7 +233,7 @@ namespace UnityEngine
 				List<GameObject> tree = new List<GameObject>();
 				Subtree(go.m_Transform, tree);
 				foreach (GameObject g in tree) comps.AddRange(g.m_Components);
-				foreach (Component c in comps) Disable(c);
+				for (int i = tree.Count - 1; i >= 0; i--) foreach (Component c in tree[i].m_Components.ToArray()) Disable(c);
 				foreach (Component c in comps) if (c.m_Awoken) Send(c, "OnDestroy");
 				foreach (Component c in comps) Kill(c);
 				foreach (GameObject g in tree) g.m_Destroyed = true;
@@ -259,7 +262,7 @@ namespace UnityEngine
 		{
 			c.m_Destroyed = true;
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb == null) return;
+			if ((object)mb == null) return;
 			mb.StopAllCoroutines();
 			invokes.RemoveAll(i => i.owner == (object)mb);
 		}

@@ -130,7 +130,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> s_Now = new HashSet<KeyCode>(), s_Before = new HashSet<KeyCode>();
 
 		public static void SetKey(KeyCode key, bool down) { if (down) s_Held.Add(key); else s_Held.Remove(key); }
-		internal static void Clear() { s_Held.Clear(); s_Now.Clear(); s_Before.Clear(); }
+		internal static void Clear() { s_Held.Clear(); s_Now.Clear(); s_Before.Clear(); mousePosition = Vector3.zero; }
 		internal static void NextFrame()
 		{
 			s_Before = s_Now;
@@ -139,7 +139,8 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return s_Now.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Now.Contains(key) && !s_Before.Contains(key); }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		// Screen pixels from the bottom left; host/ moves it.
+		public static Vector3 mousePosition { get; set; }
 	}
 
 	public enum KeyCode

@@ -177,6 +177,7 @@ namespace UnityEngine
 
 		static void Send(Collider2D self, Collider2D other, string name, Contact c)
 		{
+			if (!self.m_EnabledState || !other.m_EnabledState) return;
 			object arg = c.trigger ? (object)other : new Collision2D { m_Collider = other, m_Contacts = new ContactPoint2D[] { new ContactPoint2D { m_Point = c.point } } };
 			GameObject go = self.m_GameObject;
 			Rigidbody2D body = self.attachedRigidbody;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Camera and Screen (Unity engine, not available here): viewport/world/screen conversions from the camera's transform and lens, a fixed 1920x1080 screen; nothing is drawn.
+// Stand-in for UnityEngine.Camera and Screen (Unity engine, not available here): viewport/world/screen conversions from the camera's transform and lens, a screen that keeps its last resolution; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -84,9 +84,11 @@ namespace UnityEngine
 
 	public sealed class Screen
 	{
-		public static int width { get; private set; } = 1920;
-		public static int height { get; private set; } = 1080;
-		public static bool fullScreen { get; private set; } = true;
+		// The last resolution and window mode are kept in PlayerPrefs, so the next run starts at them; the first starts at 1920x1080 full screen.
+		public static int width { get { return Kept("Screen width", 1920); } }
+		public static int height { get { return Kept("Screen height", 1080); } }
+		public static bool fullScreen { get { return PlayerPrefs.GetInt("Screen windowed") == 0; } }
+		static int Kept(string key, int first) { int value = PlayerPrefs.GetInt(key); return value > 0 ? value : first; }
 
 		public static Resolution[] resolutions
 		{
@@ -102,9 +104,9 @@ namespace UnityEngine
 		public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
 		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
+			PlayerPrefs.SetInt("Screen width", width);
+			PlayerPrefs.SetInt("Screen height", height);
+			PlayerPrefs.SetInt("Screen windowed", fullscreen ? 0 : 1);
 		}
 	}
 }
