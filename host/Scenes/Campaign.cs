@@ -132,7 +132,7 @@ public static partial class Scenes
 		for (int i = 0; i < 6; i++)
 			ShopSlot(shop, "Card " + (i + 1), new Vector3(-200f + 200f * (i % 3), i < 3 ? 0f : 200f, 0f), false, false, -1);
 		ShopSlot(shop, "Reset", new Vector3(400f, 0f, 0f), false, true, -1);
-		Build.Add<CardShop>(shop, "playerStatBoxes", boxes, "positionIndicators", indicators, "startingSlots", starts, "resetCost", 0);
+		Build.Add<CardShop>(shop, "playerStatBoxes", boxes, "positionIndicators", indicators, "startingSlots", starts);
 		shop.SetActive(false);
 		return shop;
 	}
@@ -164,23 +164,23 @@ public static partial class Scenes
 			"selectedCardName", Build.Label(box, "CardName"), "selectedCardDesc", Build.Label(box, "CardDescription"), "statsContainer", rows.AddComponent<RectTransform>());
 	}
 
-	// The upgrade cards. Nothing in the game credits resources, so the common cards and the shop's reset are free and the
-	// rest cost credits; passive cards are sold only in the shop (no behaviour of theirs exists, they are kept as ids).
+	// The upgrade cards, priced against a cleared level's credits (its reward and bonus): a rare card costs three common ones
+	// (Stat.RareUpgradeCostMultiplier); passive cards are sold only in the shop (no behaviour of theirs exists, they are kept as ids).
 	static List<CardUpgrade> UpgradeCards()
 	{
 		return new List<CardUpgrade>
 		{
-			UpgradeCard("Heavy Rounds", MechStat.Damage, CardUpgrade.Rarity.Common, 0, "Weapon damage up."),
-			UpgradeCard("Armor Plating", MechStat.Defense, CardUpgrade.Rarity.Common, 0, "Damage taken down."),
-			UpgradeCard("Targeting Chip", MechStat.CritChance, CardUpgrade.Rarity.Common, 0, "Critical hit chance up."),
-			UpgradeCard("Shield Capacitor", MechStat.ShieldRegen, CardUpgrade.Rarity.Common, 0, "Shield regeneration up."),
-			UpgradeCard("Magnet Coil", MechStat.Powerup, CardUpgrade.Rarity.Common, 0, "Powerups last longer."),
-			UpgradeCard("Overcharger", MechStat.SuperAccumulation, CardUpgrade.Rarity.Common, 0, "Super meter fills faster."),
-			UpgradeCard("Titan Rounds", MechStat.Damage, CardUpgrade.Rarity.Rare, 3000, "Special: heavy damage bonus."),
-			UpgradeCard("Aegis Core", MechStat.Defense, CardUpgrade.Rarity.Rare, 3000, "Special: heavy armor bonus."),
-			UpgradeCard("Scavenger", MechStat.None, CardUpgrade.Rarity.Common, 2000, "Passive: scavenges salvage."),
-			UpgradeCard("Second Wind", MechStat.None, CardUpgrade.Rarity.Common, 2000, "Passive: back on your feet."),
-			Build.Set(UpgradeCard("Prototype", MechStat.Luck, CardUpgrade.Rarity.Common, 0, "Not yet in service."), "available", false)
+			UpgradeCard("Heavy Rounds", MechStat.Damage, CardUpgrade.Rarity.Common, 5000, "Weapon damage up."),
+			UpgradeCard("Armor Plating", MechStat.Defense, CardUpgrade.Rarity.Common, 5000, "Damage taken down."),
+			UpgradeCard("Targeting Chip", MechStat.CritChance, CardUpgrade.Rarity.Common, 5000, "Critical hit chance up."),
+			UpgradeCard("Shield Capacitor", MechStat.ShieldRegen, CardUpgrade.Rarity.Common, 5000, "Shield regeneration up."),
+			UpgradeCard("Magnet Coil", MechStat.Powerup, CardUpgrade.Rarity.Common, 5000, "Powerups last longer."),
+			UpgradeCard("Overcharger", MechStat.SuperAccumulation, CardUpgrade.Rarity.Common, 5000, "Super meter fills faster."),
+			UpgradeCard("Titan Rounds", MechStat.Damage, CardUpgrade.Rarity.Rare, 15000, "Special: heavy damage bonus."),
+			UpgradeCard("Aegis Core", MechStat.Defense, CardUpgrade.Rarity.Rare, 15000, "Special: heavy armor bonus."),
+			UpgradeCard("Scavenger", MechStat.None, CardUpgrade.Rarity.Common, 8000, "Passive: scavenges salvage."),
+			UpgradeCard("Second Wind", MechStat.None, CardUpgrade.Rarity.Common, 8000, "Passive: back on your feet."),
+			Build.Set(UpgradeCard("Prototype", MechStat.Luck, CardUpgrade.Rarity.Common, 5000, "Not yet in service."), "available", false)
 		};
 	}
 

@@ -32,15 +32,26 @@ public static partial class Scenes
 	{
 		managers.GetComponentInChildren<ChallengeManager>().Challenges = new List<ChallengeFrame>
 		{
-			ChallengePrefab("Lone Wolf", true, GameLevel.AsteroidField, 1, 1, false, new CustomizableOptions("Lone Wolf", false, false, false) { ArmorMultiplier = 0.5f, PlayerDamageMultiplier = 2f }),
-			ChallengePrefab("Steel Brawl", true, GameLevel.WaterWorld, 1, 4, true, new CustomizableOptions("Steel Brawl", false, false, false) { MeleeDamageMultiplier = 2f, ShieldMultiplier = 0.5f }),
-			ChallengePrefab("Iron Man", false, GameLevel.RobotFactory, 1, 4, true, new CustomizableOptions("Iron Man", false, false, false) { IronManMode = true })
+			ChallengePrefab("Lone Wolf", true, GameLevel.AsteroidField, 1, 1, false, new CustomizableOptions("Lone Wolf", false, false, false) { ArmorMultiplier = 0.5f, PlayerDamageMultiplier = 2f }, "Bigass Asteroid"),
+			ChallengePrefab("Steel Brawl", true, GameLevel.WaterWorld, 1, 4, true, new CustomizableOptions("Steel Brawl", false, false, false) { MeleeDamageMultiplier = 2f, ShieldMultiplier = 0.5f }, "Mola"),
+			ChallengePrefab("Iron Man", false, GameLevel.RobotFactory, 1, 4, true, new CustomizableOptions("Iron Man", false, false, false) { IronManMode = true }, "Robot Factory Power Source")
 		};
 	}
 
-	static ChallengeFrame ChallengePrefab(string name, bool available, GameLevel level, int minPlayers, int maxPlayers, bool loadout, CustomizableOptions ruleset)
+	// A challenge: its settings, and for its play the spawner a boss carries (OverrideWaveManager, on the health manager it asks for,
+	// its hitbox off, and a pool object), which brings the challenge's boss once (the boss's wave holds the screen for good). The boss
+	// brings its minions by its own spawner; they stop when it dies.
+	static ChallengeFrame ChallengePrefab(string name, bool available, GameLevel level, int minPlayers, int maxPlayers, bool loadout, CustomizableOptions ruleset, string boss)
 	{
-		return Build.Add<ChallengeFrame>(Engine.Prefab("Challenge " + name), "ChallengeSettings", new Challenge
+		GameObject go = Engine.Prefab("Challenge " + name);
+		go.AddComponent<CircleCollider2D>().enabled = false;
+		go.AddComponent<EnemyHealthManager>();
+		go.AddComponent<PoolObject>();
+		EnemyWave wave = Minions(name, boss, 0, 0.5f, "");
+		wave.exclusivityDuration = float.PositiveInfinity;
+		Build.Add<OverrideWaveManager>(go, "spawnCycleDuration", 4f, "waves", new[] { wave });
+		Serialized(go);
+		return Build.Add<ChallengeFrame>(go, "ChallengeSettings", new Challenge
 		{
 			IsAvailable = available, ChallengeName = name, Level = level, MinPlayers = minPlayers, MaxPlayers = maxPlayers,
 			CustomOptionsRuleset = ruleset, AllowLoadout = loadout, AllowedMechs = new List<MechClass>()

@@ -26,7 +26,7 @@ public class HaltijaNPCBehaviour : CenterPieceBehaviour {
 	protected override void OnSetup() {
 		base.OnSetup();
 		
-		if (Singleton<CampaignManager>.Instance.CurrentLevel.StoreNpcDialogue.Length == 0) {
+		if (Singleton<CampaignManager>.Instance.PreviousLevel.StoreNpcDialogue.Length == 0) {
 			Singleton<DialogueManager>.Instance.CreateDialogue(DialogueManager.DefaultDialogues.CardStoreNPC, new DialogueManager.DialogueAnswer(Singleton<CardUpgradeManager>.Instance.ShowCardShop), true);
 		} else {
 			Singleton<DialogueManager>.Instance.CreateDialogue(Singleton<CampaignManager>.Instance.PreviousLevel.StoreNpcDialogue, new DialogueManager.DialogueAnswer(Singleton<CardUpgradeManager>.Instance.ShowCardShop), true);

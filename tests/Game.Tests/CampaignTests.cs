@@ -59,6 +59,12 @@ namespace Game.Tests
 				HealthManager.DealDamage(player.InGamePlayer.healthManager, new Damage(100000f, PlayerType.Enemy));
 		}
 
+		// Each stat's upgrades.
+		static int[] Upgrades()
+		{
+			return GameManager.Instance.Players[0].SelectedMech.Stats.Select(s => s.UpgradeCount).ToArray();
+		}
+
 		[Fact]
 		public void NewCampaignIsSavedWhenItsLevelStartsThenListedLoadedAndDeleted()
 		{
@@ -139,47 +145,72 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ClearedLevelDebriefsShowsTheRewardShopsSavesAndBriefsTheNext()
+		public void ClearedLevelDebriefsCreditsTheRewardShopsSavesAndBriefsTheNextWhoseRestartKeepsItsCards()
 		{
 			string screen = FirstLevelCleared();
+			Player player = GameManager.Instance.Players[0];
+			int bonus = ScoreManager.Instance.GetIndividualScore(0) / 10, balance = 12000 + bonus;
 			Assert.Equal(GameState.CampaignLevelCleared, GameManager.Instance.CurrentGameState);
 			Assert.Contains(Complete + "Mission: MISSION", screen);
 			Assert.Contains(Complete + "Complete: COMPLETE", screen);
 			Assert.Contains(Complete + "Panel 1/MechName: SILVER WOLF", screen);
 			Assert.Contains(Complete + "Panel 1/MissionReward: 12000 Cr", screen);
+			Assert.Contains(Complete + "Panel 1/PerformanceBonus: " + bonus + " Cr", screen);
 			Assert.Contains(Complete + "Panel 1/NickName: \"", screen);
 			screen = Play.Type("wait 6");
 			Assert.Equal(GameState.CardShop, GameManager.Instance.CurrentGameState);
-			Assert.Contains("DialogueBox/Line: Welcome to my shop, pilots.", screen);
+			Assert.Contains("DialogueBox/Line: Hello, pilots! Spend your credits here, I have the best cards.", screen);
 			screen = Play.Type("press Return", "wait 2", "press UpArrow", "wait 0.5");
-			Assert.Contains(Shop + "Stats 1/Balance: 0 Cr", screen);
-			Assert.Contains(Shop + "Reset/Name: Reset shop /  / 0", screen);
-			Assert.Contains(Shop + "Card 1/Name: ", screen);
-			CardShopSelector[] slots = Object.FindObjectsOfType<CardShopSelector>().Where(c => !c.IsStartingSlot && !c.IsResetSlot).ToArray();
-			bool free = slots.First(c => c.name == "Card 1").Card.AdjustedCost(GameManager.Instance.Players[0]) == 0;
-			screen = Play.Type("press Return", "wait 0.5");
-			Assert.Equal(free, screen.Contains(Shop + "Card 1/Sold: SOLD"));
+			Assert.Contains(Shop + "Stats 1/Balance: " + balance + " Cr", screen);
+			Assert.Contains(Shop + "Reset/Name: Reset shop /  / 1000", screen);
+			// Cards 1 to 3 in turn: each is bought if the balance covers it, else refused; the balance never covers all three.
+			CardShopSelector[] slots = Object.FindObjectsOfType<CardShopSelector>().Where(c => !c.IsStartingSlot && !c.IsResetSlot).OrderBy(c => c.name).ToArray();
+			bool refused = false;
+			for (int i = 0; i < 3; i++)
+			{
+				int cost = slots[i].Card.AdjustedCost(player);
+				screen = Play.Type("press Return", "wait 0.5", "press RightArrow");
+				Assert.Equal(cost <= balance, screen.Contains(Shop + "Card " + (i + 1) + "/Sold: SOLD"));
+				refused |= cost > balance;
+				balance -= cost <= balance ? cost : 0;
+				Assert.Contains(Shop + "Stats 1/Balance: " + balance + " Cr", screen);
+			}
+			Assert.True(refused && balance < 12000 + bonus);
 			CardUpgrade[] offered = slots.Select(c => c.Card).ToArray();
-			Play.Type("press RightArrow", "press RightArrow", "press RightArrow", "press Return", "wait 0.5");
+			Play.Type("press Return", "wait 0.5");
 			Assert.NotEqual(offered, slots.Select(c => c.Card).ToArray());
+			Assert.Equal(balance - 1000, player.CurrentResources);
 			screen = Play.Type("press Escape", "wait 4");
 			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
 			Assert.Contains(Briefing + "Title: DEEP CURRENT", screen);
+			// A restart of the next level keeps the cards of the one cleared.
+			int[] cleared = Upgrades();
+			Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 5");
+			Play.Type("press Escape", "wait 0.5", "click Restart", "wait 0.5", "click Confirm", "wait 3");
+			Assert.Equal(0, Campaigns.CurrentCampaign.CurrentStageIndex);
+			Assert.Equal(cleared, Upgrades());
 			ToCampaignView(Application.dataPath);
 			Assert.Contains("Operation Deep Current - Water World", Play.Type("screen"));
+			Assert.Equal(balance - 1000, Campaigns.SavedCampaigns[0].PlayerInfo[0].resources);
+			Assert.Equal(12000 + bonus, Campaigns.SavedCampaigns[0].PlayerInfo[0].totalResources);
 		}
 
 		[Fact]
-		public void FailedLevelOffersRestartOrExitAndRestartFromPauseAsksFirst()
+		public void FailedLevelOffersRestartOrExitAndRestartFromPauseAsksFirstAndDropsTheLevelsCards()
 		{
 			NewCampaignDeployed();
 			Dismiss(2);
-			Play.Type("wait 2", "press Escape", "wait 0.5", "click Restart", "wait 0.5");
+			int[] start = Upgrades();
+			Play.Type("wait 16", "press Return", "wait 3");
+			Dismiss(1);
+			Assert.Equal(start.Sum() + 1, Upgrades().Sum());
+			Play.Type("press Escape", "wait 0.5", "click Restart", "wait 0.5");
 			Assert.True(MessageBox.IsVisible);
 			Assert.Equal("RESTART LEVEL?", MessageBox.Instance.Title.text);
 			Play.Type("click Confirm", "wait 3");
 			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
 			Assert.Equal(0, Campaigns.CurrentCampaign.CurrentStageIndex);
+			Assert.Equal(start, Upgrades());
 			Dismiss(2);
 			AllDown();
 			string screen = Play.Type("wait 4");

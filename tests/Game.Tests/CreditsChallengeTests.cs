@@ -33,7 +33,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LockedChallengeDoesNothingAndAnAvailableOnePlaysWithItsRuleset()
+		public void LockedChallengeDoesNothingAnAvailableOneFightsItsBossWithItsRulesetAndLeavingGivesThePresetsBack()
 		{
 			ToMenu();
 			string screen = Play.Type("click Challenges", "wait 1");
@@ -52,6 +52,22 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("Challenge Lone Wolf(Clone)"));
 			Assert.Equal(0.5f, OptionsManager.Instance.CurrentCustomOptions.ArmorMultiplier);
 			Assert.Equal(250f, GameManager.Instance.Players[0].InGamePlayer.healthManager.CurrentHealth);
+
+			// The challenge's boss comes, its minions with it; once it is dead they stop coming and the screen clears.
+			screen = Play.Type("wait 8");
+			CenterPieceBehaviour boss = UnityEngine.Object.FindObjectOfType<CenterPieceBehaviour>();
+			Assert.Equal("Bigass Asteroid(Clone)", boss.name);
+			Assert.Contains("HUD/BossHealthBar/Name: BIGASS ASTEROID", screen);
+			Assert.True(WaveManager.Instance.EnemiesOnScreen > 1);
+			HealthManager.DealDamage(boss.healthManager, new Damage(100000f, PlayerType.Player1));
+			Play.Type("wait 45");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<CenterPieceBehaviour>());
+			Assert.Equal(0, WaveManager.Instance.EnemiesOnScreen);
+
+			screen = Play.Type("press Escape", "wait 0.5", "click Exit To Menu", "wait 3", "press Escape", "wait 1", "click Options", "wait 1");
+			Assert.Equal(GameMode.None, GameManager.CurrentGameMode);
+			Assert.Contains("Rows/Preset/Value: temporary custom", screen);
+			Assert.Contains("Rows/ArmorAmount/Value: 100 %", screen);
 		}
 	}
 }

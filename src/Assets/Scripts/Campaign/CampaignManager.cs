@@ -57,6 +57,7 @@ public class CampaignManager : Singleton<CampaignManager> {
 			NewMenuManager.OnPlayerJoined -= HandlePlayerJoined;
 			GameManager.GameStateChanged -= HandleGameStateChanged;
 			NewMenuManager.MenuChanged -= HandleMenuChanged;
+			Campaign.CampaignLevelRestarted -= HandleCampaignLevelRestarted;
 		}
 
 		void OnEnable () {
@@ -67,6 +68,7 @@ public class CampaignManager : Singleton<CampaignManager> {
 			NewMenuManager.OnPlayerJoined += HandlePlayerJoined;
 			GameManager.GameStateChanged += HandleGameStateChanged;
 			NewMenuManager.MenuChanged += HandleMenuChanged;
+			Campaign.CampaignLevelRestarted += HandleCampaignLevelRestarted;
 		}
 
         void HandleSceneLoadEnded(GameManager gameManager, Scene scene) {
@@ -112,6 +114,9 @@ public class CampaignManager : Singleton<CampaignManager> {
 						for (int p = 0; p < GameManager.PlayerCount; p++) {
 							currentCampaign.PlayerInfo[p].SetLevelScore(GameManager.Instance.Info.CurrentLevel,
                                 ScoreManager.Instance.GetIndividualScore(p));
+							foreach (Stat stat in currentCampaign.PlayerInfo[p].mechStats) {
+								stat.KeepStageUpgrades();
+							}
 						}
 						CampaignLevelCleared(currentCampaign);
 						currentCampaign.Advance();
@@ -130,6 +135,14 @@ public class CampaignManager : Singleton<CampaignManager> {
 			} else {
 				currentCampaign.Advance();
 				NextStagePart(CurrentStagePart);
+			}
+		}
+
+		void HandleCampaignLevelRestarted(Campaign campaign) {
+			foreach (Campaign.PlayerCampaignInfo info in campaign.PlayerInfo) {
+				foreach (Stat stat in info.mechStats) {
+					stat.ResetStageUpgrades();
+				}
 			}
 		}
 

@@ -54,6 +54,12 @@ public class Stat
         {
             RemoveUpgrade();
         }
+        upgradesInStage = 0;
+    }
+
+    public void KeepStageUpgrades()
+    {
+        upgradesInStage = 0;
     }
 
     public void AddUpgrade()

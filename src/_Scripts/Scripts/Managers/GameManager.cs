@@ -791,6 +791,8 @@ public class GameManager : Singleton<GameManager> {
         Singleton<ScoreManager>.Instance.ToggleScoreDisplay(false);
         if (CurrentGameMode == GameMode.Campaign) {
             ResetAllPlayers();
+        } else if (CurrentGameMode == GameMode.Challenge) {
+            SetCurrentGameMode(GameMode.None);
         }
         MasterAudio.StopEverything();
         Utility.PlaySound("ui_back");
