@@ -214,7 +214,7 @@ public static partial class Scenes
 				CampaignStage(CampaignLines("The star is collapsing. Weapons are overheating: use your fists."), true, false, false, CampaignPart(CampaignWaves("Asteroids"), true, false, 0f, 2f))),
 			CampaignLevel(GameLevel.Hyperspace, "Last Jump", "30.10.2015", "23:59", "Hyperspace", "Follow the enemy through hyperspace and end this.", 20000,
 				CampaignLines("It is over. Welcome home, pilots."), CampaignLines("No time for shopping."),
-				CampaignStage(CampaignLines("Jumping to hyperspace. Hold on."), false, false, false, CampaignPart(CampaignWaves("Asteroids"), true, false, 0f, 2f)))
+				CampaignStage(CampaignLines("Jumping to hyperspace. Hold on."), false, false, false, CampaignPart(CampaignWaves("Asteroids", "Final Boss"), true, false, 0f, 2f)))
 		};
 	}
 

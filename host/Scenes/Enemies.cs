@@ -103,7 +103,8 @@ public static partial class Scenes
 		Build.Add<ModelPivot>(pivot, "modelObject", model);
 		pivot.transform.localScale = Vector3.one * radius;
 
-		Build.Add<Rigidbody2D>(go, "gravityScale", 0f);
+		// Mass for the death impulse (12000, 4000; EnemyHealthManager.cs:490): a dying enemy is knocked back about 10 units and sinks on screen.
+		Build.Add<Rigidbody2D>(go, "gravityScale", 0f, "mass", 1000f);
 		Build.Add<CircleCollider2D>(go, "radius", radius);
 		bool boss = typeof(CenterPieceBehaviour).IsAssignableFrom(typeof(T));
 		EnemyHealthManager hm = typeof(T) == typeof(GalaxyInvaderBehaviour) ? go.AddComponent<RelayHealthManager>() : go.AddComponent<EnemyHealthManager>();
@@ -267,8 +268,9 @@ public static partial class Scenes
 		Foe<BomberBehaviour>("Mola Bomber", 800, 250, 10, 3, "Cannon,Torpedo", "carpetBombMola", true);
 		GameObject anchor = Foe<AnchorClassBehaviour>("Anchor Class", 900, 200, 8, 3, "Chaingun", "movementCurve", sine, "movementFrequency", 3f, "amplitude", 1f);
 		Animate(Part(anchor, "ModelPivot/Model").gameObject, new[] { "firing" });
-		GameObject ortho = Foe<OrthocerasBehaviour>("Orthoceras", 1500, 300, 6, 4, "");
-		Animate(Part(ortho, "ModelPivot/Model").gameObject, new[] { "firing" }, "xMovement", Sine(2f));
+		// Its "firing" animation fires weapon system 0 by an event to the behaviour (EnemyBehaviour.FireWeapon).
+		GameObject ortho = Foe<OrthocerasBehaviour>("Orthoceras", 1500, 300, 6, 4, "Spread");
+		Animate(ortho, new[] { "firing:FireWeapon" }, "xMovement", Sine(2f)).runtimeAnimatorController.states[1].eventParameters["FireWeapon"] = 0;
 		Build.Add<GridFormation>(ortho, "rows", 2, "columns", 2, "FormationSpacing", new Vector2(6, 6), "FormationOffset", new Vector2(-8, 0));
 		GameObject interceptor = Foe<InterceptorDroneBehaviour>("Interceptor Drone", 600, 150, 16, 2, "Chaingun", "rotationSpeed", 90f);
 		interceptor.GetComponent<EnemyHealthManager>().deathAnimationDuration = 1f;
@@ -446,7 +448,7 @@ public static partial class Scenes
 		Set<BattlecruiserBehaviour>(cruiser, "topCannons", cannons[0], "bottomCannons", cannons[1]);
 		Spawner(cruiser, true, 6f, Minions("Cruiser Escort", "Fighter", 0, 0.2f, "", "Fighter", 0.5f, 0.8f, ""));
 
-		GameObject queen = Foe<HiveQueenBehaviour>("Hive Queen", 35000, 8000, 6, 10, "Spread,Melee,Beam,Missile@", "sporePrefabs", new[] { EnemyPrefabs["Organic Spore"], EnemyPrefabs["Organic Leech"] },
+		GameObject queen = Foe<HiveQueenBehaviour>("Hive Queen", 35000, 8000, 6, 10, "Spread,Melee,Beam,Missile@", "spawnInterval", 1f, "sporePrefabs", new[] { EnemyPrefabs["Organic Spore"], EnemyPrefabs["Organic Leech"] },
 			"clawDamage", new Damage(80, PlayerType.Enemy, DamageType.Melee, false, Vector3.zero), "slashDamage", new Damage(120, PlayerType.Enemy, DamageType.Melee, false, Vector3.zero));
 		Animate(Part(queen, "ModelPivot").gameObject, new[] { "!trigger_cancelHealing", "!death", "!laserFromBelow", "?healing", "?slashing" });
 		Build.Add<EnemyMeleeDestroyer>(Child(queen, "Melee Zone", Vector3.zero, 14f));
@@ -482,22 +484,24 @@ public static partial class Scenes
 		Spawner(factory, true, 6f, Minions("Factory Line", "Mechanical Pulser", 0, 0.2f, "", "Mechanical Pulser", 1, 0.8f, ""));
 
 		string guns = "Cannon,Missile,Spread";
-		for (int i = 3; i < 9; i++)
+		for (int i = 3; i < 10; i++)
 			guns += ",Cannon";
 		GameObject achilles = Foe<AchillesBehaviour>("Achilles", 40000, 10000, 10, 9, guns, "entryPhaseMovementCurve", ease, "entryPhaseRotationCurve", bell,
-			"entryPhasePositions", new[] { new Vector2(30, 15), new Vector2(30, -15), new Vector2(20, 0) }, "turretsPhaseRotationCurve", bell, "spinPhaseMoveForthCurve", ease,
+			"entryPhasePositions", new[] { new Vector2(30, 15), new Vector2(30, -15), new Vector2(20, 0), new Vector2(40, 0) }, "turretsPhaseRotationCurve", bell, "spinPhaseMoveForthCurve", ease,
 			"spinPhaseMoveBackCurve", ease, "spinPhaseRotationCurve", ease, "spinPhasePosition", new Vector2(-10, 0), "missilePhaseMovementCurve", bell, "actionFlipCurve", ease,
 			"stunFlipCurve", ease, "stunRecoveryCurve", ease, "lights", new Light[0]);
 		Set<AchillesBehaviour>(achilles, "flippingCore", Child(achilles, "Core", Vector3.zero).transform);
 		Spawner(achilles, true, 6f, Minions("Achilles Escort", "Interceptor Drone", 0, 0.2f, "", "Interceptor Drone", 0.5f, 0.8f, ""));
 
-		GameObject final = Foe<FinalBossBehaviour>("Final Boss", 50000, 20000, 4, 12, "Cannon,Chaingun,Beam,Spread,Missile,Beam,Spread", "beamBroadcastCurve", ease, "decelerationCurve", bell,
+		GameObject final = Foe<FinalBossBehaviour>("Final Boss", 50000, 20000, 4, 12, "Cannon,Chaingun,Beam,Spread,Missile,Beam,Spread,Spread", "beamBroadcastCurve", ease, "decelerationCurve", bell,
 			"accelerationCurve", ease, "playlistName", "Final Boss", "showHealthBar", false);
 		GameObject bank = Child(final, "Weapon Bank", Vector3.zero);
 		Build.Add<Rotator>(bank, "rotationSpeed", 0f, "rotationAxis", Vector3.forward);
 		Animate(Child(final, "Rig", Vector3.zero), new[] { "!Phase2Start", "!Explode", "!Charge", "!Beam", "!Laugh", "!Idle", "?Ultimate" }).gameObject.AddComponent<FinalBossRigManager>();
-		Set<FinalBossBehaviour>(final, "mainWeaponBank", bank.transform, "beamOrigins", new[] { Child(final, "Beam Top", new Vector3(0, 6, 0)).transform, Child(final, "Beam Bottom", new Vector3(0, -6, 0)).transform },
-			"chestBeamOrigin", Child(final, "Chest", Vector3.zero).transform);
+		Transform[] beams = { Child(final, "Beam Top", new Vector3(0, 6, 0)).transform, Child(final, "Beam Bottom", new Vector3(0, -6, 0)).transform, Child(final, "Chest", Vector3.zero).transform };
+		foreach (Transform beam in beams)
+			Child(beam.gameObject, "Beam End", Vector3.forward * 60f);
+		Set<FinalBossBehaviour>(final, "mainWeaponBank", bank.transform, "beamOrigins", new[] { beams[0], beams[1] }, "chestBeamOrigin", beams[2]);
 		Spawner(final, true, 6f, Minions("Final Guard", "Drone", 0, 0.2f, "", "Drone", 0.5f, 0.8f, ""));
 
 		GameObject npc = Foe<HaltijaNPCBehaviour>("Haltija NPC", 0, 0, 4, 3, "", "showHealthBar", false);
@@ -600,7 +604,7 @@ public static partial class Scenes
 		Wave("Mobile Fortification", 2, 2f, 0, "Mobile Fortification", 0, 0.5f, "");
 		Wave("Rockets", 2, 2f, 0, "Rocket", 0, 0.2f, "", "Rocket", 0.2f, 0.5f, "", "Rocket", 0.4f, 0.8f, "");
 		Wave("Flatfish", 2, 2f, 0, "Flatfish", 0, 0.3f, "", "Flatfish", 0.4f, 0.6f, "", "Flatfish", 0.8f, 0, "Dive Bottom");
-		Wave("Ice Meteors", 2, 2f, 1, "Ice Meteor", 0, 0.8f, "", "Ice Meteor", 0.5f, 0.2f, "");
+		Wave("Ice Meteors", 2, 2f, 1, "Ice Meteor", 0, 0.8f, "Dive Top", "Ice Meteor", 0.5f, 0.2f, "Dive Bottom");
 		Wave("Turret Asteroids", 2, 2f, 0, "Turret Asteroid", 0, 0.3f, "", "Turret Asteroid", 1, 0.7f, "");
 		Wave("Galaxy Invader Scouts", 2, 2f, 0, "Galaxy Invader", 0, 0.4f, "", "Galaxy Invader", 0.5f, 0.6f, "");
 		Wave("Scrapyard", 2, 2f, 0, "Scrapyard Scrap", 0, 0.3f, "", "Scrapyard Scrap", 0.7f, 0.75f, "", "Drone", 1, 0.5f, "");
@@ -617,7 +621,8 @@ public static partial class Scenes
 		Wave("Hephaestus", 5, 2f, 0, "Hephaestus", 0, 0.5f, "");
 		Wave("Berserker Drones", 5, 2f, 0, "Berserker Drone", 0, 0.3f, "", "Berserker Drone", 0.4f, 0.7f, "", "Berserker Drone", 0.8f, 0.5f, "");
 		Wave("Energy Wall", 5, 2f, 0, "Energy Wall", 0, 0.5f, "", "Drone", 1, 0.3f, "", "Drone", 1.3f, 0.7f, "");
-		Wave("Beam Wall", 5, 2f, 0, "Beam Wall", 0, 0.5f, "");
+		// The beam wall shuttles 30 to the right and back: it comes in far enough from the edge to stay on screen.
+		Wave("Beam Wall", 5, 2f, 0, "Beam Wall", 0, 0.5f, "").GetComponent<SpawnPoint>().xPosition = 0.75f;
 		Wave("Phalanx", 5, 2f, 0, "Phalanx", 0, 0.3f, "", "Phalanx", 0.5f, 0.7f, "");
 		Wave("Phalanx Formation", 6, 2f, 0, "Phalanx Formation", 0, 0.5f, "");
 		Wave("Proioxis", 5, 2f, 0, "Proioxis", 0, 0.6f, "");
@@ -638,6 +643,8 @@ public static partial class Scenes
 		BossWave("Hive Queen", 12);
 		BossWave("Galaxy Invaders", 6);
 		BossWave("Achilles", 15);
-		BossWave("Final Boss", 18);
+		// The Final Boss's 120 s timer ends in a white-out and locked input (FinalBossBehaviour, BossPhaseBehaviour) that only the campaign
+		// moves on from: it comes in the campaign's last level (Campaign.cs), not in the gauntlet.
+		Build.Set(Wave("Final Boss", 1, 2f, 0, "Final Boss", 0f, 0.5f, ""), "_useInGauntlet", false).waveType = WaveType.Boss;
 	}
 }

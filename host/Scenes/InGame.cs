@@ -83,6 +83,8 @@ public static partial class Scenes
 		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("PlayerBullets"), LayerMask.NameToLayer("EnemyBullets"), true);
 		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Players"), LayerMask.NameToLayer("Players"), true);
 		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Enemies"), LayerMask.NameToLayer("Enemies"), true);
+		// An intangible enemy (warping in, dying) passes through the others.
+		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("IntangibleEnemies"), LayerMask.NameToLayer("Enemies"), true);
 
 		GameObject cameraRig = Build.Obj("CameraManager");
 		CameraManager cameras = Build.Add<CameraManager>(cameraRig);
@@ -98,11 +100,12 @@ public static partial class Scenes
 
 		Build.Add<WaveManager>(Build.Obj("WaveManager"), "cardShopNpcWave", Resources.Load<EnemyWave>("Waves/Card Shop NPC"));
 
-		// The screen edge: what leaves this box is despawned.
+		// The screen edge: what leaves this box is despawned. The camera sees 205 x 115 on the zero plane; the code counts what is 10 past
+		// an edge as gone (Collectible.cs:77, BeamWallBehaviour.cs:103) and brings enemies in from there (GalaxyInvadersBehaviour.cs:67).
 		GameObject despawner = Build.Obj("Despawner");
 		despawner.layer = LayerMask.NameToLayer("Despawner");
 		Build.Add<Rigidbody2D>(despawner, "isKinematic", true, "gravityScale", 0f);
-		Build.Add<BoxCollider2D>(despawner, "isTrigger", true, "size", new Vector2(260f, 150f));
+		Build.Add<BoxCollider2D>(despawner, "isTrigger", true, "size", new Vector2(225f, 135f));
 		Build.Add<DespawnManager>(despawner);
 
 		GameObject hud = Build.Obj("HUD");
@@ -263,7 +266,7 @@ public static partial class Scenes
 		Build.Add<PoolObject>(player);
 		Build.Add<WeaponManager>(player);
 		Build.Add<PlayerMovementManager>(player, "speed", 50f, "myAnim", animator, "thrusterSystem", thrust);
-		Build.Add<PlayerHealthManager>(player, "invulnerabilityShield", invulnerability.GetComponent<Collider2D>(), "leechAttachmentTransform", leech.transform,
+		Build.Add<PlayerHealthManager>(player, "shieldRegenerationRate", 50f, "invulnerabilityShield", invulnerability.GetComponent<Collider2D>(), "leechAttachmentTransform", leech.transform,
 			"blackBearMeleeShield", reflector.GetComponent<Collider2D>());
 		Build.Add<PlayerManager>(player, "powerupCollector", collector.GetComponent<CircleCollider2D>());
 		Build.Add<PlayerInputManager>(player);

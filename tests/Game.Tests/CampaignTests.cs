@@ -204,6 +204,13 @@ namespace Game.Tests
 			{
 				Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 8");
 				Dismiss(3);
+				// The last level brings the Final Boss: its 120 s timer ends it.
+				if (level == Campaigns.CampaignLevelData.Count - 1)
+				{
+					foreach (PlayerHealthManager player in Object.FindObjectsOfType<PlayerHealthManager>())
+						player.IsInvulnerable = true;
+					Play.Type("wait 125");
+				}
 				Play.Type("wait 6", "press Return", "wait 3");
 				if (level < Campaigns.CampaignLevelData.Count - 1)
 					Play.Type("wait 11", "press Return", "wait 2", "press Escape", "wait 4");

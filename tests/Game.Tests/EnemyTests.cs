@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,28 @@ namespace Game.Tests
 			HealthManager.DealDamage(enemy.healthManager, new Damage(amount, PlayerType.Player1, type, false, enemy.transform.position));
 		}
 
+		// Runs frames until the boss's attack pattern comes to its last phase with no exception logged on the way (what the engine
+		// logs goes to the console); false if it does not within the seconds given.
+		static bool ReachesLastPhase(CenterPieceBehaviour boss, float seconds)
+		{
+			System.Array phases = (System.Array)typeof(CenterPieceBehaviour).GetField("attackPatterns", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(boss);
+			PropertyInfo index = typeof(CenterPieceBehaviour).GetProperty("CurrentPatternIndex", BindingFlags.Instance | BindingFlags.NonPublic);
+			System.IO.TextWriter console = System.Console.Out;
+			System.IO.StringWriter log = new System.IO.StringWriter();
+			System.Console.SetOut(log);
+			try
+			{
+				for (int frame = 0; frame < seconds * 60; frame++, UnityPlayer.Wait(UnityPlayer.FrameTime))
+					if (phases == null || (int)index.GetValue(boss) == phases.Length - 1)
+						return !log.ToString().Contains("Exception");
+				return false;
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+		}
+
 		[Theory]
 		[InlineData("Drones", "Drone", true)]
 		[InlineData("Fighters", "Fighter", true)]
@@ -45,33 +68,41 @@ namespace Game.Tests
 		[InlineData("Asteroids", "Asteroid Large", false)]
 		[InlineData("Old Mola", "Old Mola", true)]
 		[InlineData("Anchor Class", "Anchor Class", true)]
-		[InlineData("Orthoceras Escort", "Orthoceras", false)]
+		[InlineData("Orthoceras Escort", "Orthoceras", true)]
 		[InlineData("Kobolds", "Kobold", true)]
+		[InlineData("Ice Meteors", "Ice Meteor", false)]
 		[InlineData("Turret Asteroids", "Turret Asteroid", true)]
 		[InlineData("Beamers", "Beamer", true)]
 		[InlineData("Discs", "Disc", true)]
 		[InlineData("Mechanical Pulsers", "Mechanical Pulser", true)]
 		[InlineData("Crab Beetles", "Organic Crab Beetle", true)]
+		[InlineData("Cyst Clumps", "Organic Cyst Clump", false)]
 		[InlineData("Spores", "Organic Spore", false)]
 		[InlineData("Hephaestus", "Hephaestus", true)]
-		[InlineData("Energy Wall", "Energy Wall", true)]
+		[InlineData("Energy Wall", "Energy Wall", false)]
+		[InlineData("Beam Wall", "Beam Wall", true)]
 		[InlineData("Phalanx Formation", "Phalanx Formation", false)]
 		[InlineData("Proioxis", "Proioxis", true)]
 		[InlineData("Organic Wave Spawner", "Organic Wave Spawner", false)]
 		[InlineData("Spore Host", "Spore Host", true)]
-		public void EachKindSpawnsOffTheRightEdgeWarpsInMovesFiresAndDiesForItsScore(string wave, string kind, bool fires)
+		public void EachKindSpawnsOffTheRightEdgeWarpsInMovesOnScreenFiresAndDiesForItsScore(string wave, string kind, bool fires)
 		{
 			InGame();
 			Scenes.EnemyWaves[wave].Activate(WaveManager.Instance);
-			Play.Type("wait 0.1");
+			Play.Type("wait 0.05");
 			EnemyBehaviour enemy = Enemies(kind).First();
 			Assert.True(enemy.transform.position.x > CameraManager.CameraBounds.right * 0.9f);
 			Assert.False(enemy.isActive);
-			Play.Type("wait 2.5");
+			Play.Type("wait 0.5");
+			Vector3 warpedIn = enemy.transform.position;
+			bool fired = false;
+			foreach (EnemyWeaponMount mount in Enemies().Where(e => e.name.StartsWith(kind)).SelectMany(e => e.GetComponentsInChildren<EnemyWeaponMount>()))
+				mount.OnFire += m => fired = true;
+			Play.Type("wait 2");
 			Assert.True(enemy.isActive);
-			Assert.True(enemy.transform.position.x < CameraManager.CameraBounds.right);
-			if (fires)
-				Assert.True(Shots() > 0);
+			Assert.NotEqual(warpedIn, enemy.transform.position);
+			Assert.True(CameraManager.IsPointInCameraView(enemy.transform.position));
+			Assert.True(fired || !fires);
 			int score = ScoreManager.Instance.GetIndividualScore(0);
 			float health = enemy.healthManager.CurrentHealth;
 			bool died = false, despawned = false;
@@ -80,7 +111,9 @@ namespace Game.Tests
 			Hit(enemy, health / 2f);
 			Assert.True(enemy.healthManager.CurrentHealth < health && !died);
 			Hit(enemy, enemy.healthManager.CurrentHealth);
-			Play.Type("wait 2.5");
+			Play.Type("wait 0.5");
+			Assert.True(despawned || CameraManager.IsPointInCameraView(enemy.transform.position));
+			Play.Type("wait 2");
 			Assert.True(died && despawned);
 			Assert.Equal(score + enemy.GetComponent<EnemyScoreManager>().ScoreAmount, ScoreManager.Instance.GetIndividualScore(0));
 		}
@@ -99,7 +132,7 @@ namespace Game.Tests
 		[InlineData("Skeld", "SKELD", DamageType.General)]
 		[InlineData("Robot Factory Power Source", "ROBOT FACTORY POWER SOURCE", DamageType.General)]
 		[InlineData("Achilles", "ACHILLES", DamageType.General)]
-		public void EachBossShowsItsBarRunsItsSpawnerEnragesAndDies(string boss, string title, DamageType enrageBy)
+		public void EachBossShowsItsBarRunsItsSpawnerEnragesCyclesItsPhasesAndDies(string boss, string title, DamageType enrageBy)
 		{
 			InGame();
 			EnemyWave wave = Scenes.EnemyWaves[boss];
@@ -115,18 +148,22 @@ namespace Game.Tests
 			Assert.True(minions > 0);
 
 			Hit(centerPiece, centerPiece.healthManager.CurrentHealth * 0.75f, enrageBy);
-			Assert.True((bool)typeof(CenterPieceBehaviour).GetField("enraged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(centerPiece), centerPiece.healthManager.HealthPercentage + " " + centerPiece.healthManager.CurrentHealth);
+			Assert.True((bool)typeof(CenterPieceBehaviour).GetField("enraged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(centerPiece), centerPiece.healthManager.HealthPercentage + " " + centerPiece.healthManager.CurrentHealth);
+			Assert.True(ReachesLastPhase(centerPiece, 40));
 			int score = ScoreManager.Instance.GetIndividualScore(0);
+			// Some phases take no hits (Caridea's closed hatch).
+			for (int i = 0; i < 30 && !centerPiece.healthManager.IsDeadOrDying; i++, Play.Type("wait 0.5"))
+				Hit(centerPiece, centerPiece.healthManager.CurrentHealth);
 			Play.Type("wait 0.5");
-			Hit(centerPiece, centerPiece.healthManager.CurrentHealth);
-			Play.Type("wait 4");
+			Assert.True(CameraManager.IsPointInCameraView(centerPiece.transform.position));
+			Play.Type("wait 3");
 			Assert.False(centerPiece.gameObject.activeSelf);
 			Assert.True(ScoreManager.Instance.GetIndividualScore(0) >= score + centerPiece.GetComponent<EnemyScoreManager>().ScoreAmount);
 			Assert.False(CenterPieceBehaviour.BossFightActive);
 		}
 
 		[Fact]
-		public void TheFinalBossFadesInShowsItsBarAndCannotBeKilledBeforeItsTimer()
+		public void TheFinalBossFadesInShowsItsBarCyclesItsPhasesAndDiesOnlyByItsTimer()
 		{
 			InGame();
 			Scenes.EnemyWaves["Final Boss"].Activate(WaveManager.Instance);
@@ -139,6 +176,12 @@ namespace Game.Tests
 			Play.Type("wait 2");
 			Assert.True(boss.gameObject.activeSelf && boss.healthManager.CurrentHealth > 0);
 			Assert.True(Shots() > 0);
+			Assert.True(ReachesLastPhase(boss, 70));
+			int score = ScoreManager.Instance.GetIndividualScore(0);
+			for (int i = 0; i < 70 && boss.gameObject.activeSelf; i++)
+				Play.Type("wait 1");
+			Assert.False(boss.gameObject.activeSelf);
+			Assert.Equal(score + boss.GetComponent<EnemyScoreManager>().ScoreAmount, ScoreManager.Instance.GetIndividualScore(0));
 		}
 
 		[Fact]
@@ -147,9 +190,12 @@ namespace Game.Tests
 			InGame(true);
 			GauntletManager.Instance.Advance();
 			GauntletManager.Instance.Advance();
+			Assert.DoesNotContain(GauntletManager.Instance.GauntletLevel.Waves, w => w.GetComponent<SpawnPoint>().enemyPrefab.GetComponent<FinalBossBehaviour>() != null);
 			foreach (EnemyBehaviour enemy in Enemies())
 				PoolManager.Instance.Despawn(enemy.gameObject);
-			Play.Type("wait 8");
+			// Left alone, path fliers fly off and are despawned: the boss wave waits for an empty screen.
+			Scenes.EnemyWaves["Interceptor Loop"].Activate(WaveManager.Instance);
+			Play.Type("wait 14");
 			CenterPieceBehaviour boss = Enemies().OfType<CenterPieceBehaviour>().Single();
 			Assert.Equal(3, GauntletManager.Instance.CurrentStage);
 			Assert.True(boss.GetComponent<EnemyScoreManager>().ScoreAmount >= 3000);

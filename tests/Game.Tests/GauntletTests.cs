@@ -96,8 +96,9 @@ namespace Game.Tests
 			Assert.Equal(400, player.CurrentHealth);
 			Play.Type("wait 0.5");
 			Assert.Equal(0, player.CurrentShields);
-			Play.Type("wait 2");
-			Assert.True(player.CurrentShields > 0);
+			player.IsInvulnerable = true;
+			Play.Type("wait 12");
+			Assert.Equal(player.MaxShields, player.CurrentShields);
 			Assert.Equal(400, player.CurrentHealth);
 		}
 
