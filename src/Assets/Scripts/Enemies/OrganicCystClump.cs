@@ -83,9 +83,6 @@ public class OrganicCystClumpBehaviour : SimpleEnemyBehaviour
         yield return new WaitForEndOfFrame();
 
         healthManager.DoDeathExplosion(myTrans.position, 1f, EnemyHealthManager.ExplosionType.Organic);
-        // A dying clump is left to its health manager's death routine, which ends in its death (and score).
-        if (!healthManager.IsDeadOrDying)
-            Singleton<PoolManager>.Instance.Despawn(GetComponent<PoolObject>(), false);
     }
 
     private void OnTriggerEnter2D(Collider2D other)
