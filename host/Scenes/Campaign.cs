@@ -165,7 +165,7 @@ public static partial class Scenes
 	}
 
 	// The upgrade cards, priced against a cleared level's credits (its reward and bonus): a rare card costs three common ones
-	// (Stat.RareUpgradeCostMultiplier); passive cards are sold only in the shop (no behaviour of theirs exists, they are kept as ids).
+	// (Stat.RareUpgradeCostMultiplier). No passive card: no behaviour of theirs exists.
 	static List<CardUpgrade> UpgradeCards()
 	{
 		return new List<CardUpgrade>
@@ -178,18 +178,14 @@ public static partial class Scenes
 			UpgradeCard("Overcharger", MechStat.SuperAccumulation, CardUpgrade.Rarity.Common, 5000, "Super meter fills faster."),
 			UpgradeCard("Titan Rounds", MechStat.Damage, CardUpgrade.Rarity.Rare, 15000, "Special: heavy damage bonus."),
 			UpgradeCard("Aegis Core", MechStat.Defense, CardUpgrade.Rarity.Rare, 15000, "Special: heavy armor bonus."),
-			UpgradeCard("Scavenger", MechStat.None, CardUpgrade.Rarity.Common, 8000, "Passive: scavenges salvage."),
-			UpgradeCard("Second Wind", MechStat.None, CardUpgrade.Rarity.Common, 8000, "Passive: back on your feet."),
 			Build.Set(UpgradeCard("Prototype", MechStat.Luck, CardUpgrade.Rarity.Common, 5000, "Not yet in service."), "available", false)
 		};
 	}
 
 	static CardUpgrade UpgradeCard(string name, MechStat stat, CardUpgrade.Rarity rarity, int cost, string description)
 	{
-		bool passive = stat == MechStat.None;
-		return Build.Set(new CardUpgrade(), "name", name, "category", passive ? CardUpgrade.UpgradeCategory.PassiveBehaviour : CardUpgrade.UpgradeCategory.MechStatBoost,
-			"rarity", rarity, "mechStatsToBoost", passive ? new StatBonus[0] : new[] { new StatBonus(stat, 1) }, "description", description, "uiGraphic", new Sprite(),
-			"cost", cost, "available", true, "onlyInStore", passive);
+		return Build.Set(new CardUpgrade(), "name", name, "category", CardUpgrade.UpgradeCategory.MechStatBoost, "rarity", rarity, "mechStatsToBoost", new[] { new StatBonus(stat, 1) },
+			"description", description, "uiGraphic", new Sprite(), "cost", cost, "available", true);
 	}
 
 	// The campaign: a level for each GameLevel, short stages of waves from Resources "Waves", the last one ending the campaign.
@@ -205,7 +201,7 @@ public static partial class Scenes
 				CampaignStage(CampaignLines("Supers are offline for this stretch."), false, false, true, CampaignPart(CampaignWaves("Drones"), true, false, 0f, 2f))),
 			CampaignLevel(GameLevel.WaterWorld, "Deep Current", "23.10.2015", "12:00", "Thalassa", "Break through the waterline defences.", 12000,
 				CampaignLines("The waterline is ours."), new DialogueLine[0],
-				CampaignStage(new DialogueLine[0], false, false, false, CampaignPart(CampaignWaves("Remoras"), true, false, 0f, 2f))),
+				CampaignStage(new DialogueLine[0], false, false, false, CampaignPart(CampaignWaves("Remoras", "Mola"), true, false, 0f, 2f))),
 			CampaignLevel(GameLevel.RobotFactory, "Iron Hammer", "25.10.2015", "18:30", "Forge Moon", "Shut down the robot factory.", 14000,
 				CampaignLines("Factory offline."), CampaignLines("Back again? The factory scrap buys good cards."),
 				CampaignStage(CampaignLines("The factory field jams your melee systems."), false, true, false, CampaignPart(CampaignWaves("Drones"), true, false, 0f, 2f))),

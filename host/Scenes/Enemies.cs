@@ -268,9 +268,12 @@ public static partial class Scenes
 		Foe<BomberBehaviour>("Mola Bomber", 800, 250, 10, 3, "Cannon,Torpedo", "carpetBombMola", true);
 		GameObject anchor = Foe<AnchorClassBehaviour>("Anchor Class", 900, 200, 8, 3, "Chaingun", "movementCurve", sine, "movementFrequency", 3f, "amplitude", 1f);
 		Animate(Part(anchor, "ModelPivot/Model").gameObject, new[] { "firing" });
-		// Its "firing" animation fires weapon system 0 by an event to the behaviour (EnemyBehaviour.FireWeapon).
+		// Its "firing" animation fires weapon system 0 by an event to the behaviour (EnemyBehaviour.FireWeapon); it moves by xMovement in both states,
+		// as the firing trigger comes as often as the state lasts.
 		GameObject ortho = Foe<OrthocerasBehaviour>("Orthoceras", 1500, 300, 6, 4, "Spread");
-		Animate(ortho, new[] { "firing:FireWeapon" }, "xMovement", Sine(2f)).runtimeAnimatorController.states[1].eventParameters["FireWeapon"] = 0;
+		AnimatorState orthoFiring = Animate(ortho, new[] { "firing:FireWeapon" }, "xMovement", Sine(2f)).runtimeAnimatorController.states[1];
+		orthoFiring.eventParameters["FireWeapon"] = 0;
+		orthoFiring.curves["xMovement"] = Sine(2f);
 		Build.Add<GridFormation>(ortho, "rows", 2, "columns", 2, "FormationSpacing", new Vector2(6, 6), "FormationOffset", new Vector2(-8, 0));
 		GameObject interceptor = Foe<InterceptorDroneBehaviour>("Interceptor Drone", 600, 150, 16, 2, "Chaingun", "rotationSpeed", 90f);
 		interceptor.GetComponent<EnemyHealthManager>().deathAnimationDuration = 1f;

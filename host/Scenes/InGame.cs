@@ -263,7 +263,7 @@ public static partial class Scenes
 
 		Build.Add<Rigidbody2D>(player, "gravityScale", 0f, "isKinematic", true);
 		Build.Add<CircleCollider2D>(player, "radius", 2f);
-		Build.Add<PoolObject>(player);
+		Build.Add<PoolObject>(player, "ignoreOutsideScreenDespawn", true);
 		Build.Add<WeaponManager>(player);
 		Build.Add<PlayerMovementManager>(player, "speed", 50f, "myAnim", animator, "thrusterSystem", thrust);
 		Build.Add<PlayerHealthManager>(player, "shieldRegenerationRate", 50f, "invulnerabilityShield", invulnerability.GetComponent<Collider2D>(), "leechAttachmentTransform", leech.transform,

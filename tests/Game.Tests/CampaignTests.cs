@@ -43,13 +43,31 @@ namespace Game.Tests
 			return Play.Type("wait 0.5");
 		}
 
-		// The first level played to its end: stage one, its card pick, stage two and the debrief: the mission complete screen.
-		static string FirstLevelCleared()
+		// The first level played to its end: stage one, its card pick, stage two and the debrief (in which what is given happens): the mission complete screen.
+		static string FirstLevelCleared(System.Action inDebrief = null)
 		{
 			NewCampaignDeployed();
+			return FirstLevelPlayed(inDebrief);
+		}
+
+		static string FirstLevelPlayed(System.Action inDebrief = null)
+		{
 			Dismiss(2);
 			Play.Type("wait 16", "press Return", "wait 3", "press Return", "wait 4");
+			inDebrief?.Invoke();
 			return Play.Type("press Return", "wait 8");
+		}
+
+		// Bumps from the right, as an enemy's collision knocks a mech back (PlayerHealthManager.Knockback): out of play nothing holds it on screen.
+		static void KnockedPastTheLeftEdge()
+		{
+			PlayerHealthManager mech = GameManager.Instance.Players[0].InGamePlayer.healthManager;
+			for (int i = 0; i < 3; i++)
+			{
+				mech.Knockback(mech.transform.position + Vector3.right);
+				Play.Type("wait 0.3");
+			}
+			Assert.True(mech.transform.position.x < -CameraManager.ZeroPlane.x - 10f, mech.transform.position + " " + GameManager.Instance.CurrentGameState);
 		}
 
 		// Every player's mech takes a blow no shield holds.
@@ -147,14 +165,14 @@ namespace Game.Tests
 		[Fact]
 		public void ClearedLevelDebriefsCreditsTheRewardShopsSavesAndBriefsTheNextWhoseRestartKeepsItsCards()
 		{
-			string screen = FirstLevelCleared();
+			string screen = FirstLevelCleared(KnockedPastTheLeftEdge);
 			Player player = GameManager.Instance.Players[0];
-			int bonus = ScoreManager.Instance.GetIndividualScore(0) / 10, balance = 12000 + bonus;
+			int bonus = ScoreManager.Instance.GetIndividualScore(0) / 10, balance = 10000 + bonus;
 			Assert.Equal(GameState.CampaignLevelCleared, GameManager.Instance.CurrentGameState);
 			Assert.Contains(Complete + "Mission: MISSION", screen);
 			Assert.Contains(Complete + "Complete: COMPLETE", screen);
 			Assert.Contains(Complete + "Panel 1/MechName: SILVER WOLF", screen);
-			Assert.Contains(Complete + "Panel 1/MissionReward: 12000 Cr", screen);
+			Assert.Contains(Complete + "Panel 1/MissionReward: 10000 Cr", screen);
 			Assert.Contains(Complete + "Panel 1/PerformanceBonus: " + bonus + " Cr", screen);
 			Assert.Contains(Complete + "Panel 1/NickName: \"", screen);
 			screen = Play.Type("wait 6");
@@ -163,8 +181,16 @@ namespace Game.Tests
 			screen = Play.Type("press Return", "wait 2", "press UpArrow", "wait 0.5");
 			Assert.Contains(Shop + "Stats 1/Balance: " + balance + " Cr", screen);
 			Assert.Contains(Shop + "Reset/Name: Reset shop /  / 1000", screen);
-			// Cards 1 to 3 in turn: each is bought if the balance covers it, else refused; the balance never covers all three.
+			// Each card the shop can deal takes effect at a level start (CardUpgrade.Use, PlayerManager.cs:146).
+			foreach (CardUpgrade card in Enumerable.Range(0, 16).Select(CardUpgradeManager.Instance.GetCardUpgrade).Where(c => c != null))
+				card.Use(player.InGamePlayer);
+			// The reset (right of card 3) deals new cards; then cards 1 to 3 in turn: each is bought if the balance covers it, else refused; the balance never covers all three.
 			CardShopSelector[] slots = Object.FindObjectsOfType<CardShopSelector>().Where(c => !c.IsStartingSlot && !c.IsResetSlot).OrderBy(c => c.name).ToArray();
+			CardUpgrade[] offered = slots.Select(c => c.Card).ToArray();
+			Play.Type("press RightArrow", "press RightArrow", "press RightArrow", "press Return", "wait 0.5", "press LeftArrow", "press LeftArrow", "press LeftArrow");
+			Assert.NotEqual(offered, slots.Select(c => c.Card).ToArray());
+			balance -= 1000;
+			Assert.Equal(balance, player.CurrentResources);
 			bool refused = false;
 			for (int i = 0; i < 3; i++)
 			{
@@ -175,11 +201,7 @@ namespace Game.Tests
 				balance -= cost <= balance ? cost : 0;
 				Assert.Contains(Shop + "Stats 1/Balance: " + balance + " Cr", screen);
 			}
-			Assert.True(refused && balance < 12000 + bonus);
-			CardUpgrade[] offered = slots.Select(c => c.Card).ToArray();
-			Play.Type("press Return", "wait 0.5");
-			Assert.NotEqual(offered, slots.Select(c => c.Card).ToArray());
-			Assert.Equal(balance - 1000, player.CurrentResources);
+			Assert.True(refused && balance < 9000 + bonus);
 			screen = Play.Type("press Escape", "wait 4");
 			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
 			Assert.Contains(Briefing + "Title: DEEP CURRENT", screen);
@@ -191,8 +213,8 @@ namespace Game.Tests
 			Assert.Equal(cleared, Upgrades());
 			ToCampaignView(Application.dataPath);
 			Assert.Contains("Operation Deep Current - Water World", Play.Type("screen"));
-			Assert.Equal(balance - 1000, Campaigns.SavedCampaigns[0].PlayerInfo[0].resources);
-			Assert.Equal(12000 + bonus, Campaigns.SavedCampaigns[0].PlayerInfo[0].totalResources);
+			Assert.Equal(balance, Campaigns.SavedCampaigns[0].PlayerInfo[0].resources);
+			Assert.Equal(10000 + bonus, Campaigns.SavedCampaigns[0].PlayerInfo[0].totalResources);
 		}
 
 		[Fact]
@@ -211,15 +233,22 @@ namespace Game.Tests
 			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
 			Assert.Equal(0, Campaigns.CurrentCampaign.CurrentStageIndex);
 			Assert.Equal(start, Upgrades());
-			Dismiss(2);
-			AllDown();
-			string screen = Play.Type("wait 4");
+			// Level 1 cleared, then Deep Current played by a pilot who never fires: its boss, the Mola, downs him.
+			FirstLevelPlayed();
+			Play.Type("wait 6", "press Return", "wait 2", "press Escape", "wait 4", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1",
+				"press Return", "wait 1", "press Return", "wait 8");
+			Assert.Equal(GameLevel.WaterWorld, Campaigns.CurrentLevel.GameLevel);
+			for (int i = 0; i < 120 && GameManager.Instance.CurrentGameState != GameState.GameOver; i++)
+				Play.Type("wait 1");
+			string screen = Play.Type("wait 1");
 			Assert.Equal(GameState.GameOver, GameManager.Instance.CurrentGameState);
 			Assert.Contains(Failed + "Title: MISSION FAILED", screen);
+			Assert.Contains("BossHealthBar/Name: MOLA", screen);
 			screen = Play.Type("click Restart Level", "wait 3");
-			Assert.Equal(GameState.PreGame, GameManager.Instance.CurrentGameState);
+			Assert.NotEqual(GameState.GameOver, GameManager.Instance.CurrentGameState);
+			Assert.Equal(GameLevel.WaterWorld, Campaigns.CurrentLevel.GameLevel);
+			Assert.Equal(0, Campaigns.CurrentCampaign.CurrentStageIndex);
 			Assert.DoesNotContain(Failed, screen);
-			Dismiss(2);
 			AllDown();
 			Play.Type("wait 4", "click Exit Campaign", "wait 3");
 			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
@@ -235,13 +264,18 @@ namespace Game.Tests
 			{
 				Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 8");
 				Dismiss(3);
-				// The last level brings the Final Boss: its 120 s timer ends it.
-				if (level == Campaigns.CampaignLevelData.Count - 1)
+				foreach (PlayerHealthManager player in Object.FindObjectsOfType<PlayerHealthManager>())
+					player.IsInvulnerable = true;
+				// Deep Current brings the Mola: the pilot fires on it till it dies and the level is cleared. The last level brings the Final Boss: its 120 s timer ends it.
+				if (Campaigns.CurrentLevel.GameLevel == GameLevel.WaterWorld)
 				{
-					foreach (PlayerHealthManager player in Object.FindObjectsOfType<PlayerHealthManager>())
-						player.IsInvulnerable = true;
-					Play.Type("wait 125");
+					Play.Type("hold DownArrow", "wait 0.6", "release DownArrow", "hold Mouse0", "hold Mouse1");
+					for (int i = 0; i < 90 && GameManager.Instance.CurrentGameState == GameState.InGame; i++)
+						Play.Type("wait 1");
+					Play.Type("release Mouse0", "release Mouse1");
 				}
+				if (level == Campaigns.CampaignLevelData.Count - 1)
+					Play.Type("wait 125");
 				Play.Type("wait 6", "press Return", "wait 3");
 				if (level < Campaigns.CampaignLevelData.Count - 1)
 					Play.Type("wait 11", "press Return", "wait 2", "press Escape", "wait 4");

@@ -98,9 +98,12 @@ namespace Game.Tests
 			bool fired = false;
 			foreach (EnemyWeaponMount mount in Enemies().Where(e => e.name.StartsWith(kind)).SelectMany(e => e.GetComponentsInChildren<EnemyWeaponMount>()))
 				mount.OnFire += m => fired = true;
-			Play.Type("wait 2");
+			Play.Type("wait 1");
+			Vector3 cameIn = enemy.transform.position;
+			Play.Type("wait 1");
 			Assert.True(enemy.isActive);
-			Assert.NotEqual(warpedIn, enemy.transform.position);
+			Assert.NotEqual(warpedIn, cameIn);
+			Assert.True(Vector3.Distance(cameIn, enemy.transform.position) > 0.5f);
 			Assert.True(CameraManager.IsPointInCameraView(enemy.transform.position));
 			Assert.True(fired || !fires);
 			int score = ScoreManager.Instance.GetIndividualScore(0);
@@ -116,6 +119,23 @@ namespace Game.Tests
 			Play.Type("wait 2");
 			Assert.True(died && despawned);
 			Assert.Equal(score + enemy.GetComponent<EnemyScoreManager>().ScoreAmount, ScoreManager.Instance.GetIndividualScore(0));
+		}
+
+		// A trigger that touches a live clump (here the player's powerup collector) makes it burst and leave, with no score; it does not burst again.
+		[Fact]
+		public void ACystClumpTouchedByATriggerBurstsOnceAndLeavesWithoutScore()
+		{
+			InGame();
+			Scenes.EnemyWaves["Cyst Clumps"].Activate(WaveManager.Instance);
+			Play.Type("wait 2.5");
+			EnemyBehaviour clump = Enemies("Organic Cyst Clump").First();
+			int despawns = 0, score = ScoreManager.Instance.GetIndividualScore(0);
+			clump.GetComponent<PoolObject>().ObjectDespawned += pool => despawns++;
+			clump.transform.position = Object.FindObjectOfType<PlayerManager>().PowerupCollector.transform.position;
+			Play.Type("wait 2");
+			Assert.Equal(1, despawns);
+			Assert.False(clump.gameObject.activeSelf);
+			Assert.Equal(score, ScoreManager.Instance.GetIndividualScore(0));
 		}
 
 		[Theory]

@@ -83,6 +83,8 @@ public class OrganicCystClumpBehaviour : SimpleEnemyBehaviour
         yield return new WaitForEndOfFrame();
 
         healthManager.DoDeathExplosion(myTrans.position, 1f, EnemyHealthManager.ExplosionType.Organic);
+        if (!healthManager.IsDeadOrDying)
+            Singleton<PoolManager>.Instance.Despawn(GetComponent<PoolObject>(), false);
     }
 
     private void OnTriggerEnter2D(Collider2D other)

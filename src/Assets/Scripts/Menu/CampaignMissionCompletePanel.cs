@@ -61,9 +61,9 @@ public class CampaignMissionCompletePanel : MonoBehaviour
     {
         Utility.PlaySound(player.SelectedMech.mechInfo.announcerSoundBank);
         yield return new WaitForSeconds(1f);
-        missionReward.text = Singleton<CampaignManager>.Instance.CurrentLevel.missionReward + " Cr";
+        missionReward.text = Singleton<CampaignManager>.Instance.PreviousLevel.missionReward + " Cr";
         yield return StartCoroutine(Utility.TextCounter(performanceBonus, Singleton<ScoreManager>.Instance.GetIndividualScore(player.PlayerIndex) / 10, 0, 1.5f, 0f, string.Empty, " Cr", "exp_ding", null));
-        int credits = Singleton<CampaignManager>.Instance.CurrentLevel.missionReward + Singleton<ScoreManager>.Instance.GetIndividualScore(player.PlayerIndex) / 10;
+        int credits = Singleton<CampaignManager>.Instance.PreviousLevel.missionReward + Singleton<ScoreManager>.Instance.GetIndividualScore(player.PlayerIndex) / 10;
         player.CurrentResources += credits;
         player.TotalResources += credits;
         yield return new WaitForSeconds(1f);
