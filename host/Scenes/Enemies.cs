@@ -271,9 +271,10 @@ public static partial class Scenes
 		// Its "firing" animation fires weapon system 0 by an event to the behaviour (EnemyBehaviour.FireWeapon); it moves by xMovement in both states,
 		// as the firing trigger comes as often as the state lasts.
 		GameObject ortho = Foe<OrthocerasBehaviour>("Orthoceras", 1500, 300, 6, 4, "Spread");
-		AnimatorState orthoFiring = Animate(ortho, new[] { "firing:FireWeapon" }, "xMovement", Sine(2f)).runtimeAnimatorController.states[1];
+		AnimationCurve orthoSway = Sine(2f);
+		AnimatorState orthoFiring = Animate(ortho, new[] { "firing:FireWeapon" }, "xMovement", orthoSway).runtimeAnimatorController.states[1];
 		orthoFiring.eventParameters["FireWeapon"] = 0;
-		orthoFiring.curves["xMovement"] = Sine(2f);
+		orthoFiring.curves["xMovement"] = orthoSway;
 		Build.Add<GridFormation>(ortho, "rows", 2, "columns", 2, "FormationSpacing", new Vector2(6, 6), "FormationOffset", new Vector2(-8, 0));
 		GameObject interceptor = Foe<InterceptorDroneBehaviour>("Interceptor Drone", 600, 150, 16, 2, "Chaingun", "rotationSpeed", 90f);
 		interceptor.GetComponent<EnemyHealthManager>().deathAnimationDuration = 1f;

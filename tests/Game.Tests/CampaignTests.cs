@@ -43,19 +43,26 @@ namespace Game.Tests
 			return Play.Type("wait 0.5");
 		}
 
-		// The first level played to its end: stage one, its card pick, stage two and the debrief (in which what is given happens): the mission complete screen.
+		// A new campaign's first level played to its end: the mission complete screen.
 		static string FirstLevelCleared(System.Action inDebrief = null)
 		{
 			NewCampaignDeployed();
 			return FirstLevelPlayed(inDebrief);
 		}
 
+		// The first level played from its start: stage one, its card pick, stage two and the debrief (in which what is given happens): the mission complete screen.
 		static string FirstLevelPlayed(System.Action inDebrief = null)
 		{
 			Dismiss(2);
 			Play.Type("wait 16", "press Return", "wait 3", "press Return", "wait 4");
 			inDebrief?.Invoke();
 			return Play.Type("press Return", "wait 8");
+		}
+
+		// From the next level's briefing in the menu: its loadout and deploy.
+		static void NextLevelDeployed()
+		{
+			Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 8");
 		}
 
 		// Bumps from the right, as an enemy's collision knocks a mech back (PlayerHealthManager.Knockback): out of play nothing holds it on screen.
@@ -235,8 +242,8 @@ namespace Game.Tests
 			Assert.Equal(start, Upgrades());
 			// Level 1 cleared, then Deep Current played by a pilot who never fires: its boss, the Mola, downs him.
 			FirstLevelPlayed();
-			Play.Type("wait 6", "press Return", "wait 2", "press Escape", "wait 4", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1",
-				"press Return", "wait 1", "press Return", "wait 8");
+			Play.Type("wait 6", "press Return", "wait 2", "press Escape", "wait 4");
+			NextLevelDeployed();
 			Assert.Equal(GameLevel.WaterWorld, Campaigns.CurrentLevel.GameLevel);
 			for (int i = 0; i < 120 && GameManager.Instance.CurrentGameState != GameState.GameOver; i++)
 				Play.Type("wait 1");
@@ -262,7 +269,7 @@ namespace Game.Tests
 			Play.Type("wait 6", "press Return", "wait 2", "press Escape", "wait 4");
 			for (int level = 1; level < Campaigns.CampaignLevelData.Count; level++)
 			{
-				Play.Type("press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 1", "press Return", "wait 8");
+				NextLevelDeployed();
 				Dismiss(3);
 				foreach (PlayerHealthManager player in Object.FindObjectsOfType<PlayerHealthManager>())
 					player.IsInvulnerable = true;
