@@ -66,8 +66,8 @@ namespace Game.Tests
 
 			screen = Play.Type("press Escape", "wait 0.5", "click Exit To Menu", "wait 3", "press Escape", "wait 1", "click Options", "wait 1");
 			Assert.Equal(GameMode.None, GameManager.CurrentGameMode);
-			Assert.Contains("Rows/Preset/Value: temporary custom", screen);
-			Assert.Contains("Rows/ArmorAmount/Value: 100 %", screen);
+			Assert.Contains("Rows/Preset/Value: easy", screen);
+			Assert.Contains("Rows/ArmorAmount/Value: 150 %", screen);
 		}
 	}
 }

@@ -52,12 +52,12 @@ namespace Game.Tests
 			Play.Start();
 			string screen = Play.Type("wait 2", "press Return", "wait 2", "press Return", "wait 1");
 			Assert.Contains("Menu/Gauntlet/LevelCards/LevelName: ASTEROID FIELD", screen);
-			Assert.Contains("Menu/Gauntlet/Preset/Label: PRESET: temporary custom", screen);
+			Assert.Contains("Menu/Gauntlet/Preset/Label: PRESET: easy", screen);
 			screen = Play.Type("press RightArrow", "click Preset Next", "wait 0.5");
 			Assert.Contains("Menu/Gauntlet/LevelCards/LevelName: WATER WORLD", screen);
-			Assert.Contains("Menu/Gauntlet/Preset/Label: PRESET: easy", screen);
+			Assert.Contains("Menu/Gauntlet/Preset/Label: PRESET: normal", screen);
 			Assert.Equal(GameLevel.WaterWorld, GameManager.Instance.Info.CurrentLevel);
-			Assert.Equal("Easy", OptionsManager.Instance.CurrentCustomOptions.Label);
+			Assert.Equal("Normal", OptionsManager.Instance.CurrentCustomOptions.Label);
 
 			Play.Type("click Start", "wait 1", "press Return", "wait 1.5", "press Return", "press Return", "wait 7");
 			Assert.Contains("DialogueBox/Line: Hold the line", Play.Type("wait 0.1"));
@@ -89,17 +89,17 @@ namespace Game.Tests
 			PlayerHealthManager player = gm.Players[0].InGamePlayer.healthManager;
 			float defense = gm.Players[0].SelectedMech.DefenseMultiplier;
 			Hit(player, 300 / defense, PlayerType.Enemy);
-			Assert.Equal(200, player.CurrentShields, 0);
-			Assert.Equal(500, player.CurrentHealth);
-			Hit(player, 300 / defense, PlayerType.Enemy);
+			Assert.Equal(450, player.CurrentShields, 0);
+			Assert.Equal(750, player.CurrentHealth);
+			Hit(player, 550 / defense, PlayerType.Enemy);
 			Assert.Equal(0, player.CurrentShields);
-			Assert.Equal(400, player.CurrentHealth);
+			Assert.Equal(650, player.CurrentHealth);
 			Play.Type("wait 0.5");
 			Assert.Equal(0, player.CurrentShields);
 			player.IsInvulnerable = true;
-			Play.Type("wait 12");
+			Play.Type("wait 16");
 			Assert.Equal(player.MaxShields, player.CurrentShields);
-			Assert.Equal(400, player.CurrentHealth);
+			Assert.Equal(650, player.CurrentHealth);
 		}
 
 		[Fact]
@@ -164,7 +164,7 @@ namespace Game.Tests
 			Assert.Equal(GameState.GameOver, gm.CurrentGameState);
 			int total = ScoreManager.Instance.CurrentScore;
 			Assert.Contains("HighScoreDisplay/Score: " + total, screen);
-			Assert.Contains("HighScoreDisplay/Settings: Temporary Custom - 2 players", screen);
+			Assert.Contains("HighScoreDisplay/Settings: Easy - 2 players", screen);
 			Assert.Contains("1st   -   " + total, screen);
 			Assert.True(File.Exists(Path.Combine(folder, "..", "SavesDir", HighScoreManager.HighScoresFileName)));
 
@@ -182,12 +182,12 @@ namespace Game.Tests
 			Play.Type("press LeftShift", "wait 3");
 			Assert.Equal((int)Scene.Menu, Application.loadedLevel);
 			// Back in the menu with one player: the menu's view lists that table's rows.
-			HighScoreManager.Instance.HighScores.Add(new HighScoreManager.HighScoreEntry(again, 2, new string[4], "Temporary Custom", new[] { MechClass.RedTiger }));
+			HighScoreManager.Instance.HighScores.Add(new HighScoreManager.HighScoreEntry(again, 2, new string[4], "Easy", new[] { MechClass.RedTiger }));
 			Assert.Contains("Menu/HighScores/Entries/HighScoreEntry(Clone)/Score: 1st   -   " + again, Play.Type("press Escape", "wait 1", "click High Scores", "wait 1"));
 
 			Play.Start(folder);
 			Play.Type("wait 2");
-			Assert.Equal(new[] { again, total }, HighScoreManager.Instance.AllHighScores["Temporary Custom2"].Select(e => e.Score));
+			Assert.Equal(new[] { again, total }, HighScoreManager.Instance.AllHighScores["Easy2"].Select(e => e.Score));
 		}
 
 		[Fact]

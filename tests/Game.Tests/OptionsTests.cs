@@ -57,7 +57,7 @@ namespace Game.Tests
 		static string WithHero()
 		{
 			string folder = Start();
-			Type(Tab(0), SaveAs("hero"));
+			Type(Tab(0), new[] { "press LeftArrow" }, SaveAs("hero"));
 			Assert.StartsWith("PRESET SAVED", Box());
 			Play.Type("press Return", "wait 1");
 			return folder;
@@ -67,24 +67,24 @@ namespace Game.Tests
 		public void NextPresetShowsItsValuesAndTheNextRunStartsOnIt()
 		{
 			string folder = Start();
-			Assert.Contains("Rows/EnemyDurability/Value: 100 %", Type(Tab(0)));
+			Assert.Contains("Rows/EnemyDurability/Value: 70 %", Type(Tab(0)));
 			string screen = Play.Type("press RightArrow", "wait 0.2");
-			Assert.Contains("Rows/Preset/Value: easy", screen);
-			Assert.Contains("Rows/EnemyDurability/Value: 70 %", screen);
-			Assert.Equal("Easy", Options.CurrentCustomOptions.Label);
+			Assert.Contains("Rows/Preset/Value: normal", screen);
+			Assert.Contains("Rows/EnemyDurability/Value: 100 %", screen);
+			Assert.Equal("Normal", Options.CurrentCustomOptions.Label);
 			UnityPlayer.Quit();
 			Start(folder);
 			Play.Type("wait 1");
-			Assert.Equal("Easy", Options.CurrentCustomOptions.Label);
+			Assert.Equal("Normal", Options.CurrentCustomOptions.Label);
 		}
 
 		[Fact]
 		public void EditedTemporaryPresetSavedUnderATypedNameIsListedAndKept()
 		{
 			string folder = Start();
-			string screen = Type(Tab(0), new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "wait 0.2" });
+			string screen = Type(Tab(0), new[] { "press LeftArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "wait 0.2" });
 			Assert.Contains("Rows/FriendlyFire/Value: Enemies", screen);
-			screen = Type(new[] { "press UpArrow", "press UpArrow", "press UpArrow" }, SaveAs("hero"));
+			screen = Type(new[] { "press UpArrow", "press UpArrow", "press UpArrow", "press UpArrow" }, SaveAs("hero"));
 			Assert.Contains("Gameplay settings preset hero's save successful.", Box());
 			Assert.Contains("Rows/Preset/Value: hero", screen);
 			Assert.Contains("Rows/Save/Text: Rename preset", screen);

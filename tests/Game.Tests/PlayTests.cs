@@ -59,7 +59,7 @@ namespace Game.Tests
 
 		static float Lost(EnemyHealthManager target)
 		{
-			return target.maxHealth - target.CurrentHealth;
+			return target.AdjustedMaxHealth - target.CurrentHealth;
 		}
 
 		// Shots while fire is held: one at once, then one each cooldown of fixed-step time after the first step.
@@ -146,6 +146,7 @@ namespace Game.Tests
 		public void EveryWeaponTypeFliesAndHitsByItsOwnRule()
 		{
 			PlayerManager player = Deploy();
+			WaveManager.Instance.StopAllCoroutines();
 			WeaponManager weapons = player.GetComponent<WeaponManager>();
 			List<WeaponType> types = new List<WeaponType>((WeaponType[])Enum.GetValues(typeof(WeaponType)));
 			types.RemoveAll(t => t == WeaponType.Medium || t == WeaponType.Gatling || t == WeaponType.Secondary_TorpedoLauncher);

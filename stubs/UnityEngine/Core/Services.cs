@@ -95,7 +95,8 @@ namespace UnityEngine
 			}
 		}
 
-		public static int GetInt(string key) { int value; return Ints.TryGetValue(key, out value) ? value : 0; }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { int value; return Ints.TryGetValue(key, out value) ? value : defaultValue; }
 		public static void SetInt(string key, int value)
 		{
 			Ints[key] = value;

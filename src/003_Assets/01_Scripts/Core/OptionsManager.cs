@@ -151,7 +151,7 @@ public class OptionsManager : Singleton<OptionsManager> {
     /// </summary>
     public CustomizableOptions TempCustomOptions {
         get {
-            return this.customOptionsList[DefaultCustomOptions.Count];
+            return this.customOptionsList[0];
         }
     }
 
@@ -269,7 +269,10 @@ public class OptionsManager : Singleton<OptionsManager> {
 
     private void HandleCampaignLoaded(Campaign campaign) {
         int index = this.customOptionsList.FindIndex(x => x.Label == campaign.CustomOptionName);
-        if (index >= 0) currentCustomOptionsIndex = index;
+        if (index >= 0 && index != currentCustomOptionsIndex) {
+            currentCustomOptionsIndex = index;
+            CustomizablePresetChanged(this, this.CurrentCustomOptions);
+        }
     }
     #endregion
 
@@ -640,6 +643,7 @@ public class OptionsManager : Singleton<OptionsManager> {
     public void ChangeWeaponRestrictions(WeaponRestrictionMode newValue) {
         Singleton<OptionsManager>.Instance.CurrentCustomOptions.WeaponRestrictions = newValue;
         ChangeCustomOption();
+        CustomizablePresetChanged(this, this.CurrentCustomOptions);
     }
 
     public void ChangeEnemyDropChance(float newValue) {
@@ -889,7 +893,7 @@ public class OptionsManager : Singleton<OptionsManager> {
     #endregion
 
     int FindLastUsedCustomizablePresetIndex() {
-        int savedIndex = PlayerPrefs.GetInt(OptionsManager.LastCustomOptionsRegistryKey);
+        int savedIndex = PlayerPrefs.GetInt(OptionsManager.LastCustomOptionsRegistryKey, -1);
         Debug.Log("Last used index is " + savedIndex + ". Preset name is " + this.CurrentCustomOptions.Label);
 
         if (savedIndex == -1) {
