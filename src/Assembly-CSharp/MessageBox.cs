@@ -109,6 +109,7 @@ public class MessageBox : Singleton<MessageBox>
         Instance.Title.text = title.ToUpper();
         Instance.Content.text = content;
         Instance.returnControl = returnControl;
+        Instance.callback = callback;
 		Instance.masterDeviceSpecial = masterDeviceSpecial;
         switch (type)
         {
