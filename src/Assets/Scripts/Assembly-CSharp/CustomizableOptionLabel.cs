@@ -168,6 +168,14 @@ public class CustomizableOptionLabel : SwitchableLabel
             case CustomizableOptions.Option.NoMiss:
                 SetLabel(newOptions.NoMiss ? 1 : 0);
                 break;
+
+            case CustomizableOptions.Option.OnlySingleMechAllowed:
+                SetLabel(newOptions.OnlySingleMechAllowed ? 1 : 0);
+                break;
+
+            case CustomizableOptions.Option.CampaignMechChangeAllowed:
+                SetLabel(newOptions.CampaignMechChangeAllowed ? 1 : 0);
+                break;
         }
     }
 }
