@@ -157,21 +157,21 @@ public class EditableNameField : MonoBehaviour
     {
         this.allowInput = false;
         StartCoroutine(ReleaseLock());
-        editedString = editedString.Substring(0, currentIndex) + LocalizationManager.Instance.GetNextLetter(currentLetter);
+        editedString = editedString.Substring(0, Math.Min(Math.Max(currentIndex, 0), editedString.Length)) + LocalizationManager.Instance.GetNextLetter(currentLetter);
     }
 
     private void PreviousLetter()
     {
         this.allowInput = false;
         StartCoroutine(ReleaseLock());
-        editedString = editedString.Substring(0, currentIndex) + LocalizationManager.Instance.GetPreviousLetter(currentLetter);
+        editedString = editedString.Substring(0, Math.Min(Math.Max(currentIndex, 0), editedString.Length)) + LocalizationManager.Instance.GetPreviousLetter(currentLetter);
     }
 
     private void AddLetter()
     {
         if (currentIndex < maximumLength - 1)
         {
-            editedString += editedString[editedString.Length - 1].ToString();
+            editedString += editedString.Length > 0 ? editedString[editedString.Length - 1].ToString() : LocalizationManager.Instance.GetAlphabet()[0].ToString();
         }
         else
         {
