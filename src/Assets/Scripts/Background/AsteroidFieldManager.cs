@@ -59,6 +59,7 @@ public class AsteroidFieldManager : MonoBehaviour
         {
             case DisplayOptions.TextureQualityLevel.High:
                 {
+                    asteroidCount = maxAsteroidCount;
                     break;
                 }
             case DisplayOptions.TextureQualityLevel.Medium:
