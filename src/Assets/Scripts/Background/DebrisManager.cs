@@ -72,6 +72,7 @@ public class DebrisManager : MonoBehaviour
 		{
 			case DisplayOptions.TextureQualityLevel.High:
 				{
+					debrisCount = maxDebrisCount;
 					break;
 				}
 			case DisplayOptions.TextureQualityLevel.Medium:
