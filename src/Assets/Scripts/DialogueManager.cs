@@ -207,7 +207,7 @@ public class DialogueManager : Singleton<DialogueManager>
         else
             yield return new WaitForEndOfFrame();
 
-        if (InputManager.MasterDevice.Action2.IsPressed || InputManager.MasterDevice.Action1.IsPressed)
+        if (waitPeriod <= 0 || InputManager.MasterDevice.Action2.IsPressed || InputManager.MasterDevice.Action1.IsPressed)
         {
             sequenceIsActive = false;
             StartCoroutine(HideDialogue(0.1f));
