@@ -10,7 +10,7 @@ public class BoneTurret : MonoBehaviour {
 
 	private Pulse rotationLimiterPulse;
 	private Pulse kickbackPulse;
-	private float rotationSpeedMultiplier;
+	private float rotationSpeedMultiplier = 1;
 	private Transform myTrans;
 	private Transform targetTrans;
 	private Transform parentTrans;
