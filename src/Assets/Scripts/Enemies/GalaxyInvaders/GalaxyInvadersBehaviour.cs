@@ -12,6 +12,7 @@ public class GalaxyInvadersBehaviour : CenterPieceBehaviour {
 	public event System.Action SynchronizedFire;
 
 	private Formation myFormation;
+	private readonly List<GalaxyInvaderBehaviour> invaders = new List<GalaxyInvaderBehaviour>();
 	private float yspeed;
 	private float originalSpeed;
 
@@ -33,6 +34,7 @@ public class GalaxyInvadersBehaviour : CenterPieceBehaviour {
 		movementManager.speed += speedIncrease;
 		sender.OnDeath -= HandleOnDeath;
 		sender.GetComponent<GalaxyInvaderBehaviour>().CloseToBorder -= HandleCloseToBorder;
+		invaders.Remove(sender.GetComponent<GalaxyInvaderBehaviour>());
 	}
 
 	private void HandleCloseToBorder(float yPos) {
@@ -55,6 +57,11 @@ public class GalaxyInvadersBehaviour : CenterPieceBehaviour {
 		base.OnDisable();
 		StopAllCoroutines();
 		movementManager.StopWaypointMovement(Waypoint.StopStyle.FullReset);
+		foreach (GalaxyInvaderBehaviour invader in invaders) {
+			invader.CloseToBorder -= HandleCloseToBorder;
+			invader.healthManager.OnDeath -= HandleOnDeath;
+		}
+		invaders.Clear();
 	}
 
 	protected override void Update() {
@@ -66,6 +73,7 @@ public class GalaxyInvadersBehaviour : CenterPieceBehaviour {
 		foreach(FormationSlot slot in myFormation.Slots) {
 			Vector3 spawnPosition = new Vector3(CameraManager.CameraBounds.right + 10, slot.WorldPosition.y);
 			GalaxyInvaderBehaviour gib = PoolManager.Instance.Spawn(invaderPrefab.gameObject, spawnPosition).GetComponent<GalaxyInvaderBehaviour>();
+			invaders.Add(gib);
 			gib.CloseToBorder += HandleCloseToBorder;
 			gib.healthManager.OnDeath += HandleOnDeath;
 			gib.transform.parent = transform;
