@@ -100,7 +100,7 @@ public class TerminusTurret : MonoBehaviour
     {
         if (kickbackPulse == null)
         {
-            kickbackPulse = new Pulse((myManager.weaponSystems[0].weapon as BeamWeapon).PulseDuration, Curves.Instance.beamPulseCurve, false);
+            kickbackPulse = new Pulse((myManager.weaponSystems[weaponSystemNumber].weapon as BeamWeapon).PulseDuration, Curves.Instance.beamPulseCurve, false);
         }
 
         kickbackPulse.Restart();
