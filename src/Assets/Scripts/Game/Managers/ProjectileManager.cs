@@ -208,6 +208,7 @@ public class ProjectileManager : Singleton<ProjectileManager>
                 Color.black,
                 Color.black,
                 Color.black,
+                Color.black,
                 Color.black
             };
 
@@ -647,7 +648,7 @@ public class ProjectileManager : Singleton<ProjectileManager>
         if (trailCount == 0) { vertexCount = 17; }
         else if (trailCount == 1) { vertexCount = 16 + 2; }
         else if (trailCount == 2) { vertexCount = 17 + ((trailCount - 1) * 3) + 1; }
-        else { vertexCount = 17 + ((trailCount - 1) * 3) + 1; }
+        else { vertexCount = 14 + ((trailCount - 1) * 3) + 1; }
 
         Vector3[] vertices = new Vector3[vertexCount];
 
@@ -884,11 +885,11 @@ public class ProjectileManager : Singleton<ProjectileManager>
         uvs[7] = new Vector2(fadeFactor, 0);
         uvs[8] = new Vector2(fadeFactor, width / 3.0f);
         uvs[9] = new Vector2(fadeFactor, width);
-        uvs[5] = new Vector2(1, -width);
-        uvs[6] = new Vector2(1, -width / 3.0f);
-        uvs[7] = new Vector2(1, 0);
-        uvs[8] = new Vector2(1, width / 3.0f);
-        uvs[9] = new Vector2(1, width);
+        uvs[10] = new Vector2(1, -width);
+        uvs[11] = new Vector2(1, -width / 3.0f);
+        uvs[12] = new Vector2(1, 0);
+        uvs[13] = new Vector2(1, width / 3.0f);
+        uvs[14] = new Vector2(1, width);
 
         meshFilter.mesh.Clear();
         meshFilter.mesh.vertices = vertices;
@@ -1239,7 +1240,7 @@ public class ProjectileManager : Singleton<ProjectileManager>
         uvs[0] = new Vector2(0, 0);
         uvs[1] = new Vector2(0, 1);
         uvs[2] = new Vector2(1, 1);
-        uvs[3] = new Vector2(0, 1);
+        uvs[3] = new Vector2(1, 0);
 
         meshFilter.mesh.Clear();
         meshFilter.mesh.vertices = vertices;
