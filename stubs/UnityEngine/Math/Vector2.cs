@@ -39,6 +39,12 @@ namespace UnityEngine
 			this = m > 1e-5f ? this / m : zero;
 		}
 
+		public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
+		{
+			float m = vector.magnitude;
+			return m > maxLength ? vector * (maxLength / m) : vector;
+		}
+
 		public static float Distance(Vector2 a, Vector2 b)
 		{
 			return (a - b).magnitude;

@@ -116,7 +116,7 @@ public abstract class MovementManager : MonoBehaviour {
 	{
 		UpdateVirtualAxis (Mathf.Clamp(horizontalInput, -1f, 1f), ref virtualInput.x);
 		UpdateVirtualAxis (Mathf.Clamp(verticalInput, -1f, 1f), ref virtualInput.y);
-		virtualInput.Normalize();
+		virtualInput = Vector2.ClampMagnitude(virtualInput, 1f);
 	}
 	
 	private void UpdateVirtualAxis(float input, ref float axisValue)
