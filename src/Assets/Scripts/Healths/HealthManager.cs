@@ -329,7 +329,7 @@ public abstract class HealthManager : MonoBehaviour
 			if (healthManager.ActiveEffects[effectName] == 0) {
 				healthManager.ActiveEffects.Remove(effectName);
 			}
-		} else {
+		} else if (effectAmount > 0) {
 			healthManager.ActiveEffects.Add(effectName, effectAmount);
 		}
 	}
@@ -642,7 +642,7 @@ public abstract class HealthManager : MonoBehaviour
 			return false;
 		}
 		if (indestructabilityManager == null) {
-			indestructabilityManager = GetComponentInParent<IndestructabilityManager>();
+			indestructabilityManager = GetComponent<IndestructabilityManager>();
 			if (indestructabilityManager == null) {
 				hasIndestructibleParts = false;
 				return false;
