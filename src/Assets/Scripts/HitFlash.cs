@@ -123,6 +123,8 @@ public class HitFlash : MonoBehaviour {
 				offset = Utility.RaycastBoundsFromInside(healthManager.ModelBounds, worldOffset, parentTransform.position);
 				offset.z = -healthManager.ModelBounds.extents.z;
 			}
+			else
+				offset += parentTransform.position;
 			if (float.IsNaN(offset.x))
 				return;
 			transform.forward = (Utility.DirectionVector(CameraManager.MainCamera.transform.position, parentTransform.position) - worldOffset) / 2f;
