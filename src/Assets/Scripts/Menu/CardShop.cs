@@ -109,7 +109,7 @@ public class CardShop : MonoBehaviour
 
 	private void TryToBuy(CardSelectionControl control)
 	{
-		if(!control.player.PlayerInputSettings.Controller.Action1.WasPressed)
+		if(control.IsReady || !control.player.PlayerInputSettings.Controller.Action1.WasPressed)
 		{
 			return;
 		}
