@@ -341,7 +341,7 @@ public class PlayerHealthManager : HealthManager
 
 		isIncapacitated = false;
 		HitBox.enabled = true;
-		( hitBox as CircleCollider2D ).radius *= Singleton< OptionsManager >.Instance.CurrentCustomOptions.HitboxRadius;
+		( hitBox as CircleCollider2D ).radius = originalHitboxRadius * Singleton< OptionsManager >.Instance.CurrentCustomOptions.HitboxRadius;
 		collidableTargetLayerMask = ( 1 << LayerMask.NameToLayer( "Enemies" ) );
 		collidableTargetLayerMask += ( 1 << ( LayerMask.NameToLayer( "CollidingObjects" ) & 31 ) );
 
