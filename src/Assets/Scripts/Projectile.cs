@@ -1047,7 +1047,7 @@ public class Projectile : MonoBehaviour {
         if (weaponType == WeaponType.Secondary_Beam || weaponType == WeaponType.Primary_Railgun || weaponType == WeaponType.Primary_PulseEmitter) {
             if (!isOverlay) {
                 mainRenderer.sharedMaterial = zwriteProjectileMaterial;
-                glowRenderer.sharedMaterial = zwriteProjectileMaterial;
+                glowRenderer.sharedMaterial = zwriteGlowMaterial;
                 isOverlay = true;
             }
         } else {
