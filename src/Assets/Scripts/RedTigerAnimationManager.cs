@@ -105,7 +105,7 @@ public class RedTigerAnimationManager : PlayerAnimationManager
                 hitTargets.Add(r.rigidbody);
                 TryDealDamage(r.rigidbody);
 
-                float distanceToSurface = r.distance - circlecastRadius;
+                float distanceToSurface = Mathf.Max(0f, r.distance - circlecastRadius);
                 if (distanceToSurface < dashDist)
                     dashDist = distanceToSurface;
             }
