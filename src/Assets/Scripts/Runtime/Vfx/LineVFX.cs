@@ -41,6 +41,8 @@ public class LineVFX : MonoBehaviour
 
 	private Pulse myPulse;
 
+	private Coroutine pulseRoutine;
+
 	public bool IsEnabled
 	{
 		set
@@ -250,15 +252,22 @@ public class LineVFX : MonoBehaviour
 
 	public void StartPulsing(float frequency, float amount, float opacityPulseAmount = 0f)
 	{
-		StopCoroutine("PulseRoutine");
-		StartCoroutine(PulseRoutine(frequency, amount, opacityPulseAmount));
+		if (pulseRoutine != null)
+		{
+			StopCoroutine(pulseRoutine);
+		}
+		pulseRoutine = StartCoroutine(PulseRoutine(frequency, amount, opacityPulseAmount));
 	}
 
 	public void StopPulsing()
 	{
 		widthMulMod = 0f;
 		opacity = 1f;
-		StopCoroutine("PulseRoutine");
+		if (pulseRoutine != null)
+		{
+			StopCoroutine(pulseRoutine);
+			pulseRoutine = null;
+		}
 	}
 
 	public void SetWidthMultiplier(float widthMultiplier)
