@@ -58,7 +58,7 @@ public class MobileVFX : MonoBehaviour
 
 	public void DoVFX(Vector3 position, float size, Color colour, int emitCount, float duration, string sfxName = "")
 	{
-		if (size == 1f)
+		if (size == 1f && duration == 0.3f)
 		{
 			DoVFX(position, colour, emitCount, sfxName);
 			return;
