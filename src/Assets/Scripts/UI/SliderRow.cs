@@ -42,6 +42,8 @@ public class SliderRow : OptionsListRow
     protected override void OnDisable()
     {
         base.OnDisable();
+        lockInput = false;
+        firstContinousSliderDelay = true;
     }
 
     protected override void OnPresetChanged(OptionsManager optionsManager, CustomizableOptions newOptions)
