@@ -130,7 +130,7 @@ public abstract class Formation : MonoBehaviour
             if (pickedSlot == null)
                 continue;
 
-            if (pickedSlot.Unit != null)
+            if (pickedSlot.Unit != null || pickedSlot.IgnoreThisSlot)
                 continue;
 
             AssignUnitToSlot(unit, pickedSlot);
