@@ -127,7 +127,11 @@ public class FormationUnit : MonoBehaviour
 	{
 		// Let go of our old slot
 		if (mySlot != null)
+		{
+			if (mySlot.BelongsToFormation != null)
+				mySlot.BelongsToFormation.RemoveUnitFromFormation(this);
 			Reset();
+		}
 		
 		// Get the formation from the manager
 		Formation newFormation = Singleton<ActiveObjectManager>.Instance.GetOpenFormation();
