@@ -80,7 +80,7 @@ public class CardUpgradeSelector : MonoBehaviour {
 	private void RollCards(){
 		foreach(CardUpgradeButton button in buttons){
 			button.RollCard(myPlayer);
-			for(int i = 0; i < 20 && buttons.Exists(b => (b != button && b.Card != null && b.Card.Id == button.Card.Id)); i++){
+			for(int i = 0; i < 20 && button.Card != null && buttons.Exists(b => (b != button && b.Card != null && b.Card.Id == button.Card.Id)); i++){
 				button.RollCard(myPlayer);
 			}
 			button.RemoveHighlight();
