@@ -428,7 +428,7 @@ public class VisualManager : Singleton<VisualManager>
 					Debug.Log("SparkEmissionRoutine hit loop breaker");
 				}
 			}
-			previousEmissionTime = Time.time + (unprocessedTime - (1f/emissionRate));
+			previousEmissionTime = Time.time - unprocessedTime;
 			previousPosition = sourceTransform.position;
 		
 			if (fixedUpdate)
@@ -467,7 +467,7 @@ public class VisualManager : Singleton<VisualManager>
 						Debug.Log("TrailSparkEmissionRoutine hit loop breaker");
 					}
 				}
-			previousEmissionTime = Time.time + (unprocessedTime - (1f/emissionRate));
+			previousEmissionTime = Time.time - unprocessedTime;
 			previousPosition = sourceTransform.position;
 			previousForward = sourceTransform.forward;
 		
@@ -507,7 +507,7 @@ public class VisualManager : Singleton<VisualManager>
 					Debug.Log("SmokeEmissionRoutine hit loop breaker");
 				}
 			}
-			previousEmissionTime = Time.time + (unprocessedTime - (1f/emissionRate));
+			previousEmissionTime = Time.time - unprocessedTime;
 			previousPosition = sourceTransform.position;
 		
 			if (fixedUpdate)
