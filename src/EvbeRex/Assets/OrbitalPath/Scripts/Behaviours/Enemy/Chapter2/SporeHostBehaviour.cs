@@ -65,11 +65,12 @@ public partial class SporeHostBehaviour : EnemyBehaviour
 			VisualManager.DoDirectionalVFX(sporeSpawnLocation.position, sporeSpawnLocation.forward, 1, Color.white, VisualManager.ID.TriStreak);
 
 			spawnedSpore = Singleton<PoolManager>.Instance.Spawn(sporePrefabs[Random.Range(0, sporePrefabs.Length)], sporeSpawnLocation.position).GetComponent<OrganicSporeBehaviour>();
+			OrganicSporeBehaviour spore = spawnedSpore;
 			spawnedSpore.isActive = true;
 
 			spawnedSpore.movementManager.MoveToAndRotate(sporeSpawnLocation.position + sporeSpawnLocation.forward * Random.Range(10.0f, 20.0f), 720, 1, Curves.Instance.distanceFalloffCurve, true, () =>
 			{
-				spawnedSpore.Spawn(sporeSpawnLocation.forward, false);
+				spore.Spawn(sporeSpawnLocation.forward, false);
 			});
 
 			yield return new WaitForSeconds(interval);
