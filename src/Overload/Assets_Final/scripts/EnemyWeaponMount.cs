@@ -86,7 +86,7 @@ public class EnemyWeaponMount : MonoBehaviour {
     public void BossTurretSetup(float attackSpeedMultiplier)
     {
 
-            adjustedFirerateMultiplier = firerateMultiplier * OptionsManager.EnemyFireRateMultiplier;
+            adjustedFirerateMultiplier = firerateMultiplier;
         FireRateMultiplier *= attackSpeedMultiplier;
     }
 
