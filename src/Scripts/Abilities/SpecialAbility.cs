@@ -188,7 +188,7 @@ public abstract class SpecialAbility : MonoBehaviour
             return;
         if (abilityMode == AbilityMode.DealDamage && (damage.Origin != playerType || damage.Type == DamageType.SpecialAbility))
             return;
-        if (abilityMode == AbilityMode.TakeDamage && damage.Origin != default(PlayerType))
+        if (abilityMode == AbilityMode.TakeDamage && (damage.Origin != default(PlayerType) || !(healthManager is PlayerHealthManager) || ((PlayerHealthManager)healthManager).playerManager.MyPlayer != myPlayer))
             return;
         accumulatedDamage += damage.InflictedAmount;
         if (SpecialAccumulated != null && !isActive)
@@ -200,6 +200,7 @@ public abstract class SpecialAbility : MonoBehaviour
     private bool isInCooldown;
     private float accumulatedDamage;
     private float activationTimeStamp;
+    private Coroutine cooldownCoroutine;
 
     protected Transform myTrans;
     protected Rigidbody2D myBody;
@@ -224,6 +225,8 @@ public abstract class SpecialAbility : MonoBehaviour
         {
             case AbilityMode.Cooldown:
                 StopAllCoroutines();
+                if (cooldownCoroutine != null)
+                    Singleton<GameManager>.Instance.StopCoroutine(cooldownCoroutine);
                 isInCooldown = false;
                 if (SpecialAccumulated != null)
                     SpecialAccumulated(this, 1);
@@ -263,7 +266,7 @@ public abstract class SpecialAbility : MonoBehaviour
                 {
                     if (_cooldown > 0)
                     {
-                        Singleton<GameManager>.Instance.StartCoroutine(CooldownRoutine());
+                        cooldownCoroutine = Singleton<GameManager>.Instance.StartCoroutine(CooldownRoutine());
                         SpecialAccumulated(this, 0);
                     }
                     return true;
