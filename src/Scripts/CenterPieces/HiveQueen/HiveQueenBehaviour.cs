@@ -302,7 +302,7 @@ public class HiveQueenBehaviour : CenterPieceBehaviour {
 		bossMovementManager.MoveToAndRotate( new Vector2( xPosition, warpManager.WarpInTarget.y ), 0.0f, 2.0f, true );
 
 		int		spawnCount			= 0;
-		int moduloHelper = (int)( 1.1f / spawnInterval ) * ( enraged ? 1 : 2 );
+		int moduloHelper = Mathf.Max( 1, (int)( 1.1f / spawnInterval ) ) * ( enraged ? 1 : 2 );
 
 		while( Time.time - startTime < duration ) {
 
