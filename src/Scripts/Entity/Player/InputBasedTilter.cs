@@ -18,6 +18,6 @@ public class InputBasedTilter : MonoBehaviour
 
     public void Tilt(float xInput, float yInput)
     {
-        transformToTilt.forward = new Vector3(yInput * tiltAmount, yInput * tiltAmount, yInput * tiltAmount - 1);
+        transformToTilt.forward = new Vector3(xInput * tiltAmount, yInput * tiltAmount, -1);
     }
 }
