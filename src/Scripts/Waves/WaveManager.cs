@@ -232,7 +232,7 @@ public class WaveManager : Singleton<WaveManager>
 
             if (currentWave.waveType == WaveType.Boss || currentPattern.IsInTheEnd)
             {
-                spawnInterval = Mathf.Clamp(spawnInterval - 0.133f - Singleton<GauntletManager>.Instance.CurrentStage * 0.03667f, 1, GauntletManager.StartingSpawnInterval) * Singleton<OptionsManager>.Instance.CurrentCustomOptions.EnemyAmount;
+                spawnInterval = Mathf.Clamp(spawnInterval / Singleton<OptionsManager>.Instance.CurrentCustomOptions.EnemyAmount - 0.133f - Singleton<GauntletManager>.Instance.CurrentStage * 0.03667f, 1, GauntletManager.StartingSpawnInterval) * Singleton<OptionsManager>.Instance.CurrentCustomOptions.EnemyAmount;
                 Singleton<GauntletManager>.Instance.Advance();
             }
         }
