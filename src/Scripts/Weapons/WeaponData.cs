@@ -8,6 +8,8 @@ public class WeaponData {
 	Dictionary<string, float> properties = new Dictionary<string, float>();
 	[NonSerialized]
 	Dictionary<string, float> temporaryProperties = new Dictionary<string, float>();
+	[NonSerialized]
+	Dictionary<string, object> temporaryOwners = new Dictionary<string, object>();
 
 	public WeaponData(PlayerType origin, WeaponType type) {
 		properties = new Dictionary<string, float>();
@@ -55,7 +57,7 @@ public class WeaponData {
 	public void ModifyProperty(string property, float amount) {
 		if (!properties.ContainsKey(property) && !Utility.GetIsAlmostZero(amount))
 			properties.Add(property, amount);
-		else {
+		else if (properties.ContainsKey(property)) {
 			properties[property] += amount;
 			if (Utility.GetIsAlmostZero(properties[property]))
 				properties.Remove(property);
@@ -129,11 +131,17 @@ public class WeaponData {
 	}
 
 	IEnumerator TemporaryPropertyRoutine(string property, float amount, float duration, bool stack = false) {
+		Dictionary<string, float> activeProperties = temporaryProperties;
+		object token = new object();
+		if (!stack)
+			temporaryOwners[property] = token;
 		ModifyTemporaryProperty(property, amount, stack);
 		yield return new WaitForSeconds(duration);
+		if (activeProperties != temporaryProperties)
+			yield break;
 		if (stack)
 			ModifyTemporaryProperty(property, -amount, true);
-		else
+		else if (temporaryOwners[property] == token)
 			RemoveTemporaryProperty(property);
 	}
 
