@@ -48,6 +48,11 @@ public class MobileExplosion : MonoBehaviour
 		Utility.PlaySoundAt(soundBankName, position);
 		
 		DoExtraVFX(position, 1f);
+		core.startSize = coreSize;
+		debris.startSize = debrisSize;
+		debris.startSpeed = debrisSpeed;
+		sparks.startSize = sparkSize;
+		sparks.startSpeed = sparkSpeed;
 		core.Emit(coreCount);
 		debris.Emit(debrisParticleCount);
 		sparks.Emit(sparkCount);
