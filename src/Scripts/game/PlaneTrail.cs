@@ -71,15 +71,17 @@ public class PlaneTrail : MonoBehaviour
 		segments = new VectorPair[segmentCount];
 		for (int i = 0; i < segments.Length; i++)
 			segments[i] = new VectorPair(emitterStart.position, emitterEnd.position);
+		
+		myMesh.Clear();
 	}
 	
 	private void UpdateMesh()
 	{
-		Vector3[] vertices = new Vector3[segments.Length * 2];
+		Vector3[] vertices = new Vector3[currentSegmentCount * 2];
 		Vector2[] uvs = new Vector2[vertices.Length];
 		int[] tris = new int[Mathf.Max(vertices.Length - 2, 0) * 3];
 		
-		for (int i = 0; i < segments.Length; i++)
+		for (int i = 0; i < currentSegmentCount; i++)
 		{
 			vertices[i*2] = myTrans.worldToLocalMatrix.MultiplyPoint(segments[i].a);
 			vertices[i*2+1] = myTrans.worldToLocalMatrix.MultiplyPoint(segments[i].b);
