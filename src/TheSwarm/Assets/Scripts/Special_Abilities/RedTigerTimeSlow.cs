@@ -35,6 +35,11 @@ public class RedTigerTimeSlow : MechSpecialAbility
 	{
 		base.OnDestroy();
 		GameManager.GameStateChanged -= HandleGameStateChanged;
+		if (isActive)
+		{
+			Time.timeScale = 1;
+			timeSlowEnabled = false;
+		}
 		GameObject.Destroy(myEffect.gameObject);
 	}
 	
