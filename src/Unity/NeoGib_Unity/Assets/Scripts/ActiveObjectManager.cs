@@ -98,7 +98,7 @@ public class ActiveObjectManager : Singleton<ActiveObjectManager>
             Mathf.Abs(Vector3.Angle(axis, Utility.DirectionVector(targetPoint, x.position))).CompareTo(
                 Mathf.Abs(Vector3.Angle(axis, Utility.DirectionVector(targetPoint, y.position)))));
 
-            ClosestObjectAngle = Mathf.Abs(Vector3.Angle(axis, Objects[0].position));
+            ClosestObjectAngle = Mathf.Abs(Vector3.Angle(axis, Utility.DirectionVector(targetPoint, Objects[0].position)));
             return Objects[0];
         }
 
