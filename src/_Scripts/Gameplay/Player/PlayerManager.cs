@@ -110,7 +110,7 @@ public class PlayerManager : MonoBehaviour
 
     private void HandleGameStateChanged(GameState newState, GameState oldState)
     {
-        if (newState != GameState.InGame && oldState != GameState.BetweenStages) { return; }
+        if ((newState != GameState.InGame && oldState != GameState.BetweenStages) || oldState == GameState.Paused) { return; }
 
         if (stageCardUpgrade != null)
         {
