@@ -63,7 +63,7 @@ public class BossPhaseBehaviour : CenterPieceBehaviour {
 
     protected void EnablePlayerControl() {
         foreach (Player player in GameManager.Instance.Players) {
-            if (player == null) continue;
+            if (player == null || player.InGamePlayer == null) continue;
             player.InGamePlayer.GetComponent<PlayerInputManager>().UnlockInput();
         }
     }
