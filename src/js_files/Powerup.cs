@@ -30,6 +30,7 @@ public class Powerup
         if (Singleton<OptionsManager>.Instance.CurrentCustomOptions.PowerupMode == PowerupMode.ReplaceCurrent)
         {
             WeaponManager.ResetTemporaryWeaponProperties(player.GetComponent<Rigidbody2D>());
+            player.StopAllCoroutines();
             player.MyPlayer.SelectedMech.ResetAllTemporaryStatBonuses();
 
             player.ActivePowerups.Clear();
@@ -56,12 +57,12 @@ public class Powerup
                 }
                 else if (effect.category == PowerupEffect.PowerupCategory.StatBonus && effect.stat != MechStat.None)
                 {
-                    player.MyPlayer.SelectedMech.Stats[(int)effect.stat].AddTemporaryModifier(Mathf.RoundToInt(effect.value), totalDuration, player);
+                    Singleton<GameManager>.Instance.Players[p].SelectedMech.Stats[(int)effect.stat].AddTemporaryModifier(Mathf.RoundToInt(effect.value), totalDuration, player);
                 }
                 else if (effect.category == PowerupEffect.PowerupCategory.Behaviour && effect.powerupBehaviour != null)
                 {
                     Type type = effect.powerupBehaviour.GetType();
-                    if (player.gameObject.GetComponent(type) != null)
+                    if (controller.gameObject.GetComponent(type) != null)
                         continue;
 
                     var component = controller.gameObject.AddComponent(type);
