@@ -54,7 +54,7 @@ public class FrozenSkiesBlizzardManager : MonoBehaviour
 
 			foreach(Player p in Singleton<GameManager>.Instance.Players)
 			{
-				if (p == null)
+				if (p == null || p.InGamePlayer == null)
 				{
 					continue;
 				}

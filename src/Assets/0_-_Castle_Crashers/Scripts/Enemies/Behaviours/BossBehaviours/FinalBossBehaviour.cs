@@ -162,7 +162,7 @@ public class FinalBossBehaviour : BossPhaseBehaviour
     {
         foreach (Player player in Singleton<GameManager>.Instance.Players)
         {
-            if (player == null)
+            if (player == null || player.InGamePlayer == null)
                 continue;
 
             player.InGamePlayer.healthManager.IsInvulnerable = true;
