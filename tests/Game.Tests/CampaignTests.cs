@@ -167,6 +167,16 @@ namespace Game.Tests
 			Assert.Equal(GameState.InGame, GameManager.Instance.CurrentGameState);
 			Assert.Contains("Popup(Clone)/Text: Stage 2", screen);
 			Assert.False(GameManager.SupersAvailable);
+
+			// In the shop, the keyboard player is ready and presses buy while the pad player still chooses: nothing throws.
+			Play.Type("wait 4", "press Return", "wait 14", "press Return", "wait 2", "press Escape", "wait 0.5");
+			Assert.Equal(GameState.CardShop, GameManager.Instance.CurrentGameState);
+			TextWriter console = System.Console.Out;
+			StringWriter log = new StringWriter();
+			System.Console.SetOut(log);
+			Play.Type("press Return", "wait 0.5");
+			System.Console.SetOut(console);
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 
 		[Fact]

@@ -67,7 +67,9 @@ namespace Game.Tests
 		public void NextPresetShowsItsValuesAndTheNextRunStartsOnIt()
 		{
 			string folder = Start();
-			Assert.Contains("Rows/EnemyDurability/Value: 70 %", Type(Tab(0)));
+			string first = Type(Tab(0));
+			Assert.Contains("Rows/EnemyDurability/Value: 70 %", first);
+			Assert.Contains("Rows/OnlySingleMechAllowed/Value: On", first);
 			string screen = Play.Type("press RightArrow", "wait 0.2");
 			Assert.Contains("Rows/Preset/Value: normal", screen);
 			Assert.Contains("Rows/EnemyDurability/Value: 100 %", screen);
@@ -112,6 +114,10 @@ namespace Game.Tests
 			screen = Type(new[] { "press Return", "wait 1" }, SaveAs("\b"));
 			Assert.Contains("Rows/Preset/Value: User preset 1", screen);
 			Assert.Equal("User preset 1", Options.CurrentCustomOptions.Label);
+
+			// An emptied name takes a letter from the stick (EditableNameField's up and down).
+			screen = Play.Type("press Return", "wait 1", "press RightArrow", "press DownArrow", "press Return", "wait 0.5", "press Backspace", "press DownArrow", "press Return", "wait 1");
+			Assert.Contains("Rows/Preset/Value: +", screen);
 		}
 
 		[Fact]
