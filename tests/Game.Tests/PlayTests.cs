@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Play (J14-J16): level start, controls, weapons and projectiles, melee, special melee, supers, pause;
+	// Play: level start, controls, weapons and projectiles, melee, special melee, supers, pause;
 	// and the cooldown, crit and hit rules these rest on.
 	public class PlayTests
 	{
