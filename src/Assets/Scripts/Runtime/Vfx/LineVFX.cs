@@ -102,12 +102,12 @@ public class LineVFX : MonoBehaviour
 
 	private void SetMesh(float widthScale = 1f)
 	{
-		float num = opacity;
+		float alpha = opacity;
 		if (myPulse != null)
 		{
-			num *= Mathf.Clamp01(myPulse.Value * 2f);
+			alpha *= Mathf.Clamp01(myPulse.Value * 2f);
 		}
-		ProjectileManager.SetBeamGlowMesh(ref meshFilter, Color.Lerp(Color.clear, primaryColour, Mathf.Clamp01(num * 2f)), Color.Lerp(Color.clear, secondaryColour, num), Vector3.Distance(transform.position, targetTransform.position) * lengthFactor, width * (widthMultiplier + widthMulMod) * widthScale);
+		ProjectileManager.SetBeamGlowMesh(ref meshFilter, Color.Lerp(Color.clear, primaryColour, Mathf.Clamp01(alpha * 2f)), Color.Lerp(Color.clear, secondaryColour, alpha), Vector3.Distance(transform.position, targetTransform.position) * lengthFactor, width * (widthMultiplier + widthMulMod) * widthScale);
 	}
 
 	public void Despawn()

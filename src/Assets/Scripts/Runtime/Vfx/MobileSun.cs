@@ -74,8 +74,8 @@ public class MobileSun : MonoBehaviour
 
 	private void Update()
 	{
-		float num = timeInPeriod / periodLength;
-		if (num > 0.95f && flarePulse == null)
+		float periodProgress = timeInPeriod / periodLength;
+		if (periodProgress > 0.95f && flarePulse == null)
 		{
 			flareOverlay.enabled = true;
 			flarePulse = new Pulse(2f, flareFlashCurve);
@@ -91,13 +91,13 @@ public class MobileSun : MonoBehaviour
 				flarePulse = null;
 			}
 		}
-		Color a = lightGradient.Evaluate(num);
-		sunLight.color = a;
-		backgroundLight.color = a;
-		RenderSettings.ambientSkyColor = Color.Lerp(a, Color.gray, 0.5f);
+		Color lightColour = lightGradient.Evaluate(periodProgress);
+		sunLight.color = lightColour;
+		backgroundLight.color = lightColour;
+		RenderSettings.ambientSkyColor = Color.Lerp(lightColour, Color.gray, 0.5f);
 		myMat.SetTextureOffset("_MainTex", myMat.GetTextureOffset("_MainTex") + mainTextureScroll * Time.deltaTime);
 		myMat.SetTextureOffset("_DetailTex", myMat.GetTextureOffset("_DetailTex") + detailTextureScroll * Time.deltaTime);
-		propMaterial.SetColor("_RimColor", Color.Lerp(a, Color.yellow, 0.5f));
+		propMaterial.SetColor("_RimColor", Color.Lerp(lightColour, Color.yellow, 0.5f));
 		up = Quaternion.AngleAxis(rotationSpeed * Time.deltaTime, Vector3.forward) * up;
 		myTrans.LookAt(myTrans.position + (myTrans.position - camTrans.position), up);
 		timeInPeriod += Time.deltaTime;

@@ -32,7 +32,7 @@ public class MobileVFX : MonoBehaviour
 			vfxParticleSystem.Emit(1);
 		}
 		vfxParticleSystem.startLifetime = baseLifeTime;
-		string soundEventName = ((!(sfxName == string.Empty)) ? sfxName : soundbankName);
+		string soundEventName = (sfxName != string.Empty ? sfxName : soundbankName);
 		if (soundEventName != string.Empty)
 		{
 			Utility.PlaySoundAt(soundEventName, position);
@@ -49,7 +49,7 @@ public class MobileVFX : MonoBehaviour
 			vfxParticleSystem.Emit(1);
 		}
 		vfxParticleSystem.startSize = baseSize;
-		string soundEventName = ((!(sfxName == string.Empty)) ? sfxName : soundbankName);
+		string soundEventName = (sfxName != string.Empty ? sfxName : soundbankName);
 		if (soundEventName != string.Empty)
 		{
 			Utility.PlaySoundAt(soundEventName, position);
@@ -63,7 +63,7 @@ public class MobileVFX : MonoBehaviour
 			DoVFX(position, colour, emitCount, sfxName);
 			return;
 		}
-		string soundEventName = ((!(sfxName == string.Empty)) ? sfxName : soundbankName);
+		string soundEventName = (sfxName != string.Empty ? sfxName : soundbankName);
 		if (soundEventName != string.Empty)
 		{
 			Utility.PlaySoundAt(soundEventName, position);

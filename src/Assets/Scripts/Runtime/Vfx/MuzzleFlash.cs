@@ -78,8 +78,7 @@ public class MuzzleFlash : MonoBehaviour
 
 	public void Disable()
 	{
-		Renderer[] array = rends;
-		foreach (Renderer renderer in array)
+		foreach (Renderer renderer in rends)
 		{
 			renderer.enabled = false;
 		}
@@ -104,13 +103,12 @@ public class MuzzleFlash : MonoBehaviour
 
 	public void DoFlash(Color primaryColour, Color secondaryColour, float flashSize, float flashDuration, float deviation = 0f)
 	{
-		Renderer[] array = rends;
-		foreach (Renderer renderer in array)
+		foreach (Renderer renderer in rends)
 		{
 			renderer.enabled = true;
 		}
-		float num = Random.Range(0.95f, 1.05f);
-		size = Mathf.Clamp(flashSize, 0.5f, 2f) * num;
+		float randomScale = Random.Range(0.95f, 1.05f);
+		size = Mathf.Clamp(flashSize, 0.5f, 2f) * randomScale;
 		myTrans.localScale = Vector3.one * size;
 		SetColour(primaryColour, secondaryColour);
 		if (deviation > 0f)
@@ -123,7 +121,7 @@ public class MuzzleFlash : MonoBehaviour
 		{
 			forwardPulse = null;
 		}
-		duration = flashDuration * num;
+		duration = flashDuration * randomScale;
 		lengthPulse = new Pulse(duration, lengthCurve);
 		widthPulse = new Pulse(duration, widthCurve);
 		UpdateState();
