@@ -102,7 +102,7 @@ public static partial class Scenes
 				"selector", Build.Add<Image>(Build.Obj("Selector", card))));
 		}
 		GameObject stat = Build.Obj("Stat", go);
-		Image[] pips = new Image[10];
+		Image[] pips = new Image[Stat.MaxUpgradeCount];
 		for (int i = 0; i < pips.Length; i++)
 		{
 			GameObject pip = Build.Obj("Pip " + (i + 1), stat);

@@ -38,7 +38,7 @@ public class LoadoutMenu : MenuView
 
     public void StartDeploy()
     {
-        this.deployCountdown.StartCountdown(5);
+        this.deployCountdown.StartCountdown(DeployDuration);
     }
 
     private void OnLoadoutChanged(LoadoutLabel labelObject, int playerIndex)

@@ -89,12 +89,12 @@ public class Powerup
             while (time >= 0) {
                 if (player == null || !player.gameObject.activeSelf || !player.IsAvailable)
                     break;
-                VisualManager.DoDirectionalVFX(player.rigManager.CenterPoint.position, Utility.RandomVector(15), UnityEngine.Random.Range(0.5f, 1f), Color.Lerp(mainColor, Color.white, UnityEngine.Random.Range(0.15f, 0.3f)), 13, UnityEngine.Random.Range(1.5f, 2.5f));
+                VisualManager.DoDirectionalVFX(player.rigManager.CenterPoint.position, Utility.RandomVector(15), UnityEngine.Random.Range(0.5f, 1f), Color.Lerp(mainColor, Color.white, UnityEngine.Random.Range(0.15f, 0.3f)), VisualManager.ID.TriStreak, UnityEngine.Random.Range(1.5f, 2.5f));
                 yield return new WaitForEndOfFrame();
                 time -= Time.deltaTime;
 			}
 			for (int i = 0; i < 32; i++) {
-                VisualManager.DoDirectionalVFX(player.rigManager.CenterPoint.position, Utility.RandomVector(15), UnityEngine.Random.Range(1f, 1.5f), Color.Lerp(mainColor, Color.white, UnityEngine.Random.Range(0.15f, 0.3f)), 13, UnityEngine.Random.Range(2f, 4f));
+                VisualManager.DoDirectionalVFX(player.rigManager.CenterPoint.position, Utility.RandomVector(15), UnityEngine.Random.Range(1f, 1.5f), Color.Lerp(mainColor, Color.white, UnityEngine.Random.Range(0.15f, 0.3f)), VisualManager.ID.TriStreak, UnityEngine.Random.Range(2f, 4f));
             }
             Utility.PlaySoundAt("player_powerup_end", player.rigManager.CenterPoint.position);
 		}

@@ -275,7 +275,7 @@ public class VisualManager : Singleton<VisualManager>
 
 	public static void EmitFire(Vector3 position, Vector3 direction, Color colour, float scale)
 	{
-		DoDirectionalVFX(position, direction, scale, colour, 5);
+		DoDirectionalVFX(position, direction, scale, colour, (int)DirectionalVFXType.Fire);
 	}
 
 	public static void EmitSmoke(Vector3 position, Vector3 direction, Color colour, int amount, float scale, float speedMultiplier = 1)

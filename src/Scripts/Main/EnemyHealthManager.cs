@@ -424,10 +424,10 @@ public class EnemyHealthManager : HealthManager
                 MobileExplosion.Explode(position, deathExplosionSize * sizeMultiplier, deathExplosionSize * sizeMultiplier, debrisCount);
                 break;
             case ExplosionType.Asteroid:
-                VisualManager.DoDirectionalVFX(position, Vector3.forward, deathExplosionSize * sizeMultiplier, VisualManager.AtmosphereTint, 9);
+                VisualManager.DoDirectionalVFX(position, Vector3.forward, deathExplosionSize * sizeMultiplier, VisualManager.AtmosphereTint, (int)VisualManager.DirectionalVFXType.AsteroidExplo);
                 break;
             case ExplosionType.Organic:
-                VisualManager.DoDirectionalVFX(position, Vector3.forward, deathExplosionSize * sizeMultiplier, VisualManager.AtmosphereTint, 10);
+                VisualManager.DoDirectionalVFX(position, Vector3.forward, deathExplosionSize * sizeMultiplier, VisualManager.AtmosphereTint, (int)VisualManager.DirectionalVFXType.OrganicExplo);
                 break;
         }
 
@@ -455,10 +455,10 @@ public class EnemyHealthManager : HealthManager
                 MobileExplosion.Explode(new Vector3(position.x, position.y), sizeMultiplier, sizeMultiplier, debrisCount);
                 break;
             case ExplosionType.Asteroid:
-                VisualManager.DoDirectionalVFX(position, Vector3.forward, sizeMultiplier, VisualManager.AtmosphereTint, 9);
+                VisualManager.DoDirectionalVFX(position, Vector3.forward, sizeMultiplier, VisualManager.AtmosphereTint, (int)VisualManager.DirectionalVFXType.AsteroidExplo);
                 break;
             case ExplosionType.Organic:
-                VisualManager.DoDirectionalVFX(position, Vector3.forward, sizeMultiplier, VisualManager.AtmosphereTint, 10);
+                VisualManager.DoDirectionalVFX(position, Vector3.forward, sizeMultiplier, VisualManager.AtmosphereTint, (int)VisualManager.DirectionalVFXType.OrganicExplo);
                 break;
         }
 

@@ -407,7 +407,7 @@ using System;
 					break;
                 else if(!HealthManager.IndestructabilityCheck(hits[h].rigidbody, hits[h].point))
                 {
-                    VisualManager.DoDirectionalVFX(hits[h].point, (hits[h].point - swordPosition).normalized, 3);
+                    VisualManager.DoDirectionalVFX(hits[h].point, (hits[h].point - swordPosition).normalized, (int)VisualManager.DirectionalVFXType.MeleeHit);
                     return false;
                 }
 				else if (hits[h].rigidbody == r)
@@ -429,7 +429,7 @@ using System;
 			if(isCrit)
 				damageAmount *= 2f;
 			HealthManager.DealDamage(r, new Damage(damageAmount, GetComponentInParent<PlayerManager>().MyPlayer.PlayerType, DamageType.Melee, isCrit, hitPoint));
-			VisualManager.DoDirectionalVFX(hitPoint, (hitPoint - swordPosition).normalized, 3);
+			VisualManager.DoDirectionalVFX(hitPoint, (hitPoint - swordPosition).normalized, (int)VisualManager.DirectionalVFXType.MeleeHit);
 
 			return true;
 		}

@@ -75,7 +75,7 @@ public class GameManager : Singleton<GameManager> {
     }
 
     public static int CombinedMaxPlayerHealth {
-        get { return Mathf.RoundToInt(500 * Singleton<OptionsManager>.Instance.CurrentCustomOptions.ArmorMultiplier * Singleton<GameManager>.Instance.Info.CurrentPlayerAmount); }
+        get { return Mathf.RoundToInt(PlayerHealthManager.baseHealth * Singleton<OptionsManager>.Instance.CurrentCustomOptions.ArmorMultiplier * Singleton<GameManager>.Instance.Info.CurrentPlayerAmount); }
     }
 
     public static float CurrentPlayerHealthFraction {

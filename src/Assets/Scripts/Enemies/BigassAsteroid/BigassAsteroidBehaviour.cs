@@ -72,7 +72,7 @@ public class BigassAsteroidBehaviour : CenterPieceBehaviour {
 
 	private void SpawnAsteroid(Damage damage) {
 		PoolManager.Instance.Spawn(asteroidPrefab, damage.Position).GetComponent<AsteroidBehaviour>().Spawn(Vector3.left, false);
-		VisualManager.DoDirectionalVFX(damage.Position, Vector3.forward, 1, VisualManager.AtmosphereTint, 9);
+		VisualManager.DoDirectionalVFX(damage.Position, Vector3.forward, 1, VisualManager.AtmosphereTint, (int)VisualManager.DirectionalVFXType.AsteroidExplo);
 		Pivot.Shake(0.33f, 1);
 		Pivot.transform.localScale = Vector3.Lerp(originalScale / 1.3f, originalScale, healthManager.HealthPercentage);
 		movementManager.waypoint.Move(Vector3.right * 5, 0.5f, Curves.Instance.distanceFalloffCurve, false);

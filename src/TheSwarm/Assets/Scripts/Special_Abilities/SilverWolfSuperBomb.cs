@@ -48,7 +48,7 @@ public class SilverWolfSuperBomb : MechSpecialAbility
 	
 	private IEnumerator BombRoutine()
 	{
-		VisualManager.DoDirectionalVFX(myTrans.position, Vector3.forward, radius / 30, Color.white, 4);
+		VisualManager.DoDirectionalVFX(myTrans.position, Vector3.forward, radius / 30, Color.white, (int)VisualManager.DirectionalVFXType.SuperBomb);
 		
 		int mask = 1 << LayerMask.NameToLayer("EnemyBullets");
 		List<Rigidbody2D> hitTargets = new List<Rigidbody2D>();
