@@ -191,10 +191,9 @@ public class LoadoutList : ListView
 
     private IEnumerator ReleaseHeldTick()
     {
-        int heldCount = this.heldCount + 1;
-        this.heldCount = heldCount;
+        this.heldCount++;
         this.heldSelectTick = false;
-        yield return new WaitForSeconds(Mathf.Clamp((float) (0.5f / ((float) this.heldCount)), 0.15f, 0.5f));
+        yield return new WaitForSeconds(Mathf.Clamp(0.5f / this.heldCount, 0.15f, 0.5f));
         this.heldSelectTick = true;
         if ((this.Controller == null) || (!this.Controller.Direction.Right.IsPressed && !this.Controller.Direction.Left.IsPressed))
         {

@@ -626,7 +626,7 @@ public class PlayerHealthManager : HealthManager
 		Utility.PlaySound( "blackbear_omnishield" );
 		VisualManager.DoOutsideScreenRayVFX( Vector3.down, myTrans, 2f, Curves.Instance.bounceCurve, playerPrimaryColour, playerSecondaryColour, 30 );
 		CameraManager.ScreenShake( myTrans.position, Curves.Instance.largeShakeCurve, 8, 0.5f );
-		VisualManager.DoDirectionalVFX( ( Vector2 )myTrans.position, Vector3.forward, 12, playerPrimaryColour, (int)DirectionalVFX.RecoveryVFX, 4, string.Empty );
+		VisualManager.DoDirectionalVFX( ( Vector2 )myTrans.position, Vector3.forward, 12, playerPrimaryColour, DirectionalVFX.RecoveryVFX, 4, string.Empty );
 
 		Invulnerability( 3f );
 

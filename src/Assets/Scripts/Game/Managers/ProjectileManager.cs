@@ -2137,10 +2137,10 @@ public class ProjectileManager : Singleton<ProjectileManager>
         {
             int index = 4 * (i + 1);
 
-            vertices[index]     = offsetPulses[i].Offset + new Vector3(-0.5f, -0.5f, 0) * (float)offsetPulses[i].Size * size;
-            vertices[index + 1] = offsetPulses[i].Offset + new Vector3(-0.5f, 0.5f, 0) * (float)offsetPulses[i].Size * size;
-            vertices[index + 2] = offsetPulses[i].Offset + new Vector3(0.5f, -0.5f, 0) * (float)offsetPulses[i].Size * size;
-            vertices[index + 3] = offsetPulses[i].Offset + new Vector3(0.5f, 0.5f, 0) * (float)offsetPulses[i].Size * size;
+            vertices[index]     = offsetPulses[i].Offset + new Vector3(-0.5f, -0.5f, 0) * offsetPulses[i].Size * size;
+            vertices[index + 1] = offsetPulses[i].Offset + new Vector3(-0.5f, 0.5f, 0) * offsetPulses[i].Size * size;
+            vertices[index + 2] = offsetPulses[i].Offset + new Vector3(0.5f, -0.5f, 0) * offsetPulses[i].Size * size;
+            vertices[index + 3] = offsetPulses[i].Offset + new Vector3(0.5f, 0.5f, 0) * offsetPulses[i].Size * size;
 
             uvs[index] =        new Vector2(0, 0);
             uvs[index + 1] =    new Vector2(0, 1);
