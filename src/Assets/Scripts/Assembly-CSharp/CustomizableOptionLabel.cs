@@ -23,10 +23,10 @@ public class CustomizableOptionLabel : SwitchableLabel
     {
         OptionsManager.CustomizablePresetChanged += OnCustomizablePresetChanged;
 
-        StartCoroutine(EpicPurkka());
+        StartCoroutine(UpdateLabelAfterDelay());
     }
 
-    private IEnumerator EpicPurkka()
+    private IEnumerator UpdateLabelAfterDelay()
     {
         yield return new WaitForSeconds(0.1f);
         UpdateCustomOptionUI(OptionsManager.Instance.CurrentCustomOptions);

@@ -32,17 +32,17 @@ public class DetailsPanel : MonoBehaviour
 
     public void SetMechStats(Player player)
     {
-        Mech idiot = player.SelectedMech;
+        Mech mech = player.SelectedMech;
 
         credits.text = "Credits - " + player.CurrentResources + " Cr";
 
-        descOneTitle.text = "Special move - " + idiot.mechInfo.specialMeleeName;
-        descOneContent.text = idiot.mechInfo.specialMeleeDescription;
-        descTwoTitle.text = "Distortion tech - " + idiot.mechInfo.distortionTechName;
-        descTwoContent.text = idiot.mechInfo.distortionTechDescription;
+        descOneTitle.text = "Special move - " + mech.mechInfo.specialMeleeName;
+        descOneContent.text = mech.mechInfo.specialMeleeDescription;
+        descTwoTitle.text = "Distortion tech - " + mech.mechInfo.distortionTechName;
+        descTwoContent.text = mech.mechInfo.distortionTechDescription;
 
         Image background = mechStats.GetComponent<Image>();
-        Color newColor = idiot.mechInfo.uiColour;
+        Color newColor = mech.mechInfo.uiColour;
 
         descTwoImage.color = newColor;
         descOneImage.color = newColor;
@@ -53,8 +53,8 @@ public class DetailsPanel : MonoBehaviour
         {
             mechStats.SetActive(false);
 
-            weaponName.text = idiot.mechInfo.uiName;
-            weaponClass.text = idiot.mechInfo.classDescription;
+            weaponName.text = mech.mechInfo.uiName;
+            weaponClass.text = mech.mechInfo.classDescription;
 
             return;
         }
@@ -62,7 +62,7 @@ public class DetailsPanel : MonoBehaviour
         weaponStats.SetActive(false);
         mechStats.SetActive(true);
 
-        List<Stat> stats = new List<Stat>(idiot.Stats);
+        List<Stat> stats = new List<Stat>(mech.Stats);
         statBars = new List<HorizontalLayoutGroup>(mechStats.GetComponentsInChildren<HorizontalLayoutGroup>(true));
 
         for (int i = (stats.Count - 1); i >= 0; i--)

@@ -15,7 +15,7 @@ public class OptionsList : ListView {
 
     protected override void OnEnable() {
         base.OnEnable();
-        StartCoroutine(EpicPurkka());
+        StartCoroutine(UpdateRowsAfterFrame());
         OptionsManager.CustomizablePresetDeleted += OnCustomizablePresetDeleted;
         OptionsManager.CustomizablePresetChanged += OnPresetChanged;
 
@@ -25,7 +25,7 @@ public class OptionsList : ListView {
         GameManager.GlobalEventSystem.SetSelectedGameObject(rows[0].gameObject);
     }
 
-    IEnumerator EpicPurkka() {
+    IEnumerator UpdateRowsAfterFrame() {
         yield return new UnityEngine.WaitForEndOfFrame();	// les go epic purkka style
         UpdateSaveRenameDeleteRows();
     }
