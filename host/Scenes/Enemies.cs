@@ -103,7 +103,7 @@ public static partial class Scenes
 		Build.Add<ModelPivot>(pivot, "modelObject", model);
 		pivot.transform.localScale = Vector3.one * radius;
 
-		// Mass for the death impulse (12000, 4000; EnemyHealthManager.cs:490): a dying enemy is knocked back about 10 units and sinks on screen.
+		// Mass for the death impulse (12000, 4000; EnemyHealthManager.DeathRoutine): a dying enemy is knocked back about 10 units and sinks on screen.
 		Build.Add<Rigidbody2D>(go, "gravityScale", 0f, "mass", 1000f);
 		Build.Add<CircleCollider2D>(go, "radius", radius);
 		bool boss = typeof(CenterPieceBehaviour).IsAssignableFrom(typeof(T));

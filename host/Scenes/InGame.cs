@@ -101,7 +101,7 @@ public static partial class Scenes
 		Build.Add<WaveManager>(Build.Obj("WaveManager"), "cardShopNpcWave", Resources.Load<EnemyWave>("Waves/Card Shop NPC"));
 
 		// The screen edge: what leaves this box is despawned. The camera sees 205 x 115 on the zero plane; the code counts what is 10 past
-		// an edge as gone (Collectible.cs:77, BeamWallBehaviour.cs:103) and brings enemies in from there (GalaxyInvadersBehaviour.cs:67).
+		// an edge as gone (Collectible.Update, BeamWallBehaviour.MoveRoutine) and brings enemies in from there (GalaxyInvadersBehaviour.InvaderSpawnRoutine).
 		GameObject despawner = Build.Obj("Despawner");
 		despawner.layer = LayerMask.NameToLayer("Despawner");
 		Build.Add<Rigidbody2D>(despawner, "isKinematic", true, "gravityScale", 0f);

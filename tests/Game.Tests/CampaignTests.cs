@@ -198,7 +198,7 @@ namespace Game.Tests
 			screen = Play.Type("press Return", "wait 2", "press UpArrow", "wait 0.5");
 			Assert.Contains(Shop + "Stats 1/Balance: " + balance + " Cr", screen);
 			Assert.Contains(Shop + "Reset/Name: Reset shop /  / 1000", screen);
-			// Each card the shop can deal takes effect at a level start (CardUpgrade.Use, PlayerManager.cs:146).
+			// Each card the shop can deal takes effect at a level start (CardUpgrade.Use, PlayerManager.InitializePlayer).
 			foreach (CardUpgrade card in Enumerable.Range(0, 16).Select(CardUpgradeManager.Instance.GetCardUpgrade).Where(c => c != null))
 				card.Use(player.InGamePlayer);
 			// The reset (right of card 3) deals new cards; then cards 1 to 3 in turn: each is bought if the balance covers it, else refused; the balance never covers all three.
