@@ -116,8 +116,9 @@ namespace Game.Tests
 			Assert.Equal("User preset 1", Options.CurrentCustomOptions.Label);
 
 			// An emptied name takes a letter from the stick (EditableNameField's up and down).
-			screen = Play.Type("press Return", "wait 1", "press RightArrow", "press DownArrow", "press Return", "wait 0.5", "press Backspace", "press DownArrow", "press Return", "wait 1");
+			screen = Play.Type("press Return", "wait 1", "press RightArrow", "press DownArrow", "press Return", "wait 0.5", "press Backspace", "press DownArrow", "wait 0.5", "press Return", "wait 1");
 			Assert.Contains("Rows/Preset/Value: +", screen);
+			Assert.Equal("+", Options.CurrentCustomOptions.Label);
 		}
 
 		[Fact]
