@@ -642,7 +642,7 @@ public abstract class HealthManager : MonoBehaviour
 			return false;
 		}
 		if (indestructabilityManager == null) {
-			indestructabilityManager = GetComponent<IndestructabilityManager>();
+			indestructabilityManager = GetComponentInParent<IndestructabilityManager>();
 			if (indestructabilityManager == null) {
 				hasIndestructibleParts = false;
 				return false;
