@@ -82,6 +82,10 @@ public class CustomizableOptionLabel : SwitchableLabel
                 OptionsManager.Instance.ChangeFriendlyFire((FriendlyFireMode)currentLabelIndex);
                 break;
 
+            case CustomizableOptions.Option.EnemyAmount:
+                OptionsManager.Instance.ChangeEnemyAmount(currentLabelIndex + 1);
+                break;
+
             case CustomizableOptions.Option.BossSpawnFrequency:
                 OptionsManager.Instance.ChangeBossSpawnFrequency(currentLabelIndex);
                 break;

@@ -681,6 +681,11 @@ public class OptionsManager : Singleton<OptionsManager> {
         ChangeCustomOption();
     }
 
+    public void ChangeEnemyAmount(float newValue) {
+        Singleton<OptionsManager>.Instance.CurrentCustomOptions.EnemyAmount = newValue;
+        ChangeCustomOption();
+    }
+
     public void ChangeEnemyDurability(float newValue) {
         Singleton<OptionsManager>.Instance.CurrentCustomOptions.EnemyDurability = newValue;
         ChangeCustomOption();
