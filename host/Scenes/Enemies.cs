@@ -109,7 +109,7 @@ public static partial class Scenes
 		bool boss = typeof(CenterPieceBehaviour).IsAssignableFrom(typeof(T));
 		EnemyHealthManager hm = typeof(T) == typeof(GalaxyInvaderBehaviour) ? go.AddComponent<RelayHealthManager>() : go.AddComponent<EnemyHealthManager>();
 		Build.Set(hm, "maxHealth", health, "deathAnimationDuration", boss ? 2f : 0f, "deathSoundBank", boss ? "enemy_explosion_large" : "enemy_explosion_medium");
-		Build.Set(boss ? go.AddComponent<BossMovementManager>() : go.AddComponent<EnemyMovementManagr>(), "speed", speed);
+		Build.Set(boss ? go.AddComponent<BossMovementManager>() : go.AddComponent<EnemyMovementManager>(), "speed", speed);
 		Build.Add<WeaponManager>(go, "weaponSystems", systems);
 		if (boss)
 			fields = Join(new object[] { "uiName", name.ToUpper(), "enrageHealthPercentage", 0.3f, "enrageTintGradient", Tint() }, fields);

@@ -30,7 +30,7 @@ public static partial class Scenes
 		GameObject preset = Build.Obj("Preset", view);
 		preset.AddComponent<RectTransform>().localPosition = new Vector3(0, 0, 0);
 		preset.AddComponent<Selectable>();
-		CustomizaablePresetLabel presetLabel = preset.AddComponent<CustomizaablePresetLabel>();
+		CustomizablePresetLabel presetLabel = preset.AddComponent<CustomizablePresetLabel>();
 		Text presetText = Build.Label(preset, "Label");
 		presetText.gameObject.AddComponent<TextAlphaPump>();
 		Build.Set(presetLabel, "LabelObject", presetText, "LabelPrefix", "PRESET: ",

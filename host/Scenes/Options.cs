@@ -111,7 +111,7 @@ public static partial class Scenes
 	{
 		GameObject rows;
 		GameObject content = OptList("Custom Options", out rows);
-		GameObject preset = OptSwitch<CustomizaablePresetLabel>(rows, "Preset", new string[0]).gameObject;
+		GameObject preset = OptSwitch<CustomizablePresetLabel>(rows, "Preset", new string[0]).gameObject;
 		foreach (string action in new[] { "Save", "Delete" })
 		{
 			GameObject row = OptRow(rows, action, false, typeof(OptionsListRow));

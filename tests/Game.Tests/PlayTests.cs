@@ -48,7 +48,7 @@ namespace Game.Tests
 			body.isKinematic = true;
 			target.AddComponent<CircleCollider2D>().radius = 4f;
 			target.AddComponent<PoolObject>();
-			target.AddComponent<EnemyMovementManagr>();
+			target.AddComponent<EnemyMovementManager>();
 			EnemyHealthManager healthManager = target.AddComponent<EnemyHealthManager>();
 			healthManager.maxHealth = health;
 			typeof(HealthManager).GetField("damageMultiplierDefinitions", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(healthManager, new DamageTypeMplDefinition[0]);

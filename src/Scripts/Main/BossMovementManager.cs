@@ -4,7 +4,7 @@ using UnityEngine;
 /// A boss's movement manager: besides the enemy moves, a standard movement that keeps drifting
 /// to random points around where the boss was set up, one move per interval.
 /// </summary>
-public class BossMovementManager : EnemyMovementManagr
+public class BossMovementManager : EnemyMovementManager
 {
     private Vector3 origin;
     private float standardMovementInterval;

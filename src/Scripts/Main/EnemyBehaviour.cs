@@ -48,13 +48,13 @@ public class EnemyBehaviour : MonoBehaviour
         }
     }
 
-    private EnemyMovementManagr privateMovementManager;
-    public EnemyMovementManagr movementManager
+    private EnemyMovementManager privateMovementManager;
+    public EnemyMovementManager movementManager
     {
         get
         {
             if (privateMovementManager == null)
-                privateMovementManager = GetComponent<EnemyMovementManagr>();
+                privateMovementManager = GetComponent<EnemyMovementManager>();
             return privateMovementManager;
         }
     }

@@ -133,7 +133,7 @@ public class EnemyHealthManager : HealthManager
     protected MeshFilter myMeshFilter;
 
     private PoolObject poolObject;
-    private EnemyMovementManagr movementManager;
+    private EnemyMovementManager movementManager;
 
     private bool isFlashing;
     private Coroutine flashRoutine;
@@ -154,7 +154,7 @@ public class EnemyHealthManager : HealthManager
         myObj = gameObject;
         myRends = GetComponentsInChildren<Renderer>();
 
-        movementManager = GetComponent<EnemyMovementManagr>();
+        movementManager = GetComponent<EnemyMovementManager>();
         myMeshFilter = GetComponentInChildren<MeshFilter>();
         myPivot = GetComponentInChildren<ModelPivot>();
         poolObject = GetComponent<PoolObject>();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class EnemyMovementManagr : MovementManager
+public class EnemyMovementManager : MovementManager
 {
     private int stun;
 
@@ -272,7 +272,7 @@ public class EnemyMovementManagr : MovementManager
             pathHash.Add("orienttopath", path.orientToPath);
             pathHash.Add("lookahead", 0.1f);
             pathHash.Add(path.useMovementSpeed ? "speed" : "time",
-                path.useMovementSpeed ? GetComponent<EnemyMovementManagr>().speed : (pathDuration == 0) ? path.duration : pathDuration);
+                path.useMovementSpeed ? GetComponent<EnemyMovementManager>().speed : (pathDuration == 0) ? path.duration : pathDuration);
 
             iTween.MoveTo(gameObject, pathHash);
             moveToPathTween = GetComponent<iTween>();

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 
-public class CustomizaablePresetLabel : SwitchableLabel
+public class CustomizablePresetLabel : SwitchableLabel
 {
     public bool alwaysShowTempPreset = false;
 

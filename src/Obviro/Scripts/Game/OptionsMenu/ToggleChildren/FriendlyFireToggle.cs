@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class FriendyFireToggle : MonoBehaviour
+public class FriendlyFireToggle : MonoBehaviour
 {
 	#region Fields
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(EnemyBehaviour))]
-[RequireComponent(typeof(EnemyMovementManagr))]
+[RequireComponent(typeof(EnemyMovementManager))]
 public class EnemyWarpManager : MonoBehaviour
 {
     public delegate void WarpAction();
@@ -22,7 +22,7 @@ public class EnemyWarpManager : MonoBehaviour
     private Transform myTrans = null;
     private EnemyBehaviour behaviour = null;
     private EnemyHealthManager healthManager = null;
-    private EnemyMovementManagr movementManager = null;
+    private EnemyMovementManager movementManager = null;
 
     private MovementPulse warpInPulse = null;
     private Vector3 movementOffset = Vector3.zero;
@@ -67,7 +67,7 @@ public class EnemyWarpManager : MonoBehaviour
         this.behaviour = this.GetComponent<EnemyBehaviour>();
         this.healthManager = this.GetComponent<EnemyHealthManager>();
         this.behaviour.warpManager = this;
-        this.movementManager = this.GetComponent<EnemyMovementManagr>();
+        this.movementManager = this.GetComponent<EnemyMovementManager>();
         this.myTrans = this.behaviour.myTrans;
     }
 

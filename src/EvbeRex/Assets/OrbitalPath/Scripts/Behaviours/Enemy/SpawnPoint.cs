@@ -64,7 +64,7 @@ public class SpawnPoint : MonoBehaviour
         Transform newSpawn = Singleton<PoolManager>.Instance.Spawn(enemyPrefab, spawnPosition).transform;
         EnemyBehaviour enemyBehaviour = newSpawn.GetComponent<EnemyBehaviour>();
         enemyBehaviour.Spawn(targetPosition, true);
-        enemyBehaviour.GetComponent<EnemyMovementManagr>().SetMovementPath(pathName, 0.0f);
+        enemyBehaviour.GetComponent<EnemyMovementManager>().SetMovementPath(pathName, 0.0f);
         Singleton<WaveManager>.Instance.AddPoolObjectToWaveList(newSpawn.GetComponent<PoolObject>());
     }
 
