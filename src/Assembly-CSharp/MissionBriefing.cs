@@ -44,7 +44,7 @@ public class MissionBriefing : MenuView
     protected override void Update()
     {
         base.Update();
-        if (InputManager.MasterDevice != null && InputManager.MasterDevice.Action1.WasPressed)
+        if (InputManager.MasterDevice != null && MessageBox.AllowInput && Singleton<NewMenuManager>.Instance.CurrentMenuView == this.MyMenu && InputManager.MasterDevice.Action1.WasPressed)
         {
             Singleton<NewMenuManager>.Instance.SwitchMenu(NewMenuManager.Menu.Loadout);
         }
