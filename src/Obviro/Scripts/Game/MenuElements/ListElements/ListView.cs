@@ -178,11 +178,14 @@ public class ListView : MonoBehaviour
     /// </summary>
     protected void UpdateListSize()
     {
-        VerticalLayoutGroup layout = rowContainer.GetComponent<VerticalLayoutGroup>();
+        if (rowContainer != null)
+        {
+            VerticalLayoutGroup layout = rowContainer.GetComponent<VerticalLayoutGroup>();
 
-        float total = (RowHeight * rows.Count) + (rows.Count - 1) * layout.spacing + layout.padding.top + layout.padding.bottom + ExtraHeight;
+            float total = (RowHeight * rows.Count) + (rows.Count - 1) * layout.spacing + layout.padding.top + layout.padding.bottom + ExtraHeight;
 
-        rowContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, total);
+            rowContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, total);
+        }
 
         for (int i = 0; i < rows.Count; ++i)
         {
