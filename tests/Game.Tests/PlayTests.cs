@@ -288,9 +288,9 @@ namespace Game.Tests
 			}
 		}
 
-		// Hits: damage is refused where the camera can't see, and a projectile never hits the body that fired it.
+		// Hits: damage is refused where the camera can't see, a projectile never hits the body that fired it, and a kill ends in the enemy leaving.
 		[Fact]
-		public void DamageOffScreenIsRefusedAndShotsPassTheirShooter()
+		public void DamageOffScreenIsRefusedShotsPassTheirShooterAndAPivotlessEnemyDiesOut()
 		{
 			PlayerManager player = Deploy();
 			EnemyHealthManager target = Target(0f, 0f);
@@ -301,6 +301,12 @@ namespace Game.Tests
 			Play.Type("hold Mouse0", "wait 0.5", "release Mouse0", "wait 0.5");
 			Assert.True(Lost(target) > 0f);
 			Assert.Equal(health, player.healthManager.CurrentHealth);
+
+			// A kill with a death animation on an enemy without a model pivot: the death plays out and the enemy leaves.
+			target.deathAnimationDuration = 1f;
+			HealthManager.DealDamage(target.GetComponent<Rigidbody2D>(), new Damage(1000000f, PlayerType.Player1, DamageType.General, false, target.transform.position));
+			Play.Type("wait 2");
+			Assert.True(target == null);
 		}
 	}
 }

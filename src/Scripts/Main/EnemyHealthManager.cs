@@ -488,11 +488,15 @@ public class EnemyHealthManager : HealthManager
         {
             movementManager.PhysicsEnabled = true;
             movementManager.ApplyForce(myTrans.position + myTrans.forward * 5f - myTrans.up, new Vector2(12000f, 4000f));
-            myPivot.Die();
+            if (myPivot != null)
+                myPivot.Die();
         }
         DoMinorExplosion(exploPosition, Random.Range(0.8f * Mathf.Clamp01(deathExplosionSize), 1f), 2);
-        myPivot.DoDeathShake(new Vector3(0, 0.1f, -1), deathDuration * 1.2f, Curves.Instance.deathCurve, force * 32 * Utility.RandomSign);
-        myPivot.DoDeathShake(exploPosition, exploLength, force);
+        if (myPivot != null)
+        {
+            myPivot.DoDeathShake(new Vector3(0, 0.1f, -1), deathDuration * 1.2f, Curves.Instance.deathCurve, force * 32 * Utility.RandomSign);
+            myPivot.DoDeathShake(exploPosition, exploLength, force);
+        }
 
         while (deathDuration > 0)
         {
@@ -501,7 +505,8 @@ public class EnemyHealthManager : HealthManager
             explosionDuration = Mathf.Lerp(explosionDuration, minDuration, 0.15f);
             deathDuration -= explosionDuration;
 
-            exploPosition = myPivot.RandomVertexPosition;
+            if (myPivot != null)
+                exploPosition = myPivot.RandomVertexPosition;
 
             // Maybe do a smoke cloud!
             if (dyingExploSmokeChance > 0f && Random.value < dyingExploSmokeChance)
@@ -512,7 +517,8 @@ public class EnemyHealthManager : HealthManager
 
             // Explode!
             DoMinorExplosion(exploPosition, Random.Range(0.3f * Mathf.Clamp01(deathExplosionSize), 0.5f * Mathf.Clamp01(deathExplosionSize)), 1);
-            myPivot.DoDeathShake(exploPosition, exploLength, force);
+            if (myPivot != null)
+                myPivot.DoDeathShake(exploPosition, exploLength, force);
             movementManager.ApplyForce(myTrans.position - myTrans.forward - myTrans.up, new Vector2(0, 256));
 
             // Player the burning sound
