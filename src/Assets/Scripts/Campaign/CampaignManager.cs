@@ -220,29 +220,10 @@ public class CampaignManager : Singleton<CampaignManager> {
 			NextStage(CurrentStage);
         }
 
-		sealed class CampaignBinder : SerializationBinder {
-			static readonly string[] AllowedTypes = {
-				"System.Collections.Generic.List`1",
-				"Campaign",
-				"Campaign+PlayerCampaignInfo",
-				"Stat",
-				"MechStat",
-				"MechClass",
-				"WeaponType"
-			};
-
-			public override Type BindToType(string assemblyName, string typeName) {
-				string baseName = typeName.Split('[')[0];
-				if (Array.IndexOf(AllowedTypes, baseName) < 0)
-					throw new SerializationException("Unexpected type in campaign file: " + typeName);
-				return Type.GetType(typeName + ", " + assemblyName);
-			}
-		}
-
 		bool LoadSavedCampaigns() {
 			try {
 				BinaryFormatter bf = new BinaryFormatter();
-				bf.Binder = new CampaignBinder();
+				bf.Binder = new SaveFileBinder("campaign", "System.Collections.Generic.List`1", "Campaign", "Campaign+PlayerCampaignInfo", "Stat", "MechStat", "MechClass", "WeaponType");
 				FileStream file = new FileStream(GameManager.SaveLocation + Path.DirectorySeparatorChar + CampaignFileName, FileMode.Open);
 				this.savedCampaigns = (List<Campaign>) bf.Deserialize(file);
 				file.Close();

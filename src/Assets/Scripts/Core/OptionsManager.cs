@@ -207,33 +207,23 @@ public class OptionsManager : Singleton<OptionsManager> {
         }
     }
 
-    sealed class OptionsBinder : SerializationBinder {
-        static readonly string[] AllowedTypes = {
-            "System.Collections.Generic.List`1",
-            "DisplayOptionsInfo",
-            "DisplayOptions",
-            "DisplayOptions+Preset",
-            "DisplayOptions+TextureQualityLevel",
-            "DisplayOptions+AntiAliasingLevel",
-            "AudioOptions",
-            "CustomizableOptions",
-            "PowerupMode",
-            "FriendlyFireMode",
-            "ExplosionDamageMode",
-            "ReviveMode",
-            "WeaponRestrictionMode",
-            "GlobalPrefs",
-            "GlobalPrefs+DamageNumberType",
-            "ResolutionInfo"
-        };
-
-        public override System.Type BindToType(string assemblyName, string typeName) {
-            string baseName = typeName.Split('[')[0];
-            if (System.Array.IndexOf(AllowedTypes, baseName) < 0)
-                throw new SerializationException("Unexpected type in options file: " + typeName);
-            return System.Type.GetType(typeName + ", " + assemblyName);
-        }
-    }
+    static readonly SaveFileBinder optionsBinder = new SaveFileBinder("options",
+        "System.Collections.Generic.List`1",
+        "DisplayOptionsInfo",
+        "DisplayOptions",
+        "DisplayOptions+Preset",
+        "DisplayOptions+TextureQualityLevel",
+        "DisplayOptions+AntiAliasingLevel",
+        "AudioOptions",
+        "CustomizableOptions",
+        "PowerupMode",
+        "FriendlyFireMode",
+        "ExplosionDamageMode",
+        "ReviveMode",
+        "WeaponRestrictionMode",
+        "GlobalPrefs",
+        "GlobalPrefs+DamageNumberType",
+        "ResolutionInfo");
 
     #region Initialization
     void Awake() {
@@ -493,7 +483,7 @@ public class OptionsManager : Singleton<OptionsManager> {
     public bool LoadDisplayOptions() {
         try {
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Binder = new OptionsBinder();
+            bf.Binder = optionsBinder;
             FileStream file = new FileStream(GameManager.SaveLocation + Path.DirectorySeparatorChar + OptionsManager.DisplayOptionsFileName, FileMode.Open);
             DisplayOptionsInfo loadedDisplayOptions = (DisplayOptionsInfo)bf.Deserialize(file);
             file.Close();
@@ -566,7 +556,7 @@ public class OptionsManager : Singleton<OptionsManager> {
 
         try {
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Binder = new OptionsBinder();
+            bf.Binder = optionsBinder;
             FileStream file = new FileStream(GameManager.SaveLocation + Path.DirectorySeparatorChar + OptionsManager.AudioOptionsFileName, FileMode.Open);
             this.AudioOptions = (AudioOptions)bf.Deserialize(file);
             file.Close();
@@ -740,7 +730,7 @@ public class OptionsManager : Singleton<OptionsManager> {
     public bool LoadCustomOptionsPresets() {
         try {
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Binder = new OptionsBinder();
+            bf.Binder = optionsBinder;
             FileStream file = new FileStream(GameManager.SaveLocation + Path.DirectorySeparatorChar + OptionsManager.CustomPresetsFileName, FileMode.Open);
             List<CustomizableOptions> opt = (List<CustomizableOptions>)bf.Deserialize(file);
             file.Close();
@@ -768,7 +758,7 @@ public class OptionsManager : Singleton<OptionsManager> {
     public bool LoadGlobalPreferences() {
         try {
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Binder = new OptionsBinder();
+            bf.Binder = optionsBinder;
             FileStream file = new FileStream(GameManager.SaveLocation + "/preferences.prf", FileMode.Open);
             GlobalPreferences = (GlobalPrefs)bf.Deserialize(file);
             file.Close();
